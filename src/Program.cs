@@ -46,7 +46,6 @@ namespace HIPAAEnrollmentMaster
 					return -1;
 				}
 				ProgramUtil.SetDefaultAppSettings(Log834.GetLog());
-				ExcelPackage.LicenseContext = LicenseContext.NonCommercial;
 				// The mutex is taken before either mode branches; ok is false when another process
 				// already holds the name, and both the window and the command line refuse to run
 				// then.

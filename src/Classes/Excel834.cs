@@ -31,7 +31,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
         public Excel834(string format)
         {
-            var _reg = Hipaautilities.Registry834.GetRegistryWrapper();
+            var _reg = Registry834.GetRegistryWrapper();
             // Only the value "M" selects three sheets. A missing key or any other value gives a
             // single sheet.
             if (_reg["InSingleSheetExport"] != null) _isMultipleSheet = _reg["InSingleSheetExport"].ToString() == "M" ? true : false;
