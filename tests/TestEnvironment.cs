@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
+using HIPAABase.License;
+using HIPAAEnrollmentMaster.Classes;
 
 namespace System.Runtime.CompilerServices
 {
@@ -36,6 +39,27 @@ namespace HIPAAEnrollmentMaster.Tests
             string path = Path.Combine(Home, name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        /// <summary>
+        /// Runs a command line the way Program.Main does once the licence check is passed: the
+        /// test's own licence stands in for the refused one.
+        /// </summary>
+        public static void RunCommandLine(string command, ProgramLicense license = null)
+        {
+            Program.License = license ?? new ProgramLicense();
+            MethodInfo work = typeof(Program).GetMethod("WorkWithCommandLine", BindingFlags.NonPublic | BindingFlags.Static);
+            work.Invoke(null, new object[] { new[] { command }, true, Log834.GetLog() });
+        }
+
+        /// <summary>
+        /// A copy of a test data file in a new folder of its own.
+        /// </summary>
+        public static string CopyOfDataFile(string name)
+        {
+            string copy = Path.Combine(NewFolder("in"), name);
+            File.Copy(DataFile(name), copy);
+            return copy;
         }
 
         public static string DataFile(string name)

@@ -716,7 +716,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     else
                     {
                         if (elements.Count > 1)
-                            mitemMember.Value(127, mintEmployerCounter).StringValue = elements[1].DataAsString;
+                            mitemMember.Value(127, mintSchoolCounter).StringValue = elements[1].DataAsString;
 
                         for (int index = 2; index < elements.Count; index += 2)
                         {

@@ -1,6 +1,8 @@
 // Stand-in for the exchange module's command base of the EDI programs: the output options, the
 // path and settings checks, file and folder processing, timing and the events for the window.
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 using HIPAAUtilities;
 
@@ -16,6 +18,11 @@ namespace EDI_Exchange.Classes
         protected string _filePath;
         public DateTime _StartDateTime;
         public DateTime StartFileTime;
+        private List<string> _directoryFiles;
+        private int _nextFile;
+        private bool _moveProcessedFiles;
+        private bool _deleteProcessedFiles;
+        private DateTime _recordStart;
 
         public event EventHandler CheckIsFinished;
         public event EventHandler FileIsChecked;
@@ -68,45 +75,150 @@ namespace EDI_Exchange.Classes
 
         public abstract void Stop(bool auto = false);
 
+        /// <summary>
+        /// Checks Path: a folder is processed file after file, a file alone. Sets UseDirectory,
+        /// FileName and ShortFileName; a path that does not exist is logged as an error.
+        /// </summary>
         public bool CheckPath()
         {
-            throw new NotImplementedException("issue: [ascii]");
+            string path = (Path ?? "").Trim().Trim('"');
+            if (path.Length > 1)
+            {
+                path = path.TrimEnd('\\', '/');
+            }
+            if (Directory.Exists(path))
+            {
+                UseDirectory = true;
+                Path = path;
+                FileName = "";
+                ShortFileName = "";
+                return true;
+            }
+            if (File.Exists(path))
+            {
+                UseDirectory = false;
+                Path = path;
+                FileName = System.IO.Path.GetFullPath(path);
+                ShortFileName = System.IO.Path.GetFileName(path);
+                return true;
+            }
+            _log.ErrorMessage("The file or directory '" + path + "' does not exist!");
+            return false;
         }
 
+        /// <summary>
+        /// Checks the settings of the processing: where processed files go (ProcessedFiles "Move"
+        /// with ProcessedFilesDir, or "Delete"). With the exchange module processed files always go
+        /// to its processed folders.
+        /// </summary>
         public bool CheckSettings(bool ediExchangeUsed)
         {
-            throw new NotImplementedException("issue: [ascii]");
+            _moveProcessedFiles = ediExchangeUsed || Reg.RegistryValue("ProcessedFiles").Equals("Move", StringComparison.OrdinalIgnoreCase);
+            _deleteProcessedFiles = !ediExchangeUsed && Reg.RegistryValue("ProcessedFiles").Equals("Delete", StringComparison.OrdinalIgnoreCase);
+            if (!ediExchangeUsed)
+            {
+                ProcessedFolder = Reg.RegistryValue("ProcessedFilesDir").Trim();
+            }
+            if (_moveProcessedFiles && string.IsNullOrEmpty(ProcessedFolder))
+            {
+                _log.ErrorMessage("You need to determine the directory where processed files are moved!");
+                return false;
+            }
+            return true;
         }
 
         protected void Hndl_MaxClaimQuantityExceeded(object sender, EventArgs e)
         {
-            throw new NotImplementedException("issue: [ascii]");
+            _log.LogEvent("\tThe limit of " + MaxClaimsQuantity + " records is reached; the remaining records are not processed.");
         }
 
+        /// <summary>
+        /// Starts the processing of the folder's files, in name order.
+        /// </summary>
         public void ProcessEdiDirectory()
         {
-            throw new NotImplementedException("issue: [ascii]");
+            _directoryFiles = new List<string>(Directory.GetFiles(Path));
+            _directoryFiles.Sort(StringComparer.OrdinalIgnoreCase);
+            _nextFile = 0;
+            if (_directoryFiles.Count == 0)
+            {
+                _log.LogEvent("\tThere are no files in the directory " + Path);
+                return;
+            }
+            ProcessFilesInEdiDirectory();
         }
 
+        /// <summary>
+        /// Processes the folder's next file, if any and if the run was not stopped.
+        /// </summary>
         public void ProcessFilesInEdiDirectory()
         {
-            throw new NotImplementedException("issue: [ascii]");
+            if (_stopFlag || _directoryFiles == null || _nextFile >= _directoryFiles.Count)
+            {
+                return;
+            }
+            FileName = _directoryFiles[_nextFile++];
+            ShortFileName = System.IO.Path.GetFileName(FileName);
+            ParseFile();
         }
 
+        /// <summary>
+        /// Moves the processed file to ProcessedFolder (under a new name when one is taken) or
+        /// deletes it, as the settings say; _filePath tells where it is now.
+        /// </summary>
         public void DeleteOrRemoveFile()
         {
-            throw new NotImplementedException("issue: [ascii]");
+            _filePath = FileName;
+            try
+            {
+                if (_moveProcessedFiles && !string.IsNullOrEmpty(ProcessedFolder))
+                {
+                    Directory.CreateDirectory(ProcessedFolder);
+                    string target = System.IO.Path.Combine(ProcessedFolder, ShortFileName);
+                    for (int n = 1; File.Exists(target); n++)
+                    {
+                        target = System.IO.Path.Combine(ProcessedFolder, System.IO.Path.GetFileNameWithoutExtension(ShortFileName) + "_" + n
+                            + System.IO.Path.GetExtension(ShortFileName));
+                    }
+                    File.Move(FileName, target);
+                    _filePath = target;
+                }
+                else if (_deleteProcessedFiles)
+                {
+                    File.Delete(FileName);
+                    _filePath = "";
+                }
+            }
+            catch (IOException ex)
+            {
+                _log.ErrorMessage(ex);
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                _log.ErrorMessage(ex);
+            }
         }
 
+        /// <summary>
+        /// Starts the clock of a file.
+        /// </summary>
         public void StartTiming()
         {
-            throw new NotImplementedException("issue: [ascii]");
+            StartFileTime = DateTime.Now;
+            _recordStart = StartFileTime;
         }
 
+        /// <summary>
+        /// Notes how long the last record took.
+        /// </summary>
         public void CalculateRecordTime()
         {
-            throw new NotImplementedException("issue: [ascii]");
+            DateTime now = DateTime.Now;
+            LastRecordTime = now - _recordStart;
+            _recordStart = now;
         }
+
+        public TimeSpan LastRecordTime { get; private set; }
 
         protected void InvokeCheckIsFinished()
         {
