@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using HIPAAUtilities;
 
@@ -250,9 +251,54 @@ namespace EDI_Exchange.Classes
             RecordPrintingIsReady?.Invoke(this, e);
         }
 
+        /// <summary>
+        /// The EDI viewer: asks for a file when none is given and shows it one segment a line;
+        /// the Help button opens the help topic.
+        /// </summary>
         public static void ShowEditor(IWin32Window owner, ref string fileName, ref string shortFileName, string editorKey, string helpTopic, LogUtil log)
         {
-            throw new NotImplementedException("issue: [window]");
+            if (string.IsNullOrEmpty(fileName))
+            {
+                using (OpenFileDialog ofd = new OpenFileDialog { Title = "View EDI File" })
+                {
+                    if (ofd.ShowDialog(owner) != DialogResult.OK)
+                    {
+                        return;
+                    }
+                    fileName = ofd.FileName;
+                }
+            }
+            shortFileName = System.IO.Path.GetFileName(fileName);
+            string text;
+            try
+            {
+                text = File.ReadAllText(fileName);
+            }
+            catch (IOException ex)
+            {
+                log.ErrorMessage(ex);
+                return;
+            }
+            int isa = text.IndexOf("ISA", StringComparison.Ordinal);
+            if (isa >= 0 && text.Length - isa >= 106)
+            {
+                char terminator = text[isa + 105];
+                text = string.Join(Environment.NewLine, text.Split(terminator).Select(s => s.Trim('\r', '\n')).Where(s => s.Length > 0)
+                    .Select(s => s + terminator));
+            }
+            using (Form viewer = new Form { Text = shortFileName, Width = 800, Height = 600, StartPosition = FormStartPosition.CenterParent, Name = editorKey })
+            {
+                TextBox segments = new TextBox
+                {
+                    Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill,
+                    Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericMonospace, 9f), Text = text
+                };
+                Button help = new Button { Text = "Help", Dock = DockStyle.Bottom };
+                help.Click += (sender, e) => HIPAABase.HelpBase.ShowHelp(viewer, helpTopic);
+                viewer.Controls.Add(segments);
+                viewer.Controls.Add(help);
+                viewer.ShowDialog(owner);
+            }
         }
     }
 }

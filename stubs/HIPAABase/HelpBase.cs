@@ -22,6 +22,11 @@ namespace HIPAABase
                 HIPAAMessageBox.ShowWarning("The help file " + (_helpPath ?? "HIPAAEnrollmentMaster.chm") + " is missing.", "Help");
                 return;
             }
+            if (string.IsNullOrEmpty(topicHtm))
+            {
+                Help.ShowHelp(owner, _helpPath);
+                return;
+            }
             Help.ShowHelp(owner, _helpPath, HelpNavigator.Topic, topicHtm);
         }
     }
