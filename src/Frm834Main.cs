@@ -82,11 +82,11 @@ namespace HIPAAEnrollmentMaster
             cmdFolder = new Button { Text = "Folder...", Location = new Point(454, 20), Size = new Size(80, 24) };
             cmdFolder.Click += CmdFolder_Click;
             chkScreen = new CheckBox { Text = "Screen", Location = new Point(10, 54), AutoSize = true };
-            chkPrint = new CheckBox { Text = "Print", Location = new Point(100, 54), AutoSize = true };
-            chkImage = new CheckBox { Text = "Image", Location = new Point(190, 54), AutoSize = true };
+            chkPrint = new CheckBox { Text = "Print", Location = new Point(120, 54), AutoSize = true };
+            chkImage = new CheckBox { Text = "Image", Location = new Point(240, 54), AutoSize = true };
             chkAscii = new CheckBox { Text = "ASCII", Location = new Point(10, 80), AutoSize = true };
-            chkSpreadsheet = new CheckBox { Text = "Spreadsheet", Location = new Point(100, 80), AutoSize = true };
-            chkDatabase = new CheckBox { Text = "Database", Location = new Point(190, 80), AutoSize = true };
+            chkSpreadsheet = new CheckBox { Text = "Spreadsheet", Location = new Point(120, 80), AutoSize = true };
+            chkDatabase = new CheckBox { Text = "Database", Location = new Point(240, 80), AutoSize = true };
             cmdProcess = new Button { Text = "Process", Location = new Point(368, 52), Size = new Size(80, 24) };
             cmdProcess.Click += CmdProcess_Click;
             cmdStop = new Button { Text = "Stop", Location = new Point(454, 52), Size = new Size(80, 24), Enabled = false };
