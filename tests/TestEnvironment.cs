@@ -4,6 +4,10 @@ using System.Reflection;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 
+// The program keeps its settings, log and licence in process-wide state, so the tests run one
+// after the other.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method)]

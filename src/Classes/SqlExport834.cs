@@ -71,7 +71,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 LoadCollections();
 
-                _enrollmentTableName = _reg["EnrollmentHeader"].ToString();
+                _enrollmentTableName = _reg["EnrollmentHeader"]?.ToString();
                 if (string.IsNullOrEmpty(_enrollmentTableName))
                 {
                     _log.ErrorMessage("Write to database: Name of Enrollment Header table is not set!");
@@ -87,7 +87,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 if (InitializeHeader() == false)
                     return false;
-                _benefitsTableName = _reg["EnrollmentDetail"].ToString();
+                _benefitsTableName = _reg["EnrollmentDetail"]?.ToString();
                 if (string.IsNullOrEmpty(_benefitsTableName))
                 {
                     _log.ErrorMessage("Write to database: Name of Enrollment Detail table is not set!");

@@ -10,7 +10,7 @@ namespace HIPAAUtilities
         /// <summary>
         /// The database type that an empty DatabaseType setting stands for.
         /// </summary>
-        public const string SqlServerType = "SQL Server";
+        internal const string SqlServerType = "SQL Server";
 
         /// <summary>
         /// Whether the program offers Oracle; no Oracle client is available here.
@@ -22,28 +22,28 @@ namespace HIPAAUtilities
         /// </summary>
         public static bool Db2IsSupported { get; set; }
 
-        public string DatabaseType { get; private set; }
+        internal string DatabaseType { get; private set; }
 
-        public string Server { get; private set; }
+        internal string Server { get; private set; }
 
         /// <summary>
         /// The port, 0 for the server's default.
         /// </summary>
-        public uint Port { get; private set; }
+        internal uint Port { get; private set; }
 
-        public string DatabaseName { get; private set; }
+        internal string DatabaseName { get; private set; }
 
-        public string User { get; private set; }
+        internal string User { get; private set; }
 
         /// <summary>
         /// The plain password; the stored one may be protected.
         /// </summary>
-        public string Password { get; private set; }
+        internal string Password { get; private set; }
 
         /// <summary>
         /// True for the "SQL Server" type (an empty type included).
         /// </summary>
-        public bool IsSqlServer => DatabaseType == "" || DatabaseType.Contains(SqlServerType);
+        internal bool IsSqlServer => DatabaseType == "" || DatabaseType.Contains(SqlServerType);
 
         /// <summary>
         /// The connection settings stored under the keys that begin with the given name; "" gives
