@@ -21,6 +21,7 @@ namespace HIPAAUtilities
         private const string OracleSuffix = "Oracle";
         private const string Db2Suffix = "DB2";
 
+        private readonly string _caption;
         private readonly string _scriptName;
         private readonly Func<bool> _sqlChecked;
         private readonly Func<bool> _odbcChecked;
@@ -41,6 +42,7 @@ namespace HIPAAUtilities
             Func<bool> oracleChecked, Func<bool> db2Checked, string fieldsSettingsKey, RegistryUtil reg)
         {
             TableName = tableName;
+            _caption = caption;
             _scriptName = scriptName;
             _sqlChecked = sqlChecked;
             _odbcChecked = odbcChecked;
@@ -106,13 +108,13 @@ namespace HIPAAUtilities
             if (File.Exists(path))
             {
                 _txtScript.Text = File.ReadAllText(path).Replace("\r\n", "\n").Replace("\n", Environment.NewLine);
-                _lblScript.Text = Path.GetFileName(path);
+                _lblScript.Text = _caption + ": " + Path.GetFileName(path);
                 _cmdCreate.Enabled = true;
             }
             else
             {
                 _txtScript.Text = "";
-                _lblScript.Text = "The script " + path + " is missing.";
+                _lblScript.Text = _caption + ": the script " + path + " is missing.";
                 _cmdCreate.Enabled = false;
             }
         }
