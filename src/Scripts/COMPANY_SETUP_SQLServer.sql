@@ -1,5 +1,8 @@
 CREATE TABLE COMPANY_SETUP (
     ID INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
     Name VARCHAR(70),
-    FileID VARCHAR(70)
+    FileID VARCHAR(70),
+    SenderIDQualifier VARCHAR(70),
+    SenderID VARCHAR(70),
+    ApplicationSenderCode VARCHAR(70)
 )
