@@ -33,6 +33,11 @@ namespace HIPAAEnrollmentMaster.Tests
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
+            // Mono reads the home folder once, when the process starts, and keeps the user's
+            // registry under it; the store of this process is pointed at the test home here.
+            typeof(Microsoft.Win32.RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler")
+                ?.GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static)
+                ?.SetValue(null, Path.Combine(Home, ".mono", "registry"));
         }
 
         /// <summary>
