@@ -4,6 +4,10 @@ using System.Reflection;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 
+// The tests share the settings, the log and the program's command object, so they run one at a
+// time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method)]

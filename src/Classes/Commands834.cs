@@ -340,7 +340,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     // If the printer cannot be set up, this file is skipped without
                     // EndWorkWithFile: it is not moved, and in directory mode processing goes
                     // straight on to the next file.
-                    if (!_prnt.SetTypeOfPrinting(NeedToShowOnScreen, NeedToPrintForm, NeedToCreateImage, NeedToExportToExcel, NeedToExportToAscii, _printerNameAutoprocess))
+                    if (!_prnt.SetTypeOfPrinting(NeedToShowOnScreen, NeedToPrintForm, NeedToCreateImage, false, NeedToExportToAscii, _printerNameAutoprocess))
                     {
                         if (UseDirectory)
                         {
@@ -472,6 +472,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
             if (NeedToExportToExcel)
             {
+                _hndl.lstEnrollment = _hndl.lstEnrollment ?? new List<DynamicArray>();
                 // Only the writer chosen in ParseFile was created. If this test gives a different
                 // answer, the other writer field is null.
                 if (Registry834.GetRegistryWrapper()["SpreadsheetFormatExport"] != null && Registry834.GetRegistryWrapper()["SpreadsheetFormatExport"].ToString() == "xlsold")

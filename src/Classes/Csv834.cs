@@ -193,6 +193,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 // occurrence.
                 for (var X3 = 1; X3 <= list.Field(195).count; X3++)
                 {
+                    RowNumer++;
                     _items = list;
                     WriteTableRow(_items, X3);
                 }

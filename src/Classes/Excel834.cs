@@ -60,6 +60,19 @@ namespace HIPAAEnrollmentMaster.Classes
 
         }
 
+        /// <summary>
+        /// Releases a COM object only when it is one. Under Mono no object is a COM object
+        /// (Marshal.IsComObject is false for every managed object) and Marshal.ReleaseComObject
+        /// throws ArgumentException, which aborted the table writers.
+        /// </summary>
+        private static void ReleaseComObject(object o)
+        {
+            if (System.Runtime.InteropServices.Marshal.IsComObject(o))
+            {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(o);
+            }
+        }
+
         public override void Close()
         {
             // The workbook is closed without saving before its reference is released, and Quit is
@@ -70,24 +83,24 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (_xlb != null)
                 {
                     _xlb.Close(false, Type.Missing, Type.Missing);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_xlb);
+                    ReleaseComObject(_xlb);
                     _xlb = null;
                 }
                 if (_xls != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_xls);
+                    ReleaseComObject(_xls);
                     _xls = null;
                 }
                 if (_workbooks != null)
                 {
                     _workbooks.Close();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_workbooks);
+                    ReleaseComObject(_workbooks);
                     _workbooks = null;
                 }
                 if (_xla != null)
                 {
                     _xla.Quit();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_xla);
+                    ReleaseComObject(_xla);
                     _xla = null;
                 }
                 // Forces the runtime wrappers of the released COM objects to be finalized, so
@@ -122,22 +135,22 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 if (_xlb != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_xlb);
+                    ReleaseComObject(_xlb);
                     _xlb = null;
                 }
                 if (_workbooks != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_workbooks);
+                    ReleaseComObject(_workbooks);
                     _workbooks = null;
                 }
                 if (_xls != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_xls);
+                    ReleaseComObject(_xls);
                     _xls = null;
                 }
                 if (_xla != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_xla);
+                    ReleaseComObject(_xla);
                     _xla = null;
                 }
             }
@@ -235,7 +248,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 cellsFont.Name = "Arial";
                 cellsFont.Size = 10;
                 cells.VerticalAlignment = XlVAlign.xlVAlignTop; //вирівнювання тексту вертикальне
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cellsFont);
+                ReleaseComObject(cellsFont);
                 // The header block spans three rows: the table title, the group names and the
                 // field names. For example, with _currentRow = 1 this is "1:3".
                 Range headerRow = _xls.Rows[_currentRow.ToString() + ":" + (_currentRow + 2).ToString()];
@@ -259,7 +272,8 @@ namespace HIPAAEnrollmentMaster.Classes
 
                     string[] sentences1;
                     // The Id column is written once, before the first field, into both the group
-                    // row and the field row of column A.
+                    // row and the field row of column A. textHeader is then cleared, so the first
+                    // group marker does not close a group named after the Id cell's address.
                     if (i == 1)
                     {
                         textHeader = cells[_currentRow, 1].Address[ReferenceStyle: XlReferenceStyle.xlA1].ToString();
@@ -272,7 +286,8 @@ namespace HIPAAEnrollmentMaster.Classes
                         _ctr4.Value2 = "Id";
                         Borders border4 = _ctr4.Borders;
                         border4.Weight = XlBorderWeight.xlThin;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(border4);
+                        ReleaseComObject(border4);
+                        textHeader = "";
                     }
 
                     // A field entry is "Group\Field". Splitting with a limit of 2 gives two parts
@@ -289,7 +304,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         _ctr2.Value2 = EnrollmentNodesFields.Value(i, 2).StringValue != "" ? EnrollmentNodesFields.Value(i, 2).StringValue : sentences1[1];
                         Borders border2 = _ctr2.Borders;
                         border2.Weight = XlBorderWeight.xlThin;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(border2);
+                        ReleaseComObject(border2);
 
                         // The field name maps to its column so row writers can find it.
                         // Dictionary.Add throws on a duplicate name, and the catch at the end of
@@ -332,8 +347,8 @@ namespace HIPAAEnrollmentMaster.Classes
                     _ctr425.Value2 = textHeaderName;
                     _xls.Range[_ctr425, cells[_currentRow + 1, column - 1]].BorderAround(Type.Missing, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, Type.Missing);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(headerRow);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cells);
+                ReleaseComObject(headerRow);
+                ReleaseComObject(cells);
 
                 // Skips the group row and the field row, so data starts directly below the
                 // headers.
@@ -386,7 +401,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 cellsFont.Name = "Arial";                                        
                 cellsFont.Size = 10;                                                 
                 cells.VerticalAlignment = XlVAlign.xlVAlignTop;                      
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cellsFont);
+                ReleaseComObject(cellsFont);
                 Range headerRow = _xls.Rows[_currentRow.ToString() + ":" + (_currentRow + 2).ToString()];
                 headerRow.Font.Bold = true;                                          
                 headerRow.VerticalAlignment = XlVAlign.xlVAlignCenter;               
@@ -417,7 +432,8 @@ namespace HIPAAEnrollmentMaster.Classes
                         _ctr4.Value2 = "Id";
                         Borders border4 = _ctr4.Borders; 
                         border4.Weight = XlBorderWeight.xlThin;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(border4);
+                        ReleaseComObject(border4);
+                        textHeader = "";
                     }
 
                     var sentences1 = BenifitNodesFields.Value(i, 1).StringValue.Split(new string[] { "\\" }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -428,7 +444,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         _ctr2.Value2 = BenifitNodesFields.Value(i, 2).StringValue != "" ? BenifitNodesFields.Value(i, 2).StringValue : sentences1[1];
                         Borders border2 = _ctr2.Borders;
                         border2.Weight = XlBorderWeight.xlThin;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(border2);
+                        ReleaseComObject(border2);
 
                         _dictTableFields.Add(sentences1[1], column);
 
@@ -462,8 +478,8 @@ namespace HIPAAEnrollmentMaster.Classes
                     _ctr425.Value2 = textHeaderName;
                     _xls.Range[_ctr425, cells[_currentRow + 1, column - 1]].BorderAround(Type.Missing, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, Type.Missing);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(headerRow);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cells);
+                ReleaseComObject(headerRow);
+                ReleaseComObject(cells);
 
                 _currentRow += 2;
                 RowNumer = 0;
@@ -519,7 +535,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 cellsFont.Name = "Arial";                                            
                 cellsFont.Size = 10;                                                  
                 cells.VerticalAlignment = XlVAlign.xlVAlignTop;                      
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cellsFont);
+                ReleaseComObject(cellsFont);
                 Range headerRow = _xls.Rows[_currentRow.ToString() + ":" + (_currentRow + 2).ToString()];
                 headerRow.Font.Bold = true;                                           
                 headerRow.VerticalAlignment = XlVAlign.xlVAlignCenter;                
@@ -549,7 +565,8 @@ namespace HIPAAEnrollmentMaster.Classes
                         _ctr4.Value2 = "Id";
                         Borders border4 = _ctr4.Borders; 
                         border4.Weight = XlBorderWeight.xlThin;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(border4);
+                        ReleaseComObject(border4);
+                        textHeader = "";
                     }
 
                     var sentences1 = ReportingCategoryNodesField.Value(i, 1).StringValue.Split(new string[] { "\\" }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -560,7 +577,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         _ctr2.Value2 = ReportingCategoryNodesField.Value(i, 2).StringValue != "" ? ReportingCategoryNodesField.Value(i, 2).StringValue : sentences1[1];
                         Borders border2 = _ctr2.Borders; 
                         border2.Weight = XlBorderWeight.xlThin;
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(border2);
+                        ReleaseComObject(border2);
 
                         _dictReportingCategoryFields.Add(sentences1[1], column);
 
@@ -594,8 +611,8 @@ namespace HIPAAEnrollmentMaster.Classes
                     _ctr425.Value2 = textHeaderName;
                     _xls.Range[_ctr425, cells[_currentRow + 1, column - 1]].BorderAround(Type.Missing, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, Type.Missing);
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(headerRow);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(cells);
+                ReleaseComObject(headerRow);
+                ReleaseComObject(cells);
 
                 _currentRow += 2;
                 RowNumer = 0;

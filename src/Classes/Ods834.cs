@@ -445,6 +445,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 // CSV export, which writes one line per record.
                 for (var i = 1; i <= item.Field(195).count; i++)
                 {
+                    RowNumer++;
                     _items = item;
                     WriteBenefitRowValue(i);
                 }

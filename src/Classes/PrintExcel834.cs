@@ -185,9 +185,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     return;
                 }
 
-                // Saves using _shortFileName, a separate property from the ShortFileName set in
-                // the base class.
-                if ((_spreadsheetFile != null) && (_spreadsheetFile.Save(this._shortFileName, _excelFileName)))
+                if ((_spreadsheetFile != null) && (_spreadsheetFile.Save(this._shortName, _excelFileName)))
                 {
                     log.LogEvent("\tThe file '" + _excelFileName + "' has been created");
                     if ((LogUtil.FormIsVisible) && (!this.StopFlag))

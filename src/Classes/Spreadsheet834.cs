@@ -624,6 +624,7 @@ namespace HIPAAEnrollmentMaster.Classes
             WriteInHeaderCell("DisabilityDiagnosis", Enrollment.Field(182).StringValue);
             WriteInHeaderCell("DisabilityBegin", Enrollment.Oconv("D4/", 184));
             WriteInHeaderCell("DisabilityEnd", Enrollment.Oconv("D4/", 185));
+            _recordCount++;
         }
 
         /// <summary>

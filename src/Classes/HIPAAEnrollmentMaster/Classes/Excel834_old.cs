@@ -39,6 +39,19 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
             WriteTableHeader();
         }
 
+        /// <summary>
+        /// Releases a COM object only when it is one. Under Mono no object is a COM object
+        /// (Marshal.IsComObject is false for every managed object) and Marshal.ReleaseComObject
+        /// throws ArgumentException, which aborted the header and table writers.
+        /// </summary>
+        private static void ReleaseComObject(object o)
+        {
+            if (Marshal.IsComObject(o))
+            {
+                Marshal.ReleaseComObject(o);
+            }
+        }
+
         protected override void WriteInTableCell(string columnName, string value)
         {
             this.WriteInCell(_dictTableFields, columnName, value);
@@ -146,15 +159,15 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
 
                     startCell = _xls.Range[cellHeader1, cellHeader2];
                     startCell.Merge();
-                    Marshal.ReleaseComObject(cellHeader1);
-                    Marshal.ReleaseComObject(cellHeader2);
+                    ReleaseComObject(cellHeader1);
+                    ReleaseComObject(cellHeader2);
 
                     cellHeader1 = cells[2, column];
                     cellHeader2 = cells[2, nextColumn];
                     endCell = _xls.Range[cellHeader1, cellHeader2];
                     endCell.Merge();
-                    Marshal.ReleaseComObject(cellHeader1);
-                    Marshal.ReleaseComObject(cellHeader2);
+                    ReleaseComObject(cellHeader1);
+                    ReleaseComObject(cellHeader2);
                 }
 
                 // Column 2 of the registry entry is an optional display caption. When it is blank,
@@ -165,11 +178,11 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
 
                 Excel.Borders borders = startCell.Borders;
                 borders.Weight = Excel.XlBorderWeight.xlThin;
-                Marshal.ReleaseComObject(borders);
+                ReleaseComObject(borders);
 
                 borders = endCell.Borders;
                 borders.Weight = Excel.XlBorderWeight.xlThin;
-                Marshal.ReleaseComObject(borders);
+                ReleaseComObject(borders);
 
                 // The field name is mapped to the first column of its merged block, and
                 // WriteInCell writes values to that column. Repeating a field name makes Add
@@ -181,8 +194,8 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
                 column++;
             }
 
-            Marshal.ReleaseComObject(cell);
-            Marshal.ReleaseComObject(cells);
+            ReleaseComObject(cell);
+            ReleaseComObject(cells);
 
             // The header values go in row 2, under the captions in row 1.
             _currentRow = 2;
@@ -212,7 +225,7 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
                 cellFont.Size = 10;
 
                 cells.VerticalAlignment = Excel.XlVAlign.xlVAlignTop;
-                Marshal.ReleaseComObject(cellFont);
+                ReleaseComObject(cellFont);
 
                 Excel.Range cell = _xls.Rows["4:5"];
                 cell.Font.Bold = true;
@@ -242,7 +255,7 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
 
                         Excel.Borders borderLine = cell1.Borders;
                         borderLine.Weight = Excel.XlBorderWeight.xlHairline;
-                        Marshal.ReleaseComObject(borderLine);
+                        ReleaseComObject(borderLine);
 
                         // Column names must be unique. A duplicate makes Add throw, and the
                         // workbook is then closed in the catch block.
@@ -306,7 +319,7 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
             }
             finally
             {
-                Marshal.ReleaseComObject(cells);
+                ReleaseComObject(cells);
             }
         }
 
@@ -351,27 +364,27 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
                     // file. Each COM reference is released and set to null, so calling Close a
                     // second time does nothing.
                     _xlb.Close(false);
-                    Marshal.ReleaseComObject(_xlb);
+                    ReleaseComObject(_xlb);
                     _xlb = null;
                 }
 
                 if (_xls != null)
                 {
-                    Marshal.ReleaseComObject(_xls);
+                    ReleaseComObject(_xls);
                     _xls = null;
                 }
 
                 if (_workbooks != null)
                 {
                     _workbooks.Close();
-                    Marshal.ReleaseComObject(_workbooks);
+                    ReleaseComObject(_workbooks);
                     _workbooks = null;
                 }
 
                 if (_xla != null)
                 {
                     _xla.Quit();
-                    Marshal.ReleaseComObject(_xla);
+                    ReleaseComObject(_xla);
                     _xla = null;
                 }
 
@@ -407,25 +420,25 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
             {
                 if (_xlb != null)
                 {
-                    Marshal.ReleaseComObject(_xlb);
+                    ReleaseComObject(_xlb);
                     _xlb = null;
                 }
 
                 if (_workbooks != null)
                 {
-                    Marshal.ReleaseComObject(_workbooks);
+                    ReleaseComObject(_workbooks);
                     _workbooks = null;
                 }
 
                 if (_xls != null)
                 {
-                    Marshal.ReleaseComObject(_xls);
+                    ReleaseComObject(_xls);
                     _xls = null;
                 }
 
                 if (_xla != null)
                 {
-                    Marshal.ReleaseComObject(_xla);
+                    ReleaseComObject(_xla);
                     _xla = null;
                 }
             }
