@@ -4,8 +4,8 @@ using System.Reflection;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 
-// The tests share the settings, the log and the program's command object, so they run one at a
-// time.
+// The program keeps its settings, log and licence in process-wide state, so the tests run one
+// after the other.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace System.Runtime.CompilerServices
