@@ -361,6 +361,8 @@ namespace HIPAAEnrollmentMaster.Classes
             format.Culture.NumberFormat.NumberDecimalSeparator = ",";
             format.TextQualifier = '\"';
             format.Encoding = new UTF8Encoding();
+            // Lines end as the template writer ends them (Environment.NewLine).
+            format.EOL = Environment.NewLine;
 
             FileInfo existingFile = new FileInfo(filePath);
             using (ExcelPackage package = new ExcelPackage())
@@ -411,7 +413,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             // Date cells are rewritten as short-date strings in the current
                             // culture, and an unparsable date leaves the cell empty. A literal
                             // NULL text is also treated as empty.
-                            if (worksheet.Cells[i, col].Value.GetType().Name == "DateTime")
+                            if (worksheet.Cells[i, col].Value?.GetType().Name == "DateTime")
                             {
                                 try
                                 {
@@ -517,7 +519,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
             using (var package = new ExcelPackage(new FileInfo(filePath)))
             {
-                var worksheet = package.Workbook.Worksheets[0];
+                var worksheet = package.Workbook.Worksheets[1];
                 int ColCount = worksheet.Dimension.End.Column;
                 int RowCount = worksheet.Dimension.End.Row;
                 for (int i = 1; i <= RowCount; i++)    // appending excel data to datatable
@@ -1358,18 +1360,16 @@ namespace HIPAAEnrollmentMaster.Classes
                     }
                 }
 
-                // Defaults from this list are applied to the reporting-category table, as is the
-                // category list that follows.
                 foreach (KeyValuePair<string, string> col in defaultKeyValue.getBenefitDefaultKeyValue())
                 {
-                    if (dtReportingCategory.Columns.Contains(col.Key))
+                    if (dtEnrollmentBenefit.Columns.Contains(col.Key))
                     {
                         if (defaultKeyValue.getBenefitDefaultKeyValue().ContainsKey(col.Key.ToUpper()))
                         {
                             string column = defaultKeyValue.getBenefitDefaultKeyValue()[col.Key.ToUpper()];
-                            if (dtReportingCategory.Columns.Contains(column))
+                            if (dtEnrollmentBenefit.Columns.Contains(column))
                             {
-                                foreach (DataRow dr in dtReportingCategory.Rows)
+                                foreach (DataRow dr in dtEnrollmentBenefit.Rows)
                                 {
                                     if (registryDefaultValues != null && string.IsNullOrEmpty(Convert.ToString(dr[column])))
                                     {
@@ -1382,10 +1382,10 @@ namespace HIPAAEnrollmentMaster.Classes
                             }
                             else
                             {
-                                dtReportingCategory.Columns.Add(column);
+                                dtEnrollmentBenefit.Columns.Add(column);
                                 if (registryDefaultValues != null)
                                 {
-                                    foreach (DataRow dr in dtReportingCategory.Rows)
+                                    foreach (DataRow dr in dtEnrollmentBenefit.Rows)
                                     {
                                         if (registryDefaultValues != null && string.IsNullOrEmpty(Convert.ToString(dr[column])))
                                         {
