@@ -1,0 +1,241 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using HIPAAClaimMaster.DataImport;
+using HIPAAEnrollmentMaster.Classes;
+using HIPAAEnrollmentMaster.DataImport;
+using HIPAAUtilities;
+using HIPAAUtilities.ImportData;
+using OfficeOpenXml;
+using Xunit;
+
+namespace HIPAAEnrollmentMaster.Tests
+{
+    public class ImportTests
+    {
+        [Fact]
+        public void ImportSetupSavesFieldsMakesTemplateAndKeepsDefaultCode()
+        {
+            string template = Path.Combine(TestEnvironment.NewFolder("template"), "ExcelEnrollments.xlsx");
+            using (Frm834ExcelImportSetup setup = ChooseImportFields())
+            {
+                Assert.Equal(new[] { "EnrollmentID", "SponsorID", "MemberLastName" }, Selected(setup, "tvwHeader"));
+                setup.CreateMultiSheetExcel(template, Selected(setup, "tvwHeader"), Selected(setup, "tvwDetail"), Selected(setup, "tvwCategories"));
+            }
+            using (Frm834ExcelImportSetup reopened = new Frm834ExcelImportSetup())
+            {
+                reopened.Show();
+                TreeView header = Member<TreeView>(reopened, "tvwHeader");
+                Assert.True(header.Nodes["Header"].Nodes["SponsorID"].Checked);
+                Assert.False(header.Nodes["Header"].Nodes["Sponsor"].Checked);
+            }
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(template)))
+            {
+                Assert.Equal("MemberLastName", package.Workbook.Worksheets["EDI_Enrollment"].Cells["C1"].Value);
+                Assert.Equal("InsuranceLine", package.Workbook.Worksheets["EDI_Benefits"].Cells["B1"].Value);
+                Assert.Equal("ReferenceID1", package.Workbook.Worksheets["EDI_ReportingCategories"].Cells["C1"].Value);
+            }
+
+            using (frmFloatingBase codes = new frmFloatingBase(0, 0, "SponsorIDType"))
+            {
+                codes.Show();
+                ComboBox combo = Member<ComboBox>(codes, "cmDefaultValue");
+                combo.SelectedIndex = StringFunc.GetComboBoxIndex("FI", combo);
+                Member<Button>(codes, "btnSave").PerformClick();
+            }
+            Dictionary<string, string> defaults = Common.ConvertElelemtToDict(Registry834.GetRegistryWrapper().RegistryValue("DefaultkeyValue"));
+            Assert.Equal("FI", Common.GetValue(defaults, "SponsorIDType"));
+        }
+
+        [Fact]
+        public void CommandLineImportsTemplateMadeWorkbooksAndCsv()
+        {
+            string tag = System.Guid.NewGuid().ToString("N").Substring(0, 8);
+            string folder = TestEnvironment.NewFolder("import");
+            string multi = Path.Combine(folder, "multi.xlsx");
+            string single = Path.Combine(folder, "single.xlsx");
+            string csv = Path.Combine(folder, "members.csv");
+            using (Frm834ExcelImportSetup setup = ChooseImportFields())
+            {
+                setup.CreateMultiSheetExcel(multi, Selected(setup, "tvwHeader"), Selected(setup, "tvwDetail"), Selected(setup, "tvwCategories"));
+                setup.CreateSingleSheetExcel(single, Selected(setup, "tvwHeader"), Selected(setup, "tvwDetail"), Selected(setup, "tvwCategories"));
+            }
+            Registry834.GetRegistryWrapper().SetFieldInArray("DefaultkeyValue",
+                Common.ConvertDictionaryToString(new Dictionary<string, string> { { "SPONSORIDTYPE", "FI" }, { "INSURANCELINE", "HLT" } }));
+            FillWorkbook(multi, false, tag);
+            FillWorkbook(single, true, tag);
+            // The lines the template writer gives a csv file, then the data lines.
+            File.WriteAllText(csv, string.Join(System.Environment.NewLine,
+                "#Header#,EnrollmentID,SponsorID,MemberLastName", "#Detail#,EnrollmentID,InsuranceLine",
+                "#ReportingCategory#,EnrollmentID,Name,ReferenceID1", "#Header#,7,123456789,Csv" + tag,
+                "#Detail#,7,DEN", "#Detail#,7,", "#ReportingCategory#,7,Region,R7", ""));
+
+            TestEnvironment.RunCommandLine(multi + ",IM");
+            TestEnvironment.RunCommandLine(single + ",IM,true");
+            TestEnvironment.RunCommandLine(csv + ",IM");
+
+            foreach (string name in new[] { "Multi", "Single", "Csv" })
+            {
+                DataTable header = Query("SELECT ID, SponsorID, SponsorIDType FROM EDI_Enrollment WHERE MemberLastName = @p0", name + tag);
+                Assert.Equal("123456789|FI", string.Join("|", header.Rows.Cast<DataRow>().Select(r => r["SponsorID"] + "|" + r["SponsorIDType"])));
+                object id = header.Rows[0]["ID"];
+                DataTable benefits = Query("SELECT InsuranceLine FROM EDI_Benefits WHERE EnrollmentID = @p0 ORDER BY InsuranceLine", id);
+                Assert.Equal("DEN,HLT", string.Join(",", benefits.Rows.Cast<DataRow>().Select(r => r[0])));
+                DataTable categories = Query("SELECT Name FROM EDI_ReportingCategories WHERE EnrollmentID = @p0", id);
+                Assert.Equal("Region", categories.Rows.Cast<DataRow>().Single()[0]);
+            }
+        }
+
+        [Fact]
+        public void ValidationFailureMarksTheRowFailedAndInsertsNothing()
+        {
+            string tag = System.Guid.NewGuid().ToString("N").Substring(0, 8);
+            string file = Path.Combine(TestEnvironment.NewFolder("import"), "members.xlsx");
+            using (Frm834ExcelImportSetup setup = ChooseImportFields())
+            {
+                setup.CreateMultiSheetExcel(file, Selected(setup, "tvwHeader"), Selected(setup, "tvwDetail"), Selected(setup, "tvwCategories"));
+            }
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(file)))
+            {
+                package.Workbook.Worksheets[1].Cells["A2"].LoadFromArrays(new[]
+                {
+                    new object[] { 1, "1", "Valid" + tag },
+                    new object[] { 2, "1", "TooLong" + tag + new string('x', 70) }
+                });
+                package.Workbook.Worksheets[2].Cells["A2"].LoadFromArrays(new[] { new object[] { 1, "DEN" }, new object[] { 2, "Z" + tag } });
+                package.Save();
+            }
+
+            DataGridView shown = null;
+            using (Frm834ExcelImport window = new Frm834ExcelImport())
+            using (Timer closer = new Timer { Interval = 200 })
+            {
+                closer.Tick += (sender, e) =>
+                {
+                    Form status = Application.OpenForms.OfType<Frm834ExcelImportStatus>().FirstOrDefault();
+                    if (status != null)
+                    {
+                        shown = (DataGridView)status.Controls.OfType<TabControl>().Single().TabPages["EDI_Enrollment"].Controls[0];
+                        status.Close();
+                    }
+                };
+                window.Show();
+                Member<TextBox>(window, "txtFilePath").Text = file;
+                Member<CheckBox>(window, "chkValidateData").Checked = true;
+                closer.Start();
+                Member<Button>(window, "btnGo").PerformClick();
+                Assert.Equal("1", Member<Label>(window, "lblImportFailClaims").Text);
+            }
+
+            Assert.Equal(new[] { "Success", "Failed" }, shown.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Import_Status"].Value));
+            Assert.Contains("MemberLastName Length is higher", (string)shown.Rows[1].Cells["Import_ErrorMessage"].Value);
+            Assert.Equal(1, Query("SELECT ID FROM EDI_Enrollment WHERE MemberLastName = @p0", "Valid" + tag).Rows.Count);
+            Assert.Equal(0, Query("SELECT ID FROM EDI_Enrollment WHERE MemberLastName LIKE @p0", "TooLong" + tag + "%").Rows.Count);
+            Assert.Equal(0, Query("SELECT ID FROM EDI_Benefits WHERE InsuranceLine = @p0", "Z" + tag).Rows.Count);
+        }
+
+        /// <summary>
+        /// Fills a template with one member (last name: the layout and the tag), two benefits, the
+        /// second without insurance line, and one reporting category.
+        /// </summary>
+        private static void FillWorkbook(string file, bool singleSheet, string tag)
+        {
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(file)))
+            {
+                object[][] header = { new object[] { 1, 123456789, (singleSheet ? "Single" : "Multi") + tag } };
+                object[][] benefits = { new object[] { 1, "DEN" }, new object[] { 1, null } };
+                object[][] categories = { new object[] { 1, "Region", "R1" } };
+                if (singleSheet)
+                {
+                    package.Workbook.Worksheets[1].Cells["A4"].LoadFromArrays(header.Select(r => new object[] { "#Header#" }.Concat(r).ToArray())
+                        .Concat(benefits.Select(r => new object[] { "#Detail#" }.Concat(r).ToArray()))
+                        .Concat(categories.Select(r => new object[] { "#ReportingCategory#" }.Concat(r).ToArray())));
+                }
+                else
+                {
+                    package.Workbook.Worksheets[1].Cells["A2"].LoadFromArrays(header);
+                    package.Workbook.Worksheets[2].Cells["A2"].LoadFromArrays(benefits);
+                    package.Workbook.Worksheets[3].Cells["A2"].LoadFromArrays(categories);
+                }
+                package.Save();
+            }
+        }
+
+        /// <summary>
+        /// Reads rows back through the program's own database connection.
+        /// </summary>
+        private static DataTable Query(string sql, params object[] values)
+        {
+            Database834 db = new Database834();
+            Assert.True(db.OpenDataConnection());
+            try
+            {
+                using (DbCommand command = db.provider.CreateCommand())
+                {
+                    command.Connection = db.CurrentConnection;
+                    command.CommandText = sql;
+                    for (int i = 0; i < values.Length; i++)
+                    {
+                        DbParameter parameter = command.CreateParameter();
+                        parameter.ParameterName = "@p" + i;
+                        parameter.Value = values[i];
+                        command.Parameters.Add(parameter);
+                    }
+                    DataTable table = new DataTable();
+                    using (DbDataReader reader = command.ExecuteReader())
+                    {
+                        table.Load(reader);
+                    }
+                    return table;
+                }
+            }
+            finally
+            {
+                db.CloseConnection();
+            }
+        }
+
+        /// <summary>
+        /// Ticks in the import setup window the fields the tests' files hold, saves them and
+        /// returns the window still open.
+        /// </summary>
+        private static Frm834ExcelImportSetup ChooseImportFields()
+        {
+            Frm834ExcelImportSetup setup = new Frm834ExcelImportSetup();
+            setup.Show();
+            Tick(Member<TreeView>(setup, "tvwHeader"), "EnrollmentID", @"Header\SponsorID", @"Insured\MemberLastName");
+            Tick(Member<TreeView>(setup, "tvwDetail"), @"BenefitData\InsuranceLine");
+            Tick(Member<TreeView>(setup, "tvwCategories"), @"ReportingCategories\EnrollmentID", @"ReportingCategories\Name", @"ReportingCategories\ReferenceID1");
+            setup.cmdSaveFields.PerformClick();
+            return setup;
+        }
+
+        private static void Tick(TreeView tree, params string[] paths)
+        {
+            foreach (string path in paths)
+            {
+                TreeNode node = tree.Nodes[path.Split('\\')[0]];
+                node.Checked = true;
+                if (path.Contains("\\"))
+                {
+                    node.Nodes[path.Split('\\')[1]].Checked = true;
+                }
+            }
+        }
+
+        private static List<string> Selected(Frm834ExcelImportSetup setup, string tree)
+        {
+            MethodInfo selected = typeof(Frm834ExcelImportSetup).GetMethod("GetOnlySelectedFieldsInTree", BindingFlags.NonPublic | BindingFlags.Instance);
+            return (List<string>)selected.Invoke(setup, new object[] { Member<TreeView>(setup, tree) });
+        }
+
+        private static T Member<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+    }
+}
