@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -11,12 +10,21 @@ using HIPAAEnrollmentMaster.DataImport;
 using HIPAAUtilities;
 using HIPAAUtilities.ImportData;
 using OfficeOpenXml;
+using MySqlConnector;
 using Xunit;
 
 namespace HIPAAEnrollmentMaster.Tests
 {
+    [Collection(DatabaseFixture.Collection)]
     public class ImportTests
     {
+        private readonly DatabaseFixture _database;
+
+        public ImportTests(DatabaseFixture database)
+        {
+            _database = database;
+        }
+
         [Fact]
         public void ImportSetupSavesFieldsMakesTemplateAndKeepsDefaultCode()
         {
@@ -54,6 +62,7 @@ namespace HIPAAEnrollmentMaster.Tests
         [Fact]
         public void CommandLineImportsTemplateMadeWorkbooksAndCsv()
         {
+            CreateTables();
             string tag = System.Guid.NewGuid().ToString("N").Substring(0, 8);
             string folder = TestEnvironment.NewFolder("import");
             string multi = Path.Combine(folder, "multi.xlsx");
@@ -93,6 +102,7 @@ namespace HIPAAEnrollmentMaster.Tests
         [Fact]
         public void ValidationFailureMarksTheRowFailedAndInsertsNothing()
         {
+            CreateTables();
             string tag = System.Guid.NewGuid().ToString("N").Substring(0, 8);
             string file = Path.Combine(TestEnvironment.NewFolder("import"), "members.xlsx");
             using (Frm834ExcelImportSetup setup = ChooseImportFields())
@@ -166,36 +176,33 @@ namespace HIPAAEnrollmentMaster.Tests
         }
 
         /// <summary>
-        /// Reads rows back through the program's own database connection.
+        /// The three tables made anew from the program's SQL Server scripts.
         /// </summary>
-        private static DataTable Query(string sql, params object[] values)
+        private void CreateTables()
         {
+            _database.Execute("DROP TABLE IF EXISTS EDI_Enrollment, EDI_Benefits, EDI_ReportingCategories");
             Database834 db = new Database834();
-            Assert.True(db.OpenDataConnection());
-            try
+            foreach (string script in new[] { "EDI_Enrollment", "EDI_Benefits", "EDI_Categories" })
             {
-                using (DbCommand command = db.provider.CreateCommand())
-                {
-                    command.Connection = db.CurrentConnection;
-                    command.CommandText = sql;
-                    for (int i = 0; i < values.Length; i++)
-                    {
-                        DbParameter parameter = command.CreateParameter();
-                        parameter.ParameterName = "@p" + i;
-                        parameter.Value = values[i];
-                        command.Parameters.Add(parameter);
-                    }
-                    DataTable table = new DataTable();
-                    using (DbDataReader reader = command.ExecuteReader())
-                    {
-                        table.Load(reader);
-                    }
-                    return table;
-                }
+                Assert.True(db.ExecuteCommand(File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Scripts", script + "_SQLServer.sql")), false));
             }
-            finally
+        }
+
+        private DataTable Query(string sql, params object[] values)
+        {
+            using (MySqlConnection connection = _database.Connect())
+            using (MySqlCommand command = new MySqlCommand(sql, connection))
             {
-                db.CloseConnection();
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                DataTable table = new DataTable();
+                using (MySqlDataReader reader = command.ExecuteReader())
+                {
+                    table.Load(reader);
+                }
+                return table;
             }
         }
 

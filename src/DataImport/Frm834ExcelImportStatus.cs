@@ -10,9 +10,6 @@ namespace HIPAAEnrollmentMaster.DataImport
     /// </summary>
     public class Frm834ExcelImportStatus : Form
     {
-        private const string STATUS_COLUMN = "Import_Status";
-        private const string ERROR_MESSAGE = "Import_ErrorMessage";
-
         /// <summary>
         /// The tables in the order of the import: header rows, then their benefits and reporting
         /// categories.
@@ -23,8 +20,8 @@ namespace HIPAAEnrollmentMaster.DataImport
         private Button btnClose;
 
         /// <summary>
-        /// One read-only page per table of the import, its rows with their status and error
-        /// message in the first columns.
+        /// One read-only page per table of the import: its rows with their Import_Status and
+        /// Import_ErrorMessage.
         /// </summary>
         public Frm834ExcelImportStatus(DataSet ds)
         {
@@ -50,17 +47,6 @@ namespace HIPAAEnrollmentMaster.DataImport
                 AllowUserToDeleteRows = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.DisplayedCells,
                 DataSource = table
-            };
-            grid.DataBindingComplete += (sender, e) =>
-            {
-                if (grid.Columns.Contains(STATUS_COLUMN))
-                {
-                    grid.Columns[STATUS_COLUMN].DisplayIndex = 0;
-                }
-                if (grid.Columns.Contains(ERROR_MESSAGE))
-                {
-                    grid.Columns[ERROR_MESSAGE].DisplayIndex = grid.Columns.Contains(STATUS_COLUMN) ? 1 : 0;
-                }
             };
             page.Controls.Add(grid);
             tabTables.TabPages.Add(page);
