@@ -4,6 +4,9 @@ using System.Reflection;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 
+// The tests share the process's settings, log item and command object, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace System.Runtime.CompilerServices
 {
     [AttributeUsage(AttributeTargets.Method)]
