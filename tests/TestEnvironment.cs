@@ -4,7 +4,8 @@ using System.Reflection;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 
-// The tests share the process's settings, log item and command object, so they run one at a time.
+// The program keeps its settings, log and licence in process-wide state, so the tests run one
+// after the other.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace System.Runtime.CompilerServices
@@ -32,6 +33,11 @@ namespace HIPAAEnrollmentMaster.Tests
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
+            // Mono reads the home folder once, when the process starts, and keeps the user's
+            // registry under it; the store of this process is pointed at the test home here.
+            typeof(Microsoft.Win32.RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler")
+                ?.GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static)
+                ?.SetValue(null, Path.Combine(Home, ".mono", "registry"));
         }
 
         /// <summary>
