@@ -52,6 +52,29 @@ namespace HIPAAEnrollmentMaster.Tests
         }
 
         [Fact]
+        public void AutoWithoutAutoprocessOptionsSaysSoAndAutoWithAFileTakesThatFile()
+        {
+            string inbox = Directory.CreateDirectory(Path.Combine(_exchange, "Inbox", "834")).FullName;
+            File.Copy(TestEnvironment.DataFile("sample.834"), Path.Combine(inbox, "waiting.834"));
+            TestEnvironment.RunCommandLine("auto");
+            Assert.Contains("Error: You have not set Autoprocess Options!", Log);
+            Assert.True(File.Exists(Path.Combine(inbox, "waiting.834")));
+
+            File.WriteAllText(Path.Combine(_exchange, "Autoprocess.txt"), "ExportToAscii=Yes\n");
+            string ascii = TestEnvironment.NewFolder("ascii");
+            Registry834.GetRegistryWrapper()["ASCIIFiles"] = ascii;
+            string file = Sample("one.834");
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("auto," + file);
+
+            Assert.DoesNotContain("Error", Log);
+            Assert.Equal(3, File.ReadAllLines(Path.Combine(ascii, "one.txt")).Length);
+            Assert.False(File.Exists(file));
+            Assert.True(File.Exists(Path.Combine(_exchange, "Processed", "SPONSOR01", "834", "one.834")));
+            Assert.True(File.Exists(Path.Combine(inbox, "waiting.834")));
+        }
+
+        [Fact]
         public void CheckAndSendAcknowledgesAndSendsACompliantFile()
         {
             Directory.CreateDirectory(Path.Combine(_exchange, "Partners"));
@@ -73,8 +96,8 @@ namespace HIPAAEnrollmentMaster.Tests
             string sent = Path.Combine(_exchange, "Outgoing", "PAYER01", "sample.834");
             Assert.Equal(File.ReadAllText(file), File.ReadAllText(sent));
             string[] row = File.ReadAllLines(Path.Combine(_exchange, "TransmissionLog.txt"))[1].Split('\t');
-            Assert.Equal(new[] { "Sent", "PAYER01", "sample.834", "834", "", "2" }, row.Skip(1).Take(6));
-            Assert.Equal(sent, row[11]);
+            Assert.Equal(new[] { "Sent", "PAYER01", "sample.834", "834", "", "", "2" }, row.Skip(1).Take(7));
+            Assert.Equal(sent, row[12]);
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DynamicArrayNamespace;
 using HIPAAUtilities;
 
 namespace EDI_Exchange.Classes
@@ -113,13 +114,17 @@ namespace EDI_Exchange.Classes
         }
 
         /// <summary>
-        /// Writes the processing row of an incoming file into the transmission log;
-        /// <paramref name="a"/> and <paramref name="b"/> (the program passes "") are not kept.
+        /// Writes the processing row of an incoming file into the transmission log.
+        /// <paramref name="recordIds"/> is the export's field of record ids: value 1 the first,
+        /// value 2 the last. <paramref name="a"/> and <paramref name="b"/> (the program passes "")
+        /// are not kept.
         /// </summary>
-        public void WriteProcessingInTransLog(string tpId, string fileName, string transType, string firstRecordId, int recordCount, string a,
+        public void WriteProcessingInTransLog(string tpId, string fileName, string transType, string recordIds, int recordCount, string a,
             DateTime start, DateTime end, string ediVersion, bool loaded, string filePath, string errorMsg, string b)
         {
-            Sql.WriteRow("Processing", tpId, fileName, transType, firstRecordId, recordCount, start, end, ediVersion, loaded, filePath, errorMsg);
+            DynamicArray ids = new DynamicArray { StringValue = recordIds ?? "" };
+            Sql.WriteRow("Processing", tpId, fileName, transType, ids.Value(1, 1).StringValue, ids.Value(1, 2).StringValue, recordCount, start, end,
+                ediVersion, loaded, filePath, errorMsg);
         }
 
         /// <summary>

@@ -122,8 +122,8 @@ namespace EDI_Exchange.Classes
         /// Sends <paramref name="content"/> (the file <paramref name="filePath"/>) to the partner by
         /// its send method: no transfer server is rebuilt, so every method copies it into the
         /// partner's outgoing folder under the file's name. The sending is written into the
-        /// transmission log with the first record id of <paramref name="ids"/> (field 1) and the
-        /// number of member records (INS).
+        /// transmission log with the first and last record ids of <paramref name="ids"/> (fields 1
+        /// and 2) and the number of member records (INS).
         /// </summary>
         public static bool SendFileResponse(TradingPartnerUtility tp, string fileType, string filePath, ref string content, DynamicArray ids)
         {
@@ -143,7 +143,7 @@ namespace EDI_Exchange.Classes
                 string version = x12?.Segments.FirstOrDefault(s => s.Id == "GS")?[8] ?? "";
                 DateTime now = DateTime.Now;
                 new TransmissionLog(EdiExchange.TransmissionLogFile).WriteRow("Sent", tp.ToString(), name, fileType, ids?.Field(1).StringValue ?? "",
-                    records, now, now, version, true, target, "");
+                    ids?.Field(2).StringValue ?? "", records, now, now, version, true, target, "");
                 log.LogEvent("\t" + name + " has been sent to trading partner " + tp + (string.IsNullOrEmpty(tp.SendMethod) ? "" : " (" + tp.SendMethod + ")")
                     + ": " + target);
                 return true;

@@ -17,7 +17,7 @@ namespace EDI_Exchange.Classes
         /// </summary>
         public static readonly string[] Columns =
         {
-            "Logged", "Kind", "TradingPartner", "FileName", "TransactionType", "FirstRecordID", "Records",
+            "Logged", "Kind", "TradingPartner", "FileName", "TransactionType", "FirstRecordID", "LastRecordID", "Records",
             "Started", "Ended", "EdiVersion", "Loaded", "FilePath", "Error"
         };
 
@@ -34,12 +34,12 @@ namespace EDI_Exchange.Classes
         /// Appends one row. Kind is "Processing" for a processed incoming file and "Sent" for a
         /// file sent to a trading partner.
         /// </summary>
-        public void WriteRow(string kind, string tpId, string fileName, string transType, string firstRecordId, int recordCount,
+        public void WriteRow(string kind, string tpId, string fileName, string transType, string firstRecordId, string lastRecordId, int recordCount,
             DateTime start, DateTime end, string ediVersion, bool loaded, string filePath, string errorMsg)
         {
             string[] row =
             {
-                Time(DateTime.Now), kind, tpId, fileName, transType, firstRecordId, recordCount.ToString(CultureInfo.InvariantCulture),
+                Time(DateTime.Now), kind, tpId, fileName, transType, firstRecordId, lastRecordId, recordCount.ToString(CultureInfo.InvariantCulture),
                 Time(start), Time(end), ediVersion, loaded ? "Y" : "N", filePath, errorMsg
             };
             string line = string.Join("\t", row.Select(Clean)) + Environment.NewLine;
