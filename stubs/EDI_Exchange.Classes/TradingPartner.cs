@@ -37,11 +37,33 @@ namespace EDI_Exchange.Classes
         }
 
         /// <summary>
-        /// True means the caller must abort.
+        /// Makes the path given for an outgoing file usable: a bare file name is placed in the
+        /// outbox folder, and a missing folder is made. True, after an error in the log, when the
+        /// path names a folder or its folder cannot be made: the caller must then abort.
         /// </summary>
         public static bool CheckPath(ref string path, string outboxDir, string fileType, string tpId, TradingPartnerUtility tp)
         {
-            throw new NotImplementedException("issue: [create834]");
+            string target = (path ?? "").Trim().Trim('"');
+            if (Path.GetDirectoryName(target) == "" && !string.IsNullOrWhiteSpace(outboxDir))
+            {
+                target = Path.Combine(outboxDir.Trim(), target);
+            }
+            if (Directory.Exists(target))
+            {
+                ExchangeLog.Instance.ErrorMessage("The " + fileType + " file cannot be written: " + target + " is a folder.");
+                return true;
+            }
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(target)));
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                ExchangeLog.Instance.ErrorMessage("The " + fileType + " file cannot be written to " + target + ": " + ex.Message);
+                return true;
+            }
+            path = target;
+            return false;
         }
 
         /// <summary>

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using HIPAABase.License;
+using HIPAAEnrollmentMaster.Classes;
+using HIPAAUtilities;
+using MySqlConnector;
+using Xunit;
+
+namespace HIPAAEnrollmentMaster.Tests
+{
+    [Collection(DatabaseFixture.Collection)]
+    public class CreateEdiTests
+    {
+        /// <summary>
+        /// The member fields that a new file may not carry over: the envelope (1, 14), the file
+        /// name (12) and the new BGN reference, date and time (21-23).
+        /// </summary>
+        private static readonly int[] EnvelopeFields = { 1, 12, 14, 21, 22, 23 };
+
+        private readonly DatabaseFixture _database;
+
+        public CreateEdiTests(DatabaseFixture database)
+        {
+            _database = database;
+        }
+
+        [Fact]
+        public void EdiModeBuildsOneInterchangeOfTheSelectedMembersThatReadsBackAsTheyWereExported()
+        {
+            ExportSample();
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("SELECT * FROM EDI_Enrollment WHERE MasterPolicyNumber = 'POLICY123',EDI,members.834");
+
+            string log = Log834.GetLog().ItemLogStringValue();
+            Assert.DoesNotContain("Error", log);
+            Assert.Contains("Number of Records: 2", log);
+            string output = Path.Combine(outbox, "members.834");
+            List<string[]> segments = File.ReadAllText(output).Split('~').Select(s => s.Trim()).Where(s => s != "").Select(s => s.Split('*')).ToList();
+            Assert.Equal(new[] { "ISA", "GS", "ST" }, segments.Take(3).Select(s => s[0]));
+            Assert.Equal(new[] { "SE", "GE", "IEA" }, segments.Skip(segments.Count - 3).Select(s => s[0]));
+            Assert.Single(segments, s => s[0] == "ST");
+            Assert.Equal((segments.Count - 4).ToString(), segments[segments.Count - 3][1]);
+            Assert.Equal(new[] { "1", segments[1][6] }, segments[segments.Count - 2].Skip(1));
+            Assert.Equal(new[] { "1", segments[0][13] }, segments[segments.Count - 1].Skip(1));
+
+            List<string[]> expected = Members(TestEnvironment.DataFile("sample.834"));
+            List<string[]> actual = Members(output);
+            Assert.Equal(2, actual.Count);
+            for (int m = 0; m < expected.Count; m++)
+            {
+                Assert.Equal(Comparable(expected[m]), Comparable(actual[m]));
+            }
+        }
+
+        [Fact]
+        public void SetCompanyNamesTheDefaultFileAndSendsAsThatCompany()
+        {
+            ExportSample();
+            _database.Execute("INSERT INTO COMPANY_SETUP (Name, FileID, SenderIDQualifier, SenderID, ApplicationSenderCode) "
+                + "VALUES ('Other', 'OTHER', '', '', ''), ('Acme', 'ACME', '30', '123456789', 'ACMEAPP')");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("setcompany 2");
+            TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI");
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            string file = Assert.Single(Directory.GetFiles(outbox));
+            Assert.StartsWith("ACME_RECEIVER_834_", Path.GetFileName(file));
+            string[] isa = File.ReadAllText(file).Split('~')[0].Split('*');
+            string[] gs = File.ReadAllText(file).Split('~')[1].Trim().Split('*');
+            Assert.Equal(new[] { "30", "123456789      " }, new[] { isa[5], isa[6] });
+            Assert.Equal("ACMEAPP", gs[2]);
+        }
+
+        [Fact]
+        public void AnFtpPartnerIsTheReceiverAndGetsTheFileSentThroughTheExchange()
+        {
+            ExportSample();
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string exchange = TestEnvironment.NewFolder("exchange");
+            Directory.CreateDirectory(Path.Combine(exchange, "Partners"));
+            File.WriteAllLines(Path.Combine(exchange, "Partners", "PAYER01.txt"),
+                new[] { "Status=Approved", "SendMethod=FTP", "ReceiverIDQualifier=30", "ReceiverAppCode=PAYERAPP" });
+            string outbox = TestEnvironment.NewFolder("outbox");
+            reg["OutboxDir"] = outbox;
+            reg["EdiExchangeDir"] = exchange;
+            reg["Tested"] = "Yes";
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,,PAYER01");
+            }
+            finally
+            {
+                reg["EdiExchangeDir"] = null;
+                reg["Tested"] = null;
+            }
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            string file = Assert.Single(Directory.GetFiles(outbox));
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal(new[] { "30", "PAYER01        " }, lines[0].Split('*').Skip(7).Take(2));
+            Assert.Equal("PAYERAPP", lines[1].Split('*')[3]);
+            Assert.Equal(lines, File.ReadAllLines(Path.Combine(exchange, "Outgoing", "PAYER01", Path.GetFileName(file))));
+        }
+
+        [Theory]
+        [InlineData(" ", "The query to database is empty. The EDI file will not be created!")]
+        [InlineData("DELETE FROM EDI_Enrollment", "The query must be a SELECT statement")]
+        public void EmptyOrUnusableQueryIsLoggedAsErrorAndWritesNothing(string query, string message)
+        {
+            ExportSample();
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine(query + ",EDI");
+
+            Assert.Contains("Error: " + message, Log834.GetLog().ItemLogStringValue());
+            Assert.Empty(Directory.GetFiles(outbox));
+            using (MySqlConnection connection = _database.Connect())
+            using (MySqlCommand command = new MySqlCommand("SELECT COUNT(*) FROM EDI_Enrollment", connection))
+            {
+                Assert.Equal(2L, command.ExecuteScalar());
+            }
+        }
+
+        /// <summary>
+        /// Makes the four tables anew through the Create Tables window, exports the sample with X
+        /// and takes the shipped envelope settings.
+        /// </summary>
+        private void ExportSample()
+        {
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            _database.Execute("DROP TABLE IF EXISTS EDI_Enrollment, EDI_Benefits, EDI_ReportingCategories, COMPANY_SETUP");
+            reg["CompanyID"] = null;
+            reg["EnrollmentHeader"] = "EDI_Enrollment";
+            reg["EnrollmentDetail"] = "EDI_Benefits";
+            reg["ReportingCategories"] = "EDI_ReportingCategories";
+            using (Frm834CreateTable form = new Frm834CreateTable("SQL Server"))
+            {
+                form.Show();
+                TabControl tabs = form.Controls.OfType<TabControl>().Single();
+                foreach (TabPage tab in tabs.TabPages)
+                {
+                    tabs.SelectedTab = tab;
+                    tab.Controls.Find("cmdCreate", true).OfType<Button>().Single().PerformClick();
+                }
+            }
+            TestEnvironment.RunCommandLine(TestEnvironment.CopyOfDataFile("sample.834") + ",X", new ProgramLicense { DatabaseIsLicensed = true });
+            XElement settings = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HIPAAEnrollmentMaster.exe.config")).Root.Element("appSettings");
+            foreach (string key in new[] { "ISA", "GS", "BGN" })
+            {
+                reg[key] = settings.Elements("add").Single(e => (string)e.Attribute("key") == key).Attribute("value").Value;
+            }
+        }
+
+        /// <summary>
+        /// The members of an 834 file as the program's reader builds them, field by field.
+        /// </summary>
+        private static List<string[]> Members(string file)
+        {
+            List<string[]> members = new List<string[]>();
+            Handler834 reader = new Handler834(Path.GetFileName(file));
+            reader.ClaimIsReady += (sender, e) => members.Add(reader.mitemMember.StringValue.Split((char)254));
+            reader.Parse(file);
+            return members;
+        }
+
+        private static IEnumerable<string> Comparable(string[] member)
+        {
+            return member.Select((value, i) => EnvelopeFields.Contains(i + 1) ? "" : (i + 1) + ": " + value).Where(v => v != "" && !v.EndsWith(": "));
+        }
+    }
+}
