@@ -108,10 +108,9 @@ namespace HIPAAEnrollmentMaster.Classes
 
         public override void Finish()
         {
-            // Compression is only applied in per-member mode; the single combined file is saved
-            // with the document's default options.
             if (OneFile)
             {
+                _pdfFDocument.Options.CompressContentStreams = _useCompression;
                 _pdfFDocument.Save(_outputDir + _imageFileName);
                 _pdfFDocument.Dispose();
 

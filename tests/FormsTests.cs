@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DynamicArrayNamespace;
+using HIPAABase.License;
+using HIPAAEnrollmentMaster.Classes;
+using HIPAAUtilities;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace HIPAAEnrollmentMaster.Tests
+{
+    /// <summary>
+    /// Member forms as images (letter I) and on the printer (letter P). They read the shared log
+    /// item, so they run alone.
+    /// </summary>
+    [Collection("Alone")]
+    public class FormsTests
+    {
+        private static readonly ProgramLicense ImagesLicensed = new ProgramLicense { CreateImagesIsLicensed = true };
+
+        private static string ImageSettings(string format, bool filePerMember, string folderScheme = "")
+        {
+            string images = TestEnvironment.NewFolder("images");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            reg["ImageFiles"] = images;
+            reg["ImageFormat"] = format;
+            reg["MultiImageFile"] = filePerMember.ToString();
+            reg["ImageFolder"] = folderScheme;
+            return images;
+        }
+
+        [Fact]
+        public void LetterIWritesAPdfPerMember()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string images = ImageSettings("PDF", true);
+
+            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+
+            string[] files = Directory.GetFiles(images).OrderBy(f => f, StringComparer.Ordinal).ToArray();
+            Assert.Equal(new[] { "sample.pdf", "sample_1.pdf" }, files.Select(Path.GetFileName));
+            Assert.Equal(new[] { 1, 1 }, files.Select(PageCount));
+        }
+
+        /// <summary>
+        /// UsePdfCompression off leaves the page contents readable, in one file per input too.
+        /// </summary>
+        [Fact]
+        public void PdfCompressionSettingHoldsForOneFilePerInput()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string images = ImageSettings("PDF", false);
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            reg["UsePdfCompression"] = "False";
+            try
+            {
+                TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+            }
+            finally
+            {
+                reg["UsePdfCompression"] = null;
+            }
+
+            string file = Assert.Single(Directory.GetFiles(images));
+            Assert.Equal(2, PageCount(file));
+            Assert.Contains("(Enrollment Record)", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void LetterIWritesOneMultiPageTiffPerInputFile()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string images = ImageSettings("TIFF", false);
+
+            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+
+            string file = Assert.Single(Directory.GetFiles(images));
+            Assert.Equal("sample.tif", Path.GetFileName(file));
+            using (Image tiff = Image.FromFile(file))
+            {
+                Assert.Equal(2, tiff.GetFrameCount(FrameDimension.Page));
+            }
+        }
+
+        [Fact]
+        public void LetterIWithoutTheImageLicenceWritesNothing()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string images = ImageSettings("PDF", true);
+            LogUtil.NewLogItem();
+
+            TestEnvironment.RunCommandLine(input + ",I", new ProgramLicense());
+
+            Assert.Empty(Directory.GetFileSystemEntries(images));
+            Assert.Contains("Image creation is not licensed", Log834.GetLog().ItemLogStringValue());
+        }
+
+        /// <summary>
+        /// ImageFolder: "" writes straight into ImageFiles; any other value adds a year folder,
+        /// under which Week adds the week number, Day yyyyMMdd and MonthDay the month name and the
+        /// day. The member record carries the folder and the file name for later outputs.
+        /// </summary>
+        [Theory]
+        [InlineData("")]
+        [InlineData("Week")]
+        [InlineData("Day")]
+        [InlineData("MonthDay")]
+        [InlineData("Month")]
+        public void ImageFolderSchemeSetsTheFolderKeptInTheRecord(string scheme)
+        {
+            string images = ImageSettings("PDF", true, scheme);
+            DateTime now = DateTime.Now;
+            string expected = images;
+            if (scheme != "")
+            {
+                expected += "\\" + now.Year;
+                switch (scheme)
+                {
+                    case "Week":
+                        expected += "\\" + now.WeekNumber();
+                        break;
+                    case "Day":
+                        expected += "\\" + now.ToString("yyyyMMdd");
+                        break;
+                    case "MonthDay":
+                        expected += "\\" + now.ToString("MMMM") + "\\" + now.Day;
+                        break;
+                }
+            }
+            DynamicArray member = new DynamicArray();
+            member.Field(21).StringValue = "0001";
+
+            Print834 printer = new Print834 { ShortFileName = "members.834" };
+            Assert.True(printer.SetTypeOfPrinting(needToCreateImage: true));
+            Assert.True(printer.Print(member, 1, "834"));
+            printer.Finish();
+
+            Assert.Equal(expected, member.Value(13, 1).StringValue);
+            Assert.Equal("members.pdf", member.Value(13, 2).StringValue);
+            Assert.True(File.Exists(Path.Combine(expected.Replace('\\', Path.DirectorySeparatorChar), "members.pdf")));
+        }
+
+        /// <summary>
+        /// The printer here is CUPS with the cups-pdf queue as the default printer (.ci/run), so
+        /// each printed member ends as a PDF file in cups-pdf's output folder.
+        /// </summary>
+        [Fact]
+        public void LetterPPrintsEachMemberOnTheDefaultPrinter()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string output = CupsPdfOutputFolder();
+            var before = new HashSet<string>(Directory.Exists(output) ? Directory.GetFiles(output, "*.pdf") : new string[0]);
+            LogUtil.NewLogItem();
+
+            TestEnvironment.RunCommandLine(input + ",P");
+
+            Assert.Contains("Enrollment Records will be printed", Log834.GetLog().ItemLogStringValue());
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+
+            // cups-pdf writes each file while its job runs: wait until both are whole.
+            string[] printed = new string[0];
+            int[] pages = new int[0];
+            for (int i = 0; i < 120 && !(printed.Length == 2 && pages.All(n => n == 1)); i++)
+            {
+                Thread.Sleep(500);
+                printed = Directory.Exists(output) ? Directory.GetFiles(output, "*.pdf").Where(f => !before.Contains(f)).ToArray() : printed;
+                pages = printed.Select(PageCount).ToArray();
+            }
+            Array.ForEach(printed, File.Delete);
+            Assert.Equal(new[] { 1, 1 }, pages);
+        }
+
+        /// <summary>
+        /// The pages of a PDF file, or 0 while it cannot be read whole.
+        /// </summary>
+        private static int PageCount(string file)
+        {
+            try
+            {
+                using (var pdf = PdfReader.Open(file, PdfDocumentOpenMode.Import))
+                {
+                    return pdf.PageCount;
+                }
+            }
+            catch (Exception)
+            {
+                return 0;
+            }
+        }
+
+        /// <summary>
+        /// The folder cups-pdf writes to: its Out setting, with ${USER} and ${HOME} of the user.
+        /// </summary>
+        private static string CupsPdfOutputFolder()
+        {
+            string user = Environment.UserName;
+            string home = File.ReadAllLines("/etc/passwd").Select(l => l.Split(':')).First(p => p[0] == user)[5];
+            string outSetting = File.ReadAllLines("/etc/cups/cups-pdf.conf")
+                .Select(l => l.Trim()).Last(l => l.StartsWith("Out ", StringComparison.Ordinal)).Substring(4).Trim();
+            return outSetting.Replace("${USER}", user).Replace("${HOME}", home);
+        }
+    }
+
+    /// <summary>
+    /// Tests that use the shared log item or the visible-window flag run after the others, one
+    /// at a time.
+    /// </summary>
+    [CollectionDefinition("Alone", DisableParallelization = true)]
+    public class AloneCollection
+    {
+    }
+
+    /// <summary>
+    /// On-screen viewing from the main window: one preview per member.
+    /// </summary>
+    [Collection("Alone")]
+    public class PrintPreviewTests
+    {
+        /// <summary>
+        /// Next goes on to the next member; Cancel, or a stop of the run (which closes the
+        /// preview), ends it.
+        /// </summary>
+        [Theory]
+        [InlineData("Next", 2)]
+        [InlineData("Cancel", 1)]
+        [InlineData("Stop", 1)]
+        public void ScreenShowsEachMemberUntilCancelOrStop(string action, int expectedPreviews)
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            int previews = 0;
+            LogUtil.FormIsVisible = true;
+            try
+            {
+                using (Frm834Main main = new Frm834Main())
+                using (var timer = new System.Windows.Forms.Timer { Interval = 200 })
+                {
+                    object lastDocument = null;
+                    timer.Tick += (sender, e) =>
+                    {
+                        Frm834PrintPreview preview = Application.OpenForms.OfType<Frm834PrintPreview>().FirstOrDefault(f => f.Visible);
+                        if (preview == null || preview.Document == lastDocument)
+                        {
+                            return;
+                        }
+                        lastDocument = preview.Document;
+                        previews++;
+                        switch (action)
+                        {
+                            case "Next":
+                                ((Button)preview.AcceptButton).PerformClick();
+                                break;
+                            case "Cancel":
+                                ((Button)preview.CancelButton).PerformClick();
+                                break;
+                            default:
+                                // What the Stop button does; the button itself cannot be
+                                // pressed while the preview is modal.
+                                Commands834 run = (Commands834)typeof(Frm834Main)
+                                    .GetField("_cmd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+                                run.Stop();
+                                break;
+                        }
+                    };
+                    main.Show();
+                    main.txtPath.Text = input;
+                    main.chkScreen.Checked = true;
+                    main.chkPrint.Checked = main.chkImage.Checked = main.chkAscii.Checked = main.chkSpreadsheet.Checked = main.chkDatabase.Checked = false;
+                    timer.Start();
+                    main.cmdProcess.PerformClick();
+                    timer.Stop();
+                }
+            }
+            finally
+            {
+                LogUtil.FormIsVisible = false;
+            }
+            Assert.Equal(expectedPreviews, previews);
+        }
+    }
+}
