@@ -17,10 +17,8 @@ using Xunit;
 namespace HIPAAEnrollmentMaster.Tests
 {
     /// <summary>
-    /// Member forms as images (letter I) and on the printer (letter P). They read the shared log
-    /// item, so they run alone.
+    /// Member forms as images (letter I) and on the printer (letter P).
     /// </summary>
-    [Collection("Alone")]
     public class FormsTests
     {
         private static readonly ProgramLicense ImagesLicensed = new ProgramLicense { CreateImagesIsLicensed = true };
@@ -209,18 +207,8 @@ namespace HIPAAEnrollmentMaster.Tests
     }
 
     /// <summary>
-    /// Tests that use the shared log item or the visible-window flag run after the others, one
-    /// at a time.
-    /// </summary>
-    [CollectionDefinition("Alone", DisableParallelization = true)]
-    public class AloneCollection
-    {
-    }
-
-    /// <summary>
     /// On-screen viewing from the main window: one preview per member.
     /// </summary>
-    [Collection("Alone")]
     public class PrintPreviewTests
     {
         /// <summary>
