@@ -34,17 +34,37 @@ namespace HIPAAEnrollmentMaster.Tests
             return images;
         }
 
+        /// <summary>
+        /// A PDF per member; each member record carries its image's folder and file name, which
+        /// the spreadsheet written after it (letter E, csv) shows.
+        /// </summary>
         [Fact]
-        public void LetterIWritesAPdfPerMember()
+        public void LetterIWritesAPdfPerMemberAndTheRecordCarriesIt()
         {
             string input = TestEnvironment.CopyOfDataFile("sample.834");
             string images = ImageSettings("PDF", true);
-
-            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+            string sheets = TestEnvironment.NewFolder("sheets");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            reg["ExcelFiles"] = sheets;
+            reg["SpreadsheetFormatExport"] = "csv";
+            reg["EnrollmentFieldsExport"] = string.Join("\u00fe", "File\u00fdFile", "File\\ImageFilePath\u00fdImage Folder", "File\\ImageFileName\u00fdImage File");
+            try
+            {
+                TestEnvironment.RunCommandLine(input + ",IE", ImagesLicensed);
+            }
+            finally
+            {
+                reg["EnrollmentFieldsExport"] = null;
+                reg["SpreadsheetFormatExport"] = null;
+            }
 
             string[] files = Directory.GetFiles(images).OrderBy(f => f, StringComparer.Ordinal).ToArray();
             Assert.Equal(new[] { "sample.pdf", "sample_1.pdf" }, files.Select(Path.GetFileName));
             Assert.Equal(new[] { 1, 1 }, files.Select(PageCount));
+            string[] csv = File.ReadAllLines(Path.Combine(sheets, "sample.csv"));
+            int enrollment = Array.IndexOf(csv, "Enrollment");
+            Assert.Equal(new[] { "Id,ImageFilePath,ImageFileName,", "1," + images + ",sample.pdf,", "2," + images + ",sample_1.pdf," },
+                csv.Skip(enrollment + 1).Take(3));
         }
 
         /// <summary>
@@ -268,6 +288,11 @@ namespace HIPAAEnrollmentMaster.Tests
             finally
             {
                 LogUtil.FormIsVisible = false;
+                // The window keeps its ticks in the settings; the next window starts without them.
+                foreach (string key in new[] { "Screen", "Print", "Image" })
+                {
+                    Registry834.GetRegistryWrapper()[key] = null;
+                }
             }
             Assert.Equal(expectedPreviews, previews);
         }
