@@ -31,6 +31,8 @@ namespace HIPAAEnrollmentMaster.Tests
         [Fact]
         public void ExcelSetupSavesItsChoicesAndReadsThemBack()
         {
+            Registry834.GetRegistryWrapper()["ExcelHeaderFields"] = null;
+            Registry834.GetRegistryWrapper()["ExcelTableFields"] = null;
             using (FrmExcelSetup setup = new FrmExcelSetup())
             {
                 setup.Show();
