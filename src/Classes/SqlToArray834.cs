@@ -126,21 +126,21 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             Registry834 reg834 = Registry834.GetRegistryWrapper();
 
-            _headerTable = reg834["EnrollmentHeader"].ToString();
+            _headerTable = reg834["EnrollmentHeader"]?.ToString();
             if (String.IsNullOrEmpty(_headerTable))
             {
                 _log.ErrorMessage("Name of Enrollment Header table is not set!");
                 return false;
             }
 
-            _detailTable = reg834["EnrollmentDetail"].ToString();
+            _detailTable = reg834["EnrollmentDetail"]?.ToString();
             if (String.IsNullOrEmpty(_detailTable))
             {
                 _log.ErrorMessage("Name of Enrollment Detail table is not set!");
                 return false;
             }
 
-            _categoriesTable = reg834["ReportingCategories"].ToString();
+            _categoriesTable = reg834["ReportingCategories"]?.ToString();
             if (String.IsNullOrEmpty(_categoriesTable))
             {
                 _log.ErrorMessage("Name of Reporting Categories Table is not set!");
