@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 using HIPAAUtilities;
@@ -141,26 +140,12 @@ namespace HIPAAEnrollmentMaster.Tests
         private void ExportSample()
         {
             Registry834 reg = Registry834.GetRegistryWrapper();
-            _database.Execute("DROP TABLE IF EXISTS EDI_Enrollment, EDI_Benefits, EDI_ReportingCategories, COMPANY_SETUP");
             reg["CompanyID"] = null;
-            reg["EnrollmentHeader"] = "EDI_Enrollment";
-            reg["EnrollmentDetail"] = "EDI_Benefits";
-            reg["ReportingCategories"] = "EDI_ReportingCategories";
-            using (Frm834CreateTable form = new Frm834CreateTable("SQL Server"))
-            {
-                form.Show();
-                TabControl tabs = form.Controls.OfType<TabControl>().Single();
-                foreach (TabPage tab in tabs.TabPages)
-                {
-                    tabs.SelectedTab = tab;
-                    tab.Controls.Find("cmdCreate", true).OfType<Button>().Single().PerformClick();
-                }
-            }
+            _database.CreateTablesThroughWindow(4);
             TestEnvironment.RunCommandLine(TestEnvironment.CopyOfDataFile("sample.834") + ",X", new ProgramLicense { DatabaseIsLicensed = true });
-            XElement settings = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HIPAAEnrollmentMaster.exe.config")).Root.Element("appSettings");
             foreach (string key in new[] { "ISA", "GS", "BGN" })
             {
-                reg[key] = settings.Elements("add").Single(e => (string)e.Attribute("key") == key).Attribute("value").Value;
+                reg[key] = TestEnvironment.AppSetting(key);
             }
         }
 

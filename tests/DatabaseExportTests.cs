@@ -88,32 +88,10 @@ namespace HIPAAEnrollmentMaster.Tests
             }
         }
 
-        /// <summary>
-        /// The three enrollment tables made anew through the Create Tables window, which stores
-        /// their column maps.
-        /// </summary>
         private void CreateEnrollmentTables()
         {
-            Registry834 reg = Registry834.GetRegistryWrapper();
-            _database.Execute("DROP TABLE IF EXISTS EDI_Enrollment, EDI_Benefits, EDI_ReportingCategories");
-            reg["EnrollmentHeader"] = "EDI_Enrollment";
-            reg["EnrollmentDetail"] = "EDI_Benefits";
-            reg["ReportingCategories"] = "EDI_ReportingCategories";
-            foreach (string key in MapKeys)
-            {
-                reg[key] = null;
-            }
-            using (Frm834CreateTable form = new Frm834CreateTable("SQL Server"))
-            {
-                form.Show();
-                TabControl tabs = form.Controls.OfType<TabControl>().Single();
-                foreach (TabPage tab in Tabs(form).Take(3))
-                {
-                    tabs.SelectedTab = tab;
-                    tab.Controls.Find("cmdCreate", true).OfType<Button>().Single().PerformClick();
-                }
-            }
-            Assert.All(MapKeys, key => Assert.Contains("ID=ID", reg.RegistryValue(key)));
+            _database.CreateTablesThroughWindow();
+            Assert.All(MapKeys, key => Assert.Contains("ID=ID", Registry834.GetRegistryWrapper().RegistryValue(key)));
         }
 
         private static List<TabPage> Tabs(Form form)

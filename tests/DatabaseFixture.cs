@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
+using System.Windows.Forms;
 using HIPAAEnrollmentMaster.Classes;
 using MySqlConnector;
 using Xunit;
@@ -24,11 +24,9 @@ namespace HIPAAEnrollmentMaster.Tests
         public DatabaseFixture()
         {
             Registry834 reg = Registry834.GetRegistryWrapper();
-            XElement settings = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HIPAAEnrollmentMaster.exe.config"))
-                .Root.Element("appSettings");
             foreach (string key in ConnectionKeys)
             {
-                reg[key] = settings.Elements("add").Single(e => (string)e.Attribute("key") == key).Attribute("value").Value;
+                reg[key] = TestEnvironment.AppSetting(key);
             }
             Name = "hipaa834_" + Guid.NewGuid().ToString("N").Substring(0, 12);
             Execute("CREATE DATABASE `" + Name + "` CHARACTER SET latin1", false);
@@ -66,6 +64,33 @@ namespace HIPAAEnrollmentMaster.Tests
             MySqlConnection connection = new MySqlConnection(builder.ConnectionString);
             connection.Open();
             return connection;
+        }
+
+        /// <summary>
+        /// Makes the tables anew through the Create Tables window, which stores their column maps:
+        /// the first three tabs are the enrollment tables, the fourth the company table.
+        /// </summary>
+        public void CreateTablesThroughWindow(int tabs = 3)
+        {
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            Execute("DROP TABLE IF EXISTS EDI_Enrollment, EDI_Benefits, EDI_ReportingCategories, COMPANY_SETUP");
+            reg["EnrollmentHeader"] = "EDI_Enrollment";
+            reg["EnrollmentDetail"] = "EDI_Benefits";
+            reg["ReportingCategories"] = "EDI_ReportingCategories";
+            foreach (string key in new[] { "EnrollmentFields", "EnrollmentDetailFields", "ReportingCategoriesFields" })
+            {
+                reg[key] = null;
+            }
+            using (Frm834CreateTable form = new Frm834CreateTable("SQL Server"))
+            {
+                form.Show();
+                TabControl tabControl = form.Controls.OfType<TabControl>().Single();
+                foreach (TabPage tab in tabControl.TabPages.Cast<TabPage>().Take(tabs))
+                {
+                    tabControl.SelectedTab = tab;
+                    tab.Controls.Find("cmdCreate", true).OfType<Button>().Single().PerformClick();
+                }
+            }
         }
 
         public void Dispose()

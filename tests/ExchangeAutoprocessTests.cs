@@ -28,7 +28,7 @@ namespace HIPAAEnrollmentMaster.Tests
         [Fact]
         public void AutoProcessesEveryInboxFileIntoThePartnersFolderAndTheTransmissionLog()
         {
-            CreateEnrollmentTables();
+            _database.CreateTablesThroughWindow();
             Registry834 reg = Registry834.GetRegistryWrapper();
             string exchange = TestEnvironment.NewFolder("exchange");
             string ascii = TestEnvironment.NewFolder("ascii");
@@ -67,29 +67,6 @@ namespace HIPAAEnrollmentMaster.Tests
                 string name = i == 0 ? "a.834" : "b.834";
                 Assert.Equal(new[] { "Processing", "SPONSOR01", name, "834", ids[2 * i], ids[2 * i + 1], "2" }, rows[i].Skip(1).Take(7));
                 Assert.Equal(new[] { "005010X220A1", "Y", Path.Combine(processed, name), "" }, rows[i].Skip(10));
-            }
-        }
-
-        private void CreateEnrollmentTables()
-        {
-            Registry834 reg = Registry834.GetRegistryWrapper();
-            _database.Execute("DROP TABLE IF EXISTS EDI_Enrollment, EDI_Benefits, EDI_ReportingCategories");
-            reg["EnrollmentHeader"] = "EDI_Enrollment";
-            reg["EnrollmentDetail"] = "EDI_Benefits";
-            reg["ReportingCategories"] = "EDI_ReportingCategories";
-            foreach (string key in new[] { "EnrollmentFields", "EnrollmentDetailFields", "ReportingCategoriesFields" })
-            {
-                reg[key] = null;
-            }
-            using (Frm834CreateTable form = new Frm834CreateTable("SQL Server"))
-            {
-                form.Show();
-                TabControl tabs = form.Controls.OfType<TabControl>().Single();
-                foreach (TabPage tab in tabs.TabPages.Cast<TabPage>().Take(3))
-                {
-                    tabs.SelectedTab = tab;
-                    tab.Controls.Find("cmdCreate", true).OfType<Button>().Single().PerformClick();
-                }
             }
         }
     }

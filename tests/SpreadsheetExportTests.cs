@@ -189,10 +189,9 @@ namespace HIPAAEnrollmentMaster.Tests
             reg["ExcelFiles"] = output;
             reg["SpreadsheetFormatExport"] = format;
             reg["InSingleSheetExport"] = sheets;
-            XDocument config = XDocument.Load(typeof(Program).Assembly.Location + ".config");
-            foreach (XElement add in config.Descendants("add").Where(a => ((string)a.Attribute("key")).EndsWith("FieldsExport")))
+            foreach (string key in new[] { "EnrollmentFieldsExport", "EnrollmentDetailFieldsExport", "EnrollmentReportingCategoryFieldsExport" })
             {
-                reg[(string)add.Attribute("key")] = (string)add.Attribute("value");
+                reg[key] = TestEnvironment.AppSetting(key);
             }
             return output;
         }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
 
@@ -69,6 +71,15 @@ namespace HIPAAEnrollmentMaster.Tests
             string copy = Path.Combine(NewFolder("in"), name);
             File.Copy(DataFile(name), copy);
             return copy;
+        }
+
+        /// <summary>
+        /// A default setting as the program ships it (the appSettings of its App.config).
+        /// </summary>
+        public static string AppSetting(string key)
+        {
+            return XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HIPAAEnrollmentMaster.exe.config")).Root
+                .Element("appSettings").Elements("add").Single(e => (string)e.Attribute("key") == key).Attribute("value").Value;
         }
 
         public static string DataFile(string name)
