@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using Ediware;
 
 namespace EDI_Exchange.Classes
 {

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using DynamicArrayNamespace;
 using HIPAAUtilities;
+using Ediware;
 
 namespace EDI_Exchange.Classes
 {

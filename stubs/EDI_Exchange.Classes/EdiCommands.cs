@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Ediware;
 using HIPAAUtilities;
 
 namespace EDI_Exchange.Classes
@@ -279,12 +280,10 @@ namespace EDI_Exchange.Classes
                 log.ErrorMessage(ex);
                 return;
             }
-            int isa = text.IndexOf("ISA", StringComparison.Ordinal);
-            if (isa >= 0 && text.Length - isa >= 106)
+            X12Text x12 = X12Text.Read(text, out _);
+            if (x12 != null)
             {
-                char terminator = text[isa + 105];
-                text = string.Join(Environment.NewLine, text.Split(terminator).Select(s => s.Trim('\r', '\n')).Where(s => s.Length > 0)
-                    .Select(s => s + terminator));
+                text = string.Join(Environment.NewLine, x12.Segments.Select(s => string.Join(x12.ElementSeparator.ToString(), s.Elements) + x12.SegmentTerminator));
             }
             using (Form viewer = new Form { Text = shortFileName, Width = 800, Height = 600, StartPosition = FormStartPosition.CenterParent, Name = editorKey })
             {

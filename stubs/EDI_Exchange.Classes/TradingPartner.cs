@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DynamicArrayNamespace;
+using Ediware;
 
 namespace EDI_Exchange.Classes
 {

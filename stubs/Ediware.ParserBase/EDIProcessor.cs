@@ -9,8 +9,6 @@ namespace Ediware.ParserBase
 {
     public abstract class EDIProcessor : IDisposable
     {
-        private const int IsaLength = 106;
-
         protected LogUtil log;
         protected string[] ISA_Array;
         protected string[] GS_Array;
@@ -76,31 +74,20 @@ namespace Ediware.ParserBase
         /// </summary>
         public void Parse(string fullFileName)
         {
-            string text = File.ReadAllText(fullFileName);
-            int start = text.IndexOf("ISA", StringComparison.Ordinal);
-            if (start < 0 || text.Length - start < IsaLength || text.Substring(0, start).Trim().Length > 0)
+            X12Text x12 = X12Text.Read(File.ReadAllText(fullFileName), out string error);
+            if (x12 == null)
             {
-                throw new ApplicationException("The file " + System.IO.Path.GetFileName(fullFileName) + " is not an X12 file.");
+                throw new ApplicationException("The file " + System.IO.Path.GetFileName(fullFileName) + " is not an X12 file: " + error);
             }
-            char elementSeparator = text[start + 3];
-            char segmentTerminator = text[start + IsaLength - 1];
-            ChParserSubElementSeparator = text[start + IsaLength - 2];
-            // ISA11 is the repetition separator from version 00402 on; before that it holds "U".
-            char repetition = text[start + 82];
-            ParserRepetitionSeparator = char.IsLetterOrDigit(repetition) ? '\0' : repetition;
+            ChParserSubElementSeparator = x12.ComponentSeparator;
+            ParserRepetitionSeparator = x12.RepetitionSeparator;
 
             Stop = false;
             _limitReported = false;
-            string[] segments = text.Substring(start).Split(segmentTerminator);
-            for (int i = 0; i < segments.Length && !Stop; i++)
+            for (int i = 0; i < x12.Segments.Count && !Stop; i++)
             {
-                string segment = segments[i].Trim('\r', '\n', ' ', '\t');
-                if (segment.Length == 0)
-                {
-                    continue;
-                }
-                string[] parts = segment.Split(elementSeparator);
-                string tag = parts[0].ToUpperInvariant();
+                string[] parts = x12.Segments[i].Elements;
+                string tag = x12.Segments[i].Id.ToUpperInvariant();
                 switch (tag)
                 {
                     case "ISA":
@@ -130,7 +117,7 @@ namespace Ediware.ParserBase
                 {
                     elements.Add(new etElement(parts[e]));
                 }
-                PercentDone = (int)(100L * (i + 1) / segments.Length);
+                PercentDone = 100 * (i + 1) / x12.Segments.Count;
                 Parser_OnSegmentReadArray(this, new SegmentReadArrayEventArgs(tag, elements));
             }
             PercentDone = 100;
