@@ -2,11 +2,9 @@
 // the migration of old settings layouts and stored secrets, and DPI awareness.
 using System;
 using System.Configuration;
-using System.IO;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
-using System.Windows.Forms;
 using HIPAAUtilities;
 using Microsoft.Win32;
 
@@ -15,9 +13,7 @@ namespace HIPAABase.Common
     public static class ProgramUtil
     {
         /// <summary>
-        /// Stores the appSettings of the program's App.config under every key that was never
-        /// stored. {Documents} and {Program} stand for the user's documents folder and the
-        /// program's folder; environment variables are expanded.
+        /// Stores the default of the program's App.config under every key that was never stored.
         /// </summary>
         public static void SetDefaultAppSettings(ILogUtil log)
         {
@@ -26,14 +22,10 @@ namespace HIPAABase.Common
             {
                 foreach (string key in ConfigurationManager.AppSettings.AllKeys)
                 {
-                    if (reg[key] != null)
+                    if (reg.StoredValue(key) == null)
                     {
-                        continue;
+                        reg[key] = RegistryUtil.DefaultValue(key);
                     }
-                    string value = ConfigurationManager.AppSettings[key]
-                        .Replace("{Documents}", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments))
-                        .Replace("{Program}", Application.StartupPath);
-                    reg[key] = Environment.ExpandEnvironmentVariables(value);
                 }
             }
             catch (ConfigurationErrorsException ex)

@@ -1,9 +1,11 @@
 // Stand-in for the outside HIPAAUtilities settings store. Each key lives in a section under
 // HKEY_CURRENT_USER\Software\HIPAAEnrollmentMaster\<section>\<key> (Mono keeps the registry in
-// files). Defaults for keys never stored come from the program's App.config
-// (HIPAABase.Common.ProgramUtil.SetDefaultAppSettings).
+// files). A key never stored takes its default from the program's App.config; at start
+// HIPAABase.Common.ProgramUtil.SetDefaultAppSettings stores the defaults.
 using System;
 using System.Collections.Generic;
+using System.Configuration;
+using System.Windows.Forms;
 using DynamicArrayNamespace;
 using Microsoft.Win32;
 
@@ -59,17 +61,12 @@ namespace HIPAAUtilities
         public IEnumerable<string> Keys => _sections.Keys;
 
         /// <summary>
-        /// The stored value as text, or null when it was never stored.
+        /// The stored value as text; a key never stored gives its default from the program's
+        /// App.config, or null.
         /// </summary>
         public object this[string key]
         {
-            get
-            {
-                using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(RootKey + "\\" + SectionOf(key)))
-                {
-                    return rk?.GetValue(key)?.ToString();
-                }
-            }
+            get => StoredValue(key) ?? DefaultValue(key);
             set
             {
                 using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(RootKey + "\\" + SectionOf(key)))
@@ -84,6 +81,39 @@ namespace HIPAAUtilities
                     }
                 }
             }
+        }
+
+        internal string StoredValue(string key)
+        {
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(RootKey + "\\" + SectionOf(key)))
+            {
+                return rk?.GetValue(key)?.ToString();
+            }
+        }
+
+        /// <summary>
+        /// The default of a key from the appSettings of the program's App.config, or null.
+        /// {Documents} and {Program} stand for the user's documents folder and the program's
+        /// folder; environment variables are expanded.
+        /// </summary>
+        internal static string DefaultValue(string key)
+        {
+            string value;
+            try
+            {
+                value = ConfigurationManager.AppSettings[key];
+            }
+            catch (ConfigurationErrorsException)
+            {
+                return null;
+            }
+            if (value == null)
+            {
+                return null;
+            }
+            value = value.Replace("{Documents}", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments))
+                .Replace("{Program}", Application.StartupPath);
+            return Environment.ExpandEnvironmentVariables(value);
         }
 
         public bool BooleanValue(string key)
