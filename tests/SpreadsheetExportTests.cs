@@ -81,11 +81,12 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.StartsWith("1,sample.834,SPONSOR01", lines[enrollment + 2]);
             Assert.Contains(",SMITH,JANE,B,03/20/2010,F,", lines[enrollment + 3]);
             Assert.StartsWith("Id,EnrollmentID,MaintenanceType,InsuranceLine,Description,", lines[benefit + 1]);
-            // One line per member, holding its last coverage; the Id counts the coverages.
-            Assert.StartsWith("2,1,021,DEN,DENTAL PLAN,FAM,", lines[benefit + 2]);
-            Assert.StartsWith("4,2,021,DEN,DENTAL PLAN,FAM,", lines[benefit + 3]);
+            // One line per coverage, each holding only its own values: only the first has REF*1L.
+            AssertColumns(lines.Skip(benefit + 1).Take(5).Select(l => l.Split(',')), new[] { "Id", "EnrollmentID", "InsuranceLine", "PolicyNumber" },
+                new[] { "1", "1", "HLT", "GRP100" }, new[] { "2", "1", "DEN", "" }, new[] { "3", "2", "HLT", "" }, new[] { "4", "2", "DEN", "" });
+            Assert.Equal("", lines[benefit + 6]);
             Assert.Equal("Id,EnrollmentID,Name,ReferenceQual1,ReferenceID1,EffectiveDateStart,EffectiveDateEnd,", lines[category + 1]);
-            Assert.Equal("1,1,PLAN YEAR,17,2024,01/01/2024,,", lines[category + 2]);
+            Assert.Equal(new[] { "1,1,PLAN YEAR,17,2024,01/01/2024,,", "" }, lines.Skip(category + 2).Take(2));
         }
 
         [Fact]
@@ -116,9 +117,9 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Equal(new[] { "Id", "File", "", "", "", "Sponsor and Payer" }, rows[enrollment + 1].Take(6));
             AssertColumns(rows.Skip(enrollment + 2).Take(3), new[] { "Id", "File Name", "Last Name", "First Name" },
                 new[] { "1", "sample.834", "SMITH", "JOHN" }, new[] { "2", "sample.834", "SMITH", "JANE" });
-            AssertColumns(rows.Skip(benefit + 2).Take(5), new[] { "Id", "Enrollment Id", "Plan" },
-                new[] { "1", "1", "PPO PLAN" }, new[] { "2", "1", "DENTAL PLAN" }, new[] { "3", "2", "PPO PLAN" }, new[] { "4", "2", "DENTAL PLAN" });
-            Assert.Equal(new[] { "1", "PLAN YEAR", "17", "2024", "01/01/2024" }, rows[category + 3].Skip(1).Take(5));
+            AssertColumns(rows.Skip(benefit + 2).Take(5), new[] { "Id", "Enrollment Id", "Plan", "Policy Number" },
+                new[] { "1", "1", "PPO PLAN", "GRP100" }, new[] { "2", "1", "DENTAL PLAN", "" }, new[] { "3", "2", "PPO PLAN", "" }, new[] { "4", "2", "DENTAL PLAN", "" });
+            Assert.Equal(new[] { "1", "1", "PLAN YEAR", "17", "2024", "01/01/2024" }, rows[category + 3].Take(6));
         }
 
         [Fact]

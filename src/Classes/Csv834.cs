@@ -188,21 +188,19 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 var num7 = ClaimNo + 1;
                 ClaimNo = num7;
-                // Calls WriteTableRow once for each occurrence of field 195, but prints only one
-                // line per record after the loop. That line holds the values as left by the last
-                // occurrence.
+                // One line for each occurrence of field 195, each starting empty.
                 for (var X3 = 1; X3 <= list.Field(195).count; X3++)
                 {
                     RowNumer++;
+                    lstBenefits.ForEach(m => m.Value = string.Empty);
                     _items = list;
                     WriteTableRow(_items, X3);
+                    foreach (var obj2 in lstBenefits)
+                    {
+                        sb.Append(obj2.Value.Replace(",", " ") + ",");
+                    }
+                    sb.Append(Environment.NewLine);
                 }
-                // One line per record, whatever number of benefit occurrences it has.
-                foreach (var obj2 in lstBenefits)
-                {
-                    sb.Append(obj2.Value.Replace(",", " ") + ",");
-                }
-                sb.Append(Environment.NewLine);
             }
             sb.Append(Environment.NewLine);
             sb.Append("Reporting category");
@@ -235,20 +233,20 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 var num11 = ClaimNo + 1;
                 ClaimNo = num11;
-                // As with benefits, every occurrence of field 186 is written into the same cells,
-                // and only the final state is printed.
+                // As with benefits, one line for each occurrence of field 186, each starting empty.
                 for (var X4 = 1; X4 <= list2.Field(186).count; X4++)
                 {
                     num11 = RowNumer + 1;
                     RowNumer = num11;
+                    lstReportingCategory.ForEach(m => m.Value = string.Empty);
                     _items = list2;
                     WriteReportingCategoriesRow(_items, X4);
+                    foreach (var eobj in lstReportingCategory)
+                    {
+                        sb.Append(eobj.Value.Replace(",", " ") + ",");
+                    }
+                    sb.Append(Environment.NewLine);
                 }
-                foreach (var eobj in lstReportingCategory)
-                {
-                    sb.Append(eobj.Value.Replace(",", " ") + ",");
-                }
-                sb.Append(Environment.NewLine);
             }
             sb.Append(Environment.NewLine);
         }

@@ -20,9 +20,9 @@ namespace HIPAAEnrollmentMaster.Classes
         private List<RowValue> _EnrollmentNodesGroupHeaderheaderValues;
         private List<RowValue> _EnrollmentNodesSubheaderValues;
         /// <summary>
-        /// Reused for every data row. The arrays are allocated once when the subheaders are written
-        /// and are never cleared between rows, so cells a later record leaves unfilled keep earlier
-        /// values.
+        /// Reused for every data row. The arrays are allocated once when the subheaders are written.
+        /// The benefit and reporting category rows are cleared before each row; the enrollment row
+        /// is not, so cells a later record leaves unfilled keep earlier values.
         /// </summary>
         private RowValue[] _EnrollmentNodesRowValues;
         private DynamicArray _Enrollment;
@@ -294,6 +294,7 @@ namespace HIPAAEnrollmentMaster.Classes
         /// </summary>
         private void WriteBenefitRowValue(int X)
         {
+            Array.Clear(_BenefitNodesRowValues, 0, _BenefitNodesRowValues.Length);
             WriteTableRow(_items, X);
             _odsWriter.SaveRow(_BenefitNodesRowValues, false, CellFormat.Row, IsMultiSheet, false, true, false);
         }
@@ -331,6 +332,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
         private void WriteReportingCategoryRowValue(int X)
         {
+            Array.Clear(_ReportingCategoryNodesRowValues, 0, _ReportingCategoryNodesRowValues.Length);
             WriteReportingCategoriesRow(_items, X);
             _odsWriter.SaveRow(_ReportingCategoryNodesRowValues, false, CellFormat.Row, IsMultiSheet, false, false, true);
         }
@@ -441,8 +443,7 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 var num = ClaimNo + 1;
                 ClaimNo = num;
-                // Writes one data row for each occurrence of field 195 in each record, unlike the
-                // CSV export, which writes one line per record.
+                // Writes one data row for each occurrence of field 195 in each record.
                 for (var i = 1; i <= item.Field(195).count; i++)
                 {
                     RowNumer++;
@@ -462,8 +463,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 _items = item;
                 WriteReportigCategoryHeader(IsMultiSheet);
             }
-            // RowNumer is not reset before this loop, and here it advances after each row is
-            // written rather than before.
+            RowNumer = 0;
             ClaimNo = 0;
             foreach (var item in lstitem)
             {
@@ -473,9 +473,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 // Writes one row for each occurrence of field 186.
                 for (var i = 1; i <= _items.Field(186).count; i++)
                 {
-                    WriteReportingCategoryRowValue(i);
                     num = RowNumer + 1;
                     RowNumer = num;
+                    WriteReportingCategoryRowValue(i);
                 }
             }
         }
