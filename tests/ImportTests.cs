@@ -70,6 +70,10 @@ namespace HIPAAEnrollmentMaster.Tests
             string csv = Path.Combine(folder, "members.csv");
             using (Frm834ExcelImportSetup setup = ChooseImportFields())
             {
+                // A field of Additional File Level Data and one of COB3 sit between the others.
+                Tick(Member<TreeView>(setup, "tvwHeader"), @"AddiFileData\AuthInfo");
+                Tick(Member<TreeView>(setup, "tvwDetail"), @"COB3\COB3_Policy");
+                setup.cmdSaveFields.PerformClick();
                 setup.CreateMultiSheetExcel(multi, Selected(setup, "tvwHeader"), Selected(setup, "tvwDetail"), Selected(setup, "tvwCategories"));
                 setup.CreateSingleSheetExcel(single, Selected(setup, "tvwHeader"), Selected(setup, "tvwDetail"), Selected(setup, "tvwCategories"));
             }
@@ -79,9 +83,9 @@ namespace HIPAAEnrollmentMaster.Tests
             FillWorkbook(single, true, tag);
             // The lines the template writer gives a csv file, then the data lines.
             File.WriteAllText(csv, string.Join(System.Environment.NewLine,
-                "#Header#,EnrollmentID,SponsorID,MemberLastName", "#Detail#,EnrollmentID,InsuranceLine",
-                "#ReportingCategory#,EnrollmentID,Name,ReferenceID1", "#Header#,7,123456789,Csv" + tag,
-                "#Detail#,7,DEN", "#Detail#,7,", "#ReportingCategory#,7,Region,R7", ""));
+                "#Header#,EnrollmentID,AuthInfo,SponsorID,MemberLastName", "#Detail#,EnrollmentID,InsuranceLine,COB3_Policy",
+                "#ReportingCategory#,EnrollmentID,Name,ReferenceID1", "#Header#,7,AUTH,123456789,Csv" + tag,
+                "#Detail#,7,DEN,POL3", "#Detail#,7,,", "#ReportingCategory#,7,Region,R7", ""));
 
             TestEnvironment.RunCommandLine(multi + ",IM");
             TestEnvironment.RunCommandLine(single + ",IM,true");
@@ -89,11 +93,11 @@ namespace HIPAAEnrollmentMaster.Tests
 
             foreach (string name in new[] { "Multi", "Single", "Csv" })
             {
-                DataTable header = Query("SELECT ID, SponsorID, SponsorIDType FROM EDI_Enrollment WHERE MemberLastName = @p0", name + tag);
-                Assert.Equal("123456789|FI", string.Join("|", header.Rows.Cast<DataRow>().Select(r => r["SponsorID"] + "|" + r["SponsorIDType"])));
+                DataTable header = Query("SELECT ID, AuthInfo, SponsorID, SponsorIDType FROM EDI_Enrollment WHERE MemberLastName = @p0", name + tag);
+                Assert.Equal("AUTH|123456789|FI", string.Join("|", header.Rows.Cast<DataRow>().Select(r => r["AuthInfo"] + "|" + r["SponsorID"] + "|" + r["SponsorIDType"])));
                 object id = header.Rows[0]["ID"];
-                DataTable benefits = Query("SELECT InsuranceLine FROM EDI_Benefits WHERE EnrollmentID = @p0 ORDER BY InsuranceLine", id);
-                Assert.Equal("DEN,HLT", string.Join(",", benefits.Rows.Cast<DataRow>().Select(r => r[0])));
+                DataTable benefits = Query("SELECT InsuranceLine, COB3_Policy FROM EDI_Benefits WHERE EnrollmentID = @p0 ORDER BY InsuranceLine", id);
+                Assert.Equal("DEN POL3,HLT ", string.Join(",", benefits.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1])));
                 DataTable categories = Query("SELECT Name FROM EDI_ReportingCategories WHERE EnrollmentID = @p0", id);
                 Assert.Equal("Region", categories.Rows.Cast<DataRow>().Single()[0]);
             }
@@ -150,14 +154,14 @@ namespace HIPAAEnrollmentMaster.Tests
 
         /// <summary>
         /// Fills a template with one member (last name: the layout and the tag), two benefits, the
-        /// second without insurance line, and one reporting category.
+        /// second without insurance line and COB3 policy, and one reporting category.
         /// </summary>
         private static void FillWorkbook(string file, bool singleSheet, string tag)
         {
             using (ExcelPackage package = new ExcelPackage(new FileInfo(file)))
             {
-                object[][] header = { new object[] { 1, 123456789, (singleSheet ? "Single" : "Multi") + tag } };
-                object[][] benefits = { new object[] { 1, "DEN" }, new object[] { 1, null } };
+                object[][] header = { new object[] { 1, "AUTH", 123456789, (singleSheet ? "Single" : "Multi") + tag } };
+                object[][] benefits = { new object[] { 1, "DEN", "POL3" }, new object[] { 1, null, null } };
                 object[][] categories = { new object[] { 1, "Region", "R1" } };
                 if (singleSheet)
                 {
