@@ -70,6 +70,7 @@ namespace HIPAAEnrollmentMaster.Tests
         public void CsvHoldsTheThreeSectionsWithTheirHeadings()
         {
             string output = UseExport("csv");
+            Registry834.GetRegistryWrapper()["EnrollmentFieldsExport"] += FM + "Member\\DateType1" + FM + "Member\\Date1";
 
             Run("E");
 
@@ -80,6 +81,9 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.StartsWith("Id,EDIFileName,TradingPartnerID,TransactionDate,MasterPolicyNumber,Sponsor,", lines[enrollment + 1]);
             Assert.StartsWith("1,sample.834,SPONSOR01", lines[enrollment + 2]);
             Assert.Contains(",SMITH,JANE,B,03/20/2010,F,", lines[enrollment + 3]);
+            // Only the first member has a member-level date (DTP*336); the second's cells stay empty.
+            AssertColumns(lines.Skip(enrollment + 1).Take(3).Select(l => l.Split(',')), new[] { "Id", "DateType1", "Date1" },
+                new[] { "1", "336", "01/01/2020" }, new[] { "2", "", "" });
             Assert.StartsWith("Id,EnrollmentID,MaintenanceType,InsuranceLine,Description,", lines[benefit + 1]);
             // One line per coverage, each holding only its own values: only the first has REF*1L.
             AssertColumns(lines.Skip(benefit + 1).Take(5).Select(l => l.Split(',')), new[] { "Id", "EnrollmentID", "InsuranceLine", "PolicyNumber" },
@@ -93,6 +97,7 @@ namespace HIPAAEnrollmentMaster.Tests
         public void OdsIsAnOpenDocumentSpreadsheetWithTheThreeTables()
         {
             string output = UseExport("ods");
+            Registry834.GetRegistryWrapper()["EnrollmentFieldsExport"] += FM + "Member\\DateType1" + FM + "Member\\Date1";
 
             Run("E");
 
@@ -117,6 +122,8 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Equal(new[] { "Id", "File", "", "", "", "Sponsor and Payer" }, rows[enrollment + 1].Take(6));
             AssertColumns(rows.Skip(enrollment + 2).Take(3), new[] { "Id", "File Name", "Last Name", "First Name" },
                 new[] { "1", "sample.834", "SMITH", "JOHN" }, new[] { "2", "sample.834", "SMITH", "JANE" });
+            AssertColumns(rows.Skip(enrollment + 2).Take(3), new[] { "Id", "DateType1", "Date1" },
+                new[] { "1", "336", "01/01/2020" }, new[] { "2", "", "" });
             AssertColumns(rows.Skip(benefit + 2).Take(5), new[] { "Id", "Enrollment Id", "Plan", "Policy Number" },
                 new[] { "1", "1", "PPO PLAN", "GRP100" }, new[] { "2", "1", "DENTAL PLAN", "" }, new[] { "3", "2", "PPO PLAN", "" }, new[] { "4", "2", "DENTAL PLAN", "" });
             Assert.Equal(new[] { "1", "1", "PLAN YEAR", "17", "2024", "01/01/2024" }, rows[category + 3].Take(6));

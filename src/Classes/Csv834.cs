@@ -147,9 +147,8 @@ namespace HIPAAEnrollmentMaster.Classes
                 var num = RowNumer + 1;
                 RowNumer = num;
                 _items = str6;
-                // Fills lstEnrollmentMaster values through WriteInHeaderCell. A value is written
-                // in place and never cleared, so a column the next record does not fill keeps the
-                // previous record's value.
+                // Fills lstEnrollmentMaster values through WriteInHeaderCell, starting empty.
+                lstEnrollmentMaster.ForEach(m => m.Value = string.Empty);
                 WriteHeaderRow(_items);
                 foreach (var str7 in lstEnrollmentMaster)
                 {

@@ -20,9 +20,8 @@ namespace HIPAAEnrollmentMaster.Classes
         private List<RowValue> _EnrollmentNodesGroupHeaderheaderValues;
         private List<RowValue> _EnrollmentNodesSubheaderValues;
         /// <summary>
-        /// Reused for every data row. The arrays are allocated once when the subheaders are written.
-        /// The benefit and reporting category rows are cleared before each row; the enrollment row
-        /// is not, so cells a later record leaves unfilled keep earlier values.
+        /// Reused for every data row. The arrays are allocated once when the subheaders are written
+        /// and are cleared before each row.
         /// </summary>
         private RowValue[] _EnrollmentNodesRowValues;
         private DynamicArray _Enrollment;
@@ -254,6 +253,7 @@ namespace HIPAAEnrollmentMaster.Classes
         /// </summary>
         private void WriteEnrollmentRowValue()
         {
+            Array.Clear(_EnrollmentNodesRowValues, 0, _EnrollmentNodesRowValues.Length);
             WriteHeaderRow(_items);
             _odsWriter.SaveRow(_EnrollmentNodesRowValues, false, CellFormat.Row, IsMultiSheet, true, false, false);
         }
