@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using DynamicArrayNamespace;
 using HIPAAEnrollmentMaster.Classes;
 using HIPAAUtilities;
@@ -86,6 +87,57 @@ namespace HIPAAEnrollmentMaster.Tests
 
             Assert.Empty(Directory.GetFiles(output));
             Assert.True(File.Exists(input));
+        }
+
+        [Fact]
+        public void EachBenefitBlockTakesItsOwnCoverage()
+        {
+            string file = Path.Combine(TestEnvironment.NewFolder("in"), "coverages.834");
+            File.WriteAllText(file, string.Join("~\n",
+                "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240115*1230*^*00501*000000001*0*T*:",
+                "GS*BE*SENDER*RECEIVER*20240115*1230*1*X*005010X220A1",
+                "ST*834*0001*005010X220A1", "BGN*00*REF1*20240115*1230****2", "N1*P5*SPONSOR*FI*1", "N1*IN*PAYER*FI*2",
+                "INS*Y*18*021*28*A***FT", "REF*0F*1", "NM1*IL*1*DOE*ANN",
+                "HD*021**HLT*PLAN ONE*EMP", "DTP*348*D8*20240101", "REF*1L*POL1",
+                "HD*021**DEN*PLAN TWO*EMP", "DTP*348*D8*20240301", "DTP*349*D8*20241231", "REF*1L*POL2",
+                "LX*1", "NM1*P3*1*WELBY*MARCUS****XX*1234567893*72", "N4*CHICAGO*IL*60601", "COB*P*GRP9*1", "DTP*344*D8*20240301",
+                "SE*20*0001", "GE*1*1", "IEA*1*000000001") + "~\n");
+            string output = TestEnvironment.NewFolder("ascii");
+            Registry834.GetRegistryWrapper()["ASCIIFiles"] = output;
+
+            TestEnvironment.RunCommandLine(file + ",A");
+
+            // Benefit block 1 starts at column 57 and block 2 at 81; within a block: begin, end,
+            // policy number, provider last name, provider ID, provider city, COB sequence, COB group
+            // number and COB begin.
+            string[] member = File.ReadAllLines(Path.Combine(output, "coverages.txt"))[1].Split('\t');
+            int[] columns = { 5, 6, 7, 9, 12, 14, 19, 20, 22 };
+            Assert.Equal(new[] { "01/01/2024", "", "POL1", "", "", "", "", "", "" }, columns.Select(c => member[57 + c]));
+            Assert.Equal(new[] { "03/01/2024", "12/31/2024", "POL2", "WELBY", "1234567893", "CHICAGO", "P", "GRP9", "03/01/2024" },
+                columns.Select(c => member[81 + c]));
+        }
+
+        [Fact]
+        public void ReaderKeepsTheSchoolContactUnderItsSchool()
+        {
+            string file = Path.Combine(TestEnvironment.NewFolder("in"), "school.834");
+            File.WriteAllText(file, string.Join("~\n",
+                "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240115*1230*^*00501*000000001*0*T*:",
+                "GS*BE*SENDER*RECEIVER*20240115*1230*1*X*005010X220A1",
+                "ST*834*0001*005010X220A1", "BGN*00*REF1*20240115*1230",
+                "INS*N*19*021*28*A***FT*F", "NM1*IL*1*DOE*TIM", "NM1*36*2*FIRST EMPLOYER", "NM1*36*2*SECOND EMPLOYER",
+                "NM1*M8*2*STATE COLLEGE", "PER*SK*REGISTRAR*TE*5550001",
+                "SE*9*0001", "GE*1*1", "IEA*1*000000001") + "~\n");
+            List<DynamicArray> members = new List<DynamicArray>();
+            Handler834 handler = new Handler834("school.834");
+            handler.ClaimIsReady += (sender, e) => members.Add(new DynamicArray { StringValue = handler.mitemMember.StringValue });
+
+            handler.Parse(file);
+
+            DynamicArray member = Assert.Single(members);
+            Assert.Equal(new[] { "STATE COLLEGE", "REGISTRAR", "5550001" },
+                new[] { member.Value(120, 1).StringValue, member.Value(127, 1).StringValue, member.SubValue(122, 1, 1).StringValue });
+            Assert.Equal("", member.Value(127, 2).StringValue);
         }
 
         [Fact]

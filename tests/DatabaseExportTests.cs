@@ -44,6 +44,23 @@ namespace HIPAAEnrollmentMaster.Tests
                 Rows("SELECT EnrollmentID, Name, ReferenceQual1, ReferenceID1 FROM EDI_ReportingCategories").Select(r => string.Join(" ", r)));
         }
 
+        [Fact]
+        public void AMemberWhoseHeaderInsertFailsGetsNoRowsAndIsNotCounted()
+        {
+            CreateEnrollmentTables();
+            // Both members of the sample are called SMITH, so the second header insert fails.
+            _database.Execute("CREATE UNIQUE INDEX OneMemberPerLastName ON EDI_Enrollment (MemberLastName)");
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine(TestEnvironment.CopyOfDataFile("sample.834") + ",X", new ProgramLicense { DatabaseIsLicensed = true });
+
+            string log = Log834.GetLog().ItemLogStringValue();
+            Assert.Contains("Error while updating table 'EDI_Enrollment'", log);
+            Assert.Contains("1 Enrollment Records have been exported to database", log);
+            string john = Rows("SELECT ID FROM EDI_Enrollment").Single()[0];
+            Assert.Equal(new[] { john, john }, Rows("SELECT EnrollmentID FROM EDI_Benefits").Select(r => r[0]));
+        }
+
         [Theory]
         [InlineData("EnrollmentHeader", null, "Write to database: Name of Enrollment Header table is not set!")]
         [InlineData("EnrollmentDetail", null, "Write to database: Name of Enrollment Detail table is not set!")]

@@ -99,7 +99,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 header.Append("\tEffective Date " + q); // 199-01
                 header.Append("\tBenefit Begin " + q); // 199-01
                 header.Append("\tBenefit End " + q); // 199-01
-                header.Append("\tPolicy Number " + q); // 202-01
+                header.Append("\tPolicy Number " + q); // 204-01
                 header.Append("\tProvider Type " + q); // 226-01
                 header.Append("\tProvider Last Name " + q); // 226-01
                 header.Append("\tProvider First Name " + q); // 226-01
@@ -155,9 +155,8 @@ namespace HIPAAEnrollmentMaster.Classes
             ascii.Append("\t" + memberItem.Value(61,4).StringValue);    // 61-4
             ascii.Append("\t" + memberItem.Value(61,5).StringValue);    // 61-5
             ascii.Append("\t" + memberItem.Value(61,9).StringValue);    // 61-9
-            // The header has only two columns here, First Comm Number and Second Comm Number, but
-            // this line and the next three append four values. As a result, every column after
-            // these is shifted relative to the header.
+            // Field 68 holds the communication numbers and field 69 the address lines (N301,
+            // N302), so these four values fill First and Second Comm Number and Address 1 and 2.
             ascii.Append("\t" + memberItem.Value(68,1).StringValue);    // 68
             ascii.Append("\t" + memberItem.Value(68,2).StringValue );   // 68-2
             ascii.Append("\t" + memberItem.Value(69,1).StringValue);    // 69
@@ -201,46 +200,45 @@ namespace HIPAAEnrollmentMaster.Classes
                 // order. When a code is missing, only the tab is written, so the later columns
                 // stay aligned.
                 if (memberItem.Value(199, x).Locate("303", out var y, "AL"))
-                    ascii.Append("\t" + memberItem.SubValue(200, 1, y).StringValue); // 200
+                    ascii.Append("\t" + memberItem.SubValue(200, x, y).StringValue); // 200
                 else
                     ascii.Append("\t");
                 if (memberItem.Value(199, x).Locate("348", out y, "AL"))
-                    ascii.Append("\t" + memberItem.SubValue(200, 1, y).StringValue); // 200
+                    ascii.Append("\t" + memberItem.SubValue(200, x, y).StringValue); // 200
                 else
                     ascii.Append("\t");
                 if (memberItem.Value(199, x).Locate("349", out y, "AL"))
-                    ascii.Append("\t" + memberItem.SubValue(200, 1, y).StringValue); // 200
+                    ascii.Append("\t" + memberItem.SubValue(200, x, y).StringValue); // 200
                 else
                     ascii.Append("\t");
-                // If "1L" is found among the reference qualifiers in field 202, the matching value
-                // from field 203 is written to the Policy Number column. If it is not found, an
-                // empty column is written.
-                if (memberItem.Value(202, x).Locate("1L", out y, "AL"))
-                    ascii.Append("\t" + memberItem.SubValue(203, 1, y).StringValue); //203-01
+                // If "1L" is found among the reference qualifiers of coverage x in field 203, the
+                // matching value from field 204 is written to the Policy Number column. If it is
+                // not found, an empty column is written.
+                if (memberItem.Value(203, x).Locate("1L", out y, "AL"))
+                    ascii.Append("\t" + memberItem.SubValue(204, x, y).StringValue); //204
                 else
                     ascii.Append("\t");
-                // From this point to the end of the loop, every read uses value 1 and subvalue 1
-                // rather than x. Because of this, all three benefit blocks repeat the same
-                // provider, PCP and COB data.
-                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.ProviderTypeCode, memberItem.SubValue(225, 1, 1).StringValue)); // 225
+                // From this point to the end of the loop, every read takes the first provider and
+                // the first COB of coverage x (value x, subvalue 1).
+                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.ProviderTypeCode, memberItem.SubValue(225, x, 1).StringValue)); // 225
                 // TextValue takes a fourth index for the name parts, last, first and middle, which
                 // fill the three Provider Name columns.
-                ascii.Append("\t" + memberItem.TextValue(226, 1, 1, 1));// 226-1
-                ascii.Append("\t" + memberItem.TextValue(226, 1, 1, 2));// 226-2
-                ascii.Append("\t" + memberItem.TextValue(226, 1, 1, 3));// 226-3
-                ascii.Append("\t" + memberItem.SubValue(228, 1, 1).StringValue); // 228
-                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.ProviderRelationship, memberItem.SubValue(229, 1, 1).StringValue)); // 229
-                ascii.Append("\t" + memberItem.SubValue(231, 1, 1).StringValue); // 231
-                ascii.Append("\t" + memberItem.SubValue(232, 1, 1).StringValue); // 232
-                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.ActionCode, memberItem.SubValue(240, 1, 1).StringValue)); // 240
-                ascii.Append("\t"+memberItem.Oconv("D4/", 241, 1, 1));// 241
-                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.MaintenanceReasonCode, memberItem.SubValue(242, 1, 1).StringValue)); // 242
-                ascii.Append("\t" + memberItem.SubValue(251, 1, 1).StringValue); // 251
-                ascii.Append("\t" + memberItem.SubValue(252, 1, 1).StringValue); // 252
-                ascii.Append("\t" + memberItem.TextValue(266, 1, 1, 1)); // 266
+                ascii.Append("\t" + memberItem.TextValue(226, x, 1, 1));// 226-1
+                ascii.Append("\t" + memberItem.TextValue(226, x, 1, 2));// 226-2
+                ascii.Append("\t" + memberItem.TextValue(226, x, 1, 3));// 226-3
+                ascii.Append("\t" + memberItem.SubValue(228, x, 1).StringValue); // 228
+                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.ProviderRelationship, memberItem.SubValue(229, x, 1).StringValue)); // 229
+                ascii.Append("\t" + memberItem.SubValue(231, x, 1).StringValue); // 231
+                ascii.Append("\t" + memberItem.SubValue(232, x, 1).StringValue); // 232
+                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.ActionCode, memberItem.SubValue(240, x, 1).StringValue)); // 240
+                ascii.Append("\t"+memberItem.Oconv("D4/", 241, x, 1));// 241
+                ascii.Append("\t" + DictionariesMethods.RefLookUpInDict(Dictionaries834.MaintenanceReasonCode, memberItem.SubValue(242, x, 1).StringValue)); // 242
+                ascii.Append("\t" + memberItem.SubValue(251, x, 1).StringValue); // 251
+                ascii.Append("\t" + memberItem.SubValue(252, x, 1).StringValue); // 252
+                ascii.Append("\t" + memberItem.TextValue(266, x, 1, 1)); // 266
                 // The COB From and COB To dates come from two separate fields, 272 and 273.
-                ascii.Append("\t" + memberItem.Oconv("D4/", 272, 1, 1));// 272
-                ascii.Append("\t" + memberItem.Oconv("D4/", 273, 1, 1));// 273
+                ascii.Append("\t" + memberItem.Oconv("D4/", 272, x, 1));// 272
+                ascii.Append("\t" + memberItem.Oconv("D4/", 273, x, 1));// 273
             }
             // Each call appends exactly one line, and the writer is closed before returning, which
             // releases the file before the next row is written.

@@ -548,10 +548,9 @@ namespace HIPAAEnrollmentMaster.Classes
             }
             if (EdiExchange.EdiExchangeIsUsed)
             {
-                // This uses _hndl and _chk without a null check. It depends on Initialize having
-                // created _chk when EDI exchange is used, and on ParseFile having created _hndl
-                // before any path that ends here.
-                ProcessedFolder = EdiExchange.GetProcessedFileDirForTP(_hndl.TraidingPartnerID, "834", _chk.Sql, "");
+                // This depends on ParseFile having created _hndl before any path that ends here.
+                // _chk is null when Initialize could not create it.
+                ProcessedFolder = EdiExchange.GetProcessedFileDirForTP(_hndl.TraidingPartnerID, "834", _chk?.Sql, "");
             }
             // On a stop the file is neither moved nor deleted here; only its path is kept. The
             // transaction-log write below is also skipped.
@@ -574,12 +573,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     // export wrote nothing, an empty ID and a count of 0 are logged instead.
                     if (_sqlExp.RecordIDs != null && !string.IsNullOrEmpty(_sqlExp.RecordIDs.StringValue))
                     {
-                        _chk.WriteProcessingInTransLog(_hndl.TraidingPartnerID, ShortFileName, "834", _sqlExp.RecordIDs.Field(1).StringValue, _sqlExp.RecordCount_834, "",
+                        _chk?.WriteProcessingInTransLog(_hndl.TraidingPartnerID, ShortFileName, "834", _sqlExp.RecordIDs.Field(1).StringValue, _sqlExp.RecordCount_834, "",
                                                    _StartDateTime, DateTime.Now, _hndl.EdiVersion, _isLoadFile, _filePath, _errorMsg, "");
                     }
                     else
                     {
-                        _chk.WriteProcessingInTransLog(_hndl.TraidingPartnerID, ShortFileName, "834", String.Empty, 0, "",
+                        _chk?.WriteProcessingInTransLog(_hndl.TraidingPartnerID, ShortFileName, "834", String.Empty, 0, "",
                                                    _StartDateTime, DateTime.Now, _hndl.EdiVersion, _isLoadFile, _filePath, _errorMsg, "");
                     }
                 }

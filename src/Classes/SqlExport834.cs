@@ -652,12 +652,14 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 // The failed row is dropped so it is not sent again with the next enrollment.
                 // Cancel rethrows, and WriteSQLEnrollmentRecord catches that and returns false. OK
-                // lets execution continue past the catch.
+                // goes on with the next enrollment: this one's details and categories are not
+                // written and it is not counted.
                 _enrollmentTable.Rows.Clear();
                 var strMsg = "Error while updating table '" + _enrollmentTableName + "'" + Environment.NewLine;
                 strMsg += "Error: " + err.Message + " in method 'WriteHeader'" + Environment.NewLine + Environment.NewLine;
                 if (_log.LogEvent(strMsg, MessageBoxButtons.OKCancel, MessageBoxIcon.Error) == DialogResult.Cancel)
                     throw;
+                return false;
             }
             RecordCount_834 ++;
 
