@@ -1652,7 +1652,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         }
                         else
                         {
-                            values.Add(Convert.ToString(dr[columnName]));
+                            values.Add(string.IsNullOrEmpty(Convert.ToString(dr[columnName])) ? (object)DBNull.Value : Convert.ToString(dr[columnName]));
                         }
                         
                     }
@@ -1711,7 +1711,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                 }
                                 else
                                 {
-                                    values.Add(Convert.ToString(dr[columnName]));
+                                    values.Add(string.IsNullOrEmpty(Convert.ToString(dr[columnName])) ? (object)DBNull.Value : Convert.ToString(dr[columnName]));
                                 }
                             }
                         }
