@@ -134,7 +134,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         {"PROVIDER3RELATIONSHIP",             "PROVIDER3RELATIONSHIP"},
                         {"PROVIDER4RELATIONSHIP",             "PROVIDER4RELATIONSHIP"},
                         {"PROVIDER5RELATIONSHIP",             "PROVIDER5RELATIONSHIP"},
-                        {"PROVIDERLOCATIONQUALIFIER",         "PROVIDERLOCATIONQUALIFIER"},
+                        {"PROVIDERLOCATION",                  "PROVIDERLOCATIONQUALIFIER"},
                         {"PROVIDER1LOCATION",                 "PROVIDER1LOCATIONQUALIFIER"},
                         {"PROVIDER2LOCATION",                 "PROVIDER2LOCATIONQUALIFIER"},
                         {"PROVIDER3LOCATION",                 "PROVIDER3LOCATIONQUALIFIER"},
