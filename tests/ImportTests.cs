@@ -104,6 +104,50 @@ namespace HIPAAEnrollmentMaster.Tests
         }
 
         [Fact]
+        public void CommandLineImportFillsBenefitQualifierDefaultsAndStoresEmptyCellsAsNull()
+        {
+            CreateTables();
+            string tag = System.Guid.NewGuid().ToString("N").Substring(0, 8);
+            string csv = Path.Combine(TestEnvironment.NewFolder("import"), "members.csv");
+            using (Frm834ExcelImportSetup setup = ChooseImportFields())
+            {
+                Tick(Member<TreeView>(setup, "tvwDetail"), @"BenefitData\CoverageID1", @"ProviderInfo\ProviderLocation");
+                setup.cmdSaveFields.PerformClick();
+            }
+            Registry834.GetRegistryWrapper().SetFieldInArray("DefaultkeyValue",
+                Common.ConvertDictionaryToString(new Dictionary<string, string> { { "COVERAGEIDQUAL1", "1L" }, { "PROVIDERLOCATIONQUALIFIER", "LQ" } }));
+            // The second benefit and the category leave their last cells empty.
+            File.WriteAllText(csv, string.Join(System.Environment.NewLine,
+                "#Header#,EnrollmentID,SponsorID,MemberLastName", "#Detail#,EnrollmentID,InsuranceLine,CoverageID1,ProviderLocation",
+                "#ReportingCategory#,EnrollmentID,Name,ReferenceID1", "#Header#,3,123456789,Csv" + tag,
+                "#Detail#,3,HLT,C1,L1", "#Detail#,3,DEN,,", "#ReportingCategory#,3,Region,", ""));
+
+            try
+            {
+                TestEnvironment.RunCommandLine(csv + ",IM");
+            }
+            finally
+            {
+                // The other tests' fields again.
+                using (Frm834ExcelImportSetup setup = new Frm834ExcelImportSetup())
+                {
+                    setup.Show();
+                    TreeView detail = Member<TreeView>(setup, "tvwDetail");
+                    detail.Nodes["BenefitData"].Nodes["CoverageID1"].Checked = false;
+                    detail.Nodes["ProviderInfo"].Nodes["ProviderLocation"].Checked = false;
+                    detail.Nodes["ProviderInfo"].Checked = false;
+                    setup.cmdSaveFields.PerformClick();
+                }
+            }
+
+            object id = Query("SELECT ID FROM EDI_Enrollment WHERE MemberLastName = @p0", "Csv" + tag).Rows.Cast<DataRow>().Single()[0];
+            DataTable benefits = Query("SELECT InsuranceLine, CoverageIDQual1, CoverageID1, ProviderLocationQualifier, ProviderLocation FROM EDI_Benefits WHERE EnrollmentID = @p0 ORDER BY InsuranceLine", id);
+            Assert.Equal(new[] { "DEN|1L|NULL|LQ|NULL", "HLT|1L|C1|LQ|L1" }, benefits.Rows.Cast<DataRow>().Select(Cells));
+            DataTable categories = Query("SELECT Name, ReferenceQual1, ReferenceID1 FROM EDI_ReportingCategories WHERE EnrollmentID = @p0", id);
+            Assert.Equal(new[] { "Region|NULL|NULL" }, categories.Rows.Cast<DataRow>().Select(Cells));
+        }
+
+        [Fact]
         public void ValidationFailureMarksTheRowFailedAndInsertsNothing()
         {
             CreateTables();
@@ -223,6 +267,14 @@ namespace HIPAAEnrollmentMaster.Tests
             Tick(Member<TreeView>(setup, "tvwCategories"), @"ReportingCategories\EnrollmentID", @"ReportingCategories\Name", @"ReportingCategories\ReferenceID1");
             setup.cmdSaveFields.PerformClick();
             return setup;
+        }
+
+        /// <summary>
+        /// A row's cells joined by '|', a database null as NULL.
+        /// </summary>
+        private static string Cells(DataRow row)
+        {
+            return string.Join("|", row.ItemArray.Select(v => v is System.DBNull ? "NULL" : v));
         }
 
         private static void Tick(TreeView tree, params string[] paths)
