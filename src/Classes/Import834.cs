@@ -1491,7 +1491,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         isValidationFailedForProvider = CheckErrorExists(Convert.ToString(strProviderNPI), ds);
                         if (!isValidationFailedForProvider)
                         {
-                            UpdateAllTableStatus(ds, Convert.ToInt64(newEnrollmentId));
+                            UpdateAllTableStatus(ds, strProviderNPI);
                         }
                     }
 
@@ -1536,7 +1536,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         }
                         // Reached only when the insert reports zero rows. Every table's rows for
                         // this key are marked Failed.
-                        UpdateAllTableStatus(ds, Convert.ToInt64(strProviderNPI));
+                        UpdateAllTableStatus(ds, strProviderNPI);
                         dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
                         dr[ERROR_MESSAGE] = "Inserted record return id is 0";
                     }
@@ -1555,9 +1555,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         string strErrorMessage = (!string.IsNullOrEmpty(ex.Message) ? ex.Message : string.Empty);
                         dr[ERROR_MESSAGE] = strErrorMessage;
 
-                        // Convert.ToInt64 throws for a non-numeric key. Because this runs inside
-                        // the catch, that exception leaves the method.
-                        UpdateAllTableStatus(ds, Convert.ToInt64(strProviderNPI));
+                        UpdateAllTableStatus(ds, strProviderNPI);
                         continue;
                     }
                 }
@@ -1669,7 +1667,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     dr[ERROR_MESSAGE] = strErrorMessage;
                     dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
 
-                    UpdateAllTableStatus(ds, Convert.ToInt64(enrollmentNum));
+                    UpdateAllTableStatus(ds, enrollmentNum);
                     blnErrorInBenifit = true;
                     continue;
                 }
@@ -1727,7 +1725,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                         dr[ERROR_MESSAGE] = strErrorMessage;
                         dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
-                        UpdateAllTableStatus(ds, Convert.ToInt64(enrollmentNum));
+                        UpdateAllTableStatus(ds, enrollmentNum);
 
                         blnErrorInBenifit = true;
                         continue;
@@ -1753,7 +1751,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     db.ExecuteCommand(Query, true);
                     string Query1 = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", REPORTING_CATEGORIES_TABLE_NAME, newEnrollmentId);
                     db.ExecuteCommand(Query1, true);
-                    UpdateAllTableStatus(ds, Convert.ToInt64(enrollmentNum));
+                    UpdateAllTableStatus(ds, enrollmentNum);
                 }
                 return !(failedBenefitCount > 0);
             }
@@ -1797,7 +1795,7 @@ namespace HIPAAEnrollmentMaster.Classes
         /// Children are touched only when at least one enrollment row matches, and any exception is
         /// ignored.
         /// </summary>
-        private void UpdateAllTableStatus(DataSet dataSet, long id, string erroMessage = "")
+        private void UpdateAllTableStatus(DataSet dataSet, string id, string erroMessage = "")
         {
             try
             {
@@ -1812,9 +1810,9 @@ namespace HIPAAEnrollmentMaster.Classes
                     dtClaims.Columns.Add(ERROR_MESSAGE);
                 }
 
-                // The key appears unquoted in the filter, so it is compared as a number. For
-                // example, id 42 matches the sheet value "42".
-                DataRow[] drSelectedClaimRows = dtClaims.Select("EnrollmentID = " + id);
+                // The key is matched as text, as CheckErrorExists and InsertIntoClaimDetail match
+                // it, so a non-numeric key is marked too.
+                DataRow[] drSelectedClaimRows = dtClaims.Select("EnrollmentID = '" + id + "'");
                 if (drSelectedClaimRows != null)
                 {
                     foreach (DataRow dr in drSelectedClaimRows)
@@ -1838,7 +1836,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             {
                                 dtClaimDetail.Columns.Add(STATUS_COLUMN);
                             }
-                            DataRow[] drSelectedClaimServiceRow = dtClaimDetail.Select("EnrollmentID = " + id);
+                            DataRow[] drSelectedClaimServiceRow = dtClaimDetail.Select("EnrollmentID = '" + id + "'");
                             if (drSelectedClaimServiceRow != null)
                             {
                                 foreach (DataRow drClaimDetail in drSelectedClaimServiceRow)
@@ -1859,7 +1857,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             {
                                 dtClaimReportingCategory.Columns.Add(STATUS_COLUMN);
                             }
-                            DataRow[] drSelectedClaimReportinCategoryRow = dtClaimReportingCategory.Select("EnrollmentID = " + id);
+                            DataRow[] drSelectedClaimReportinCategoryRow = dtClaimReportingCategory.Select("EnrollmentID = '" + id + "'");
                             if (drSelectedClaimReportinCategoryRow != null)
                             {
                                 foreach (DataRow drClaimReportingCategory in drSelectedClaimReportinCategoryRow)
