@@ -168,7 +168,8 @@ namespace HIPAAEnrollmentMaster.Tests
                 package.Save();
             }
 
-            DataGridView shown = null;
+            object[] statuses = null;
+            object message = null;
             using (Frm834ExcelImport window = new Frm834ExcelImport())
             using (Timer closer = new Timer { Interval = 200 })
             {
@@ -177,7 +178,10 @@ namespace HIPAAEnrollmentMaster.Tests
                     Form status = Application.OpenForms.OfType<Frm834ExcelImportStatus>().FirstOrDefault();
                     if (status != null)
                     {
-                        shown = (DataGridView)status.Controls.OfType<TabControl>().Single().TabPages["EDI_Enrollment"].Controls[0];
+                        // Read while the window is open: it is disposed once closed.
+                        DataGridView shown = (DataGridView)status.Controls.OfType<TabControl>().Single().TabPages["EDI_Enrollment"].Controls[0];
+                        statuses = shown.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Import_Status"].Value).ToArray();
+                        message = shown.Rows[1].Cells["Import_ErrorMessage"].Value;
                         status.Close();
                     }
                 };
@@ -189,8 +193,8 @@ namespace HIPAAEnrollmentMaster.Tests
                 Assert.Equal("1", Member<Label>(window, "lblImportFailClaims").Text);
             }
 
-            Assert.Equal(new[] { "Success", "Failed" }, shown.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Import_Status"].Value));
-            Assert.Contains("MemberLastName Length is higher", (string)shown.Rows[1].Cells["Import_ErrorMessage"].Value);
+            Assert.Equal(new[] { "Success", "Failed" }, statuses);
+            Assert.Contains("MemberLastName Length is higher", (string)message);
             Assert.Equal(1, Query("SELECT ID FROM EDI_Enrollment WHERE MemberLastName = @p0", "Valid" + tag).Rows.Count);
             Assert.Equal(0, Query("SELECT ID FROM EDI_Enrollment WHERE MemberLastName LIKE @p0", "TooLong" + tag + "%").Rows.Count);
             Assert.Equal(0, Query("SELECT ID FROM EDI_Benefits WHERE InsuranceLine = @p0", "Z" + tag).Rows.Count);

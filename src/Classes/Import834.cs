@@ -305,6 +305,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         frmExcelImportStatus.FormClosed += (s1, e1) =>
                         {
                         };
+                        frmExcelImportStatus.Dispose();
                     }
                 }
             }
