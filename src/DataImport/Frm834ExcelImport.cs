@@ -46,6 +46,7 @@ namespace HIPAAEnrollmentMaster.DataImport
                 // Checked state, and BtnGo_Click still passes that state to ImportData.
                 chkHasSingleSheet.Visible = (Path.GetExtension(txtFilePath.Text).ToLower() != ".csv");
             }
+            ofd.Dispose();
         }
         private void BtnCancel_Click(object sender, EventArgs e)
         {

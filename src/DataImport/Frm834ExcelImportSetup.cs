@@ -1463,15 +1463,15 @@ namespace HIPAAEnrollmentMaster.DataImport
                 if (e.Node != null && e.Node.Tag != null && Convert.ToString(e.Node.Tag) == DefaultValue)
                 {
                     // The value list is shown modally at the mouse position and keyed by the
-                    // node's text. Exceptions from it are swallowed, so a failing list simply does
-                    // not appear.
+                    // node's text. When it fails, the error is shown.
                     var menu = new frmFloatingBase(Cursor.Position.X, Cursor.Position.Y, e.Node.Text);
                     menu.ShowDialog(this);
+                    menu.Dispose();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                HIPAAMessageBox.ShowError(ex.Message, "Error");
             }
         }
 
@@ -1490,17 +1490,19 @@ namespace HIPAAEnrollmentMaster.DataImport
                         // Only the list key differs from the general case below.
                         var menu = new frmFloatingBase(Cursor.Position.X, Cursor.Position.Y, "BENEFITMAINTENANCETYPE");
                         menu.ShowDialog(this);
+                        menu.Dispose();
                     }
                     else
                     {
                         var menu = new frmFloatingBase(Cursor.Position.X, Cursor.Position.Y, e.Node.Text);
                         menu.ShowDialog(this);
+                        menu.Dispose();
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-               
+                HIPAAMessageBox.ShowError(ex.Message, "Error");
             }
         }
 
@@ -1513,11 +1515,12 @@ namespace HIPAAEnrollmentMaster.DataImport
                 {
                     var menu = new frmFloatingBase(Cursor.Position.X, Cursor.Position.Y, e.Node.Text);
                     menu.ShowDialog(this);
+                    menu.Dispose();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                HIPAAMessageBox.ShowError(ex.Message, "Error");
             }
         }
 
