@@ -91,6 +91,24 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Contains("(Enrollment Record)", File.ReadAllText(file));
         }
 
+        /// <summary>
+        /// One PDF per input file: a file without members gives no PDF and no error.
+        /// </summary>
+        [Fact]
+        public void OneFilePdfOfAFileWithoutMembersEndsWithoutError()
+        {
+            string input = Path.Combine(TestEnvironment.NewFolder("in"), "empty.834");
+            File.WriteAllText(input, "ISA*00*          *00*          *ZZ*SPONSOR01      *ZZ*PAYER01        *240115*1230*^*00501*000000101*0*T*:~"
+                + "GS*BE*SPONSOR01*PAYER01*20240115*1230*101*X*005010X220A1~GE*0*101~IEA*1*000000101~");
+            string images = ImageSettings("PDF", false);
+            LogUtil.NewLogItem();
+
+            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            Assert.Empty(Directory.GetFileSystemEntries(images));
+        }
+
         [Fact]
         public void LetterIWritesOneMultiPageTiffPerInputFile()
         {

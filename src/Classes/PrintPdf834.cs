@@ -108,7 +108,8 @@ namespace HIPAAEnrollmentMaster.Classes
 
         public override void Finish()
         {
-            if (OneFile)
+            // A run that printed no member has no document, and no file is written.
+            if (OneFile && _pdfFDocument != null)
             {
                 _pdfFDocument.Options.CompressContentStreams = _useCompression;
                 _pdfFDocument.Save(_outputDir + _imageFileName);
