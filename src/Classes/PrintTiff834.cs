@@ -22,17 +22,18 @@ namespace HIPAAEnrollmentMaster.Classes
 
         /// <summary>
         /// Each call renders one page. PrintForm returning false means more is left, so it repeats;
-        /// errors are logged and not passed up.
+        /// errors are logged and give false.
         /// </summary>
-        private void PrintInTiff()
+        private bool PrintInTiff()
         {
             var log = Log834.GetLog();
+            Bitmap bmp = null;
 
             try
             {
                 var ret = true;
 
-                var bmp = _tiff.NewImage();
+                bmp = _tiff.NewImage();
                 //  Obtain Graphics Object from image file
                 using (var gInitial = Graphics.FromImage(bmp))
                 {
@@ -46,7 +47,8 @@ namespace HIPAAEnrollmentMaster.Classes
                 // if "Stop Creating Enrollment Files" then don't continue processing
                 if (StopFlag)
                 {
-                    return;
+                    bmp.Dispose();
+                    return true;
                 }
 
                 if (_tiff != null)
@@ -57,13 +59,16 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 if (!ret)
                 {
-                    PrintInTiff();
+                    return PrintInTiff();
                 }
             }
             catch (Exception exc)
             {
+                bmp?.Dispose();
                 log.ErrorMessage(exc);
+                return false;
             }
+            return true;
         }
 
         public override bool Initialize()
@@ -107,8 +112,12 @@ namespace HIPAAEnrollmentMaster.Classes
                         Log834.GetLog().ErrorMessage("Can't create file " + _imageFileName);
                         return false;
                     }
-                    PrintInTiff();
+                    var printed = PrintInTiff();
                     _tiff.CloseFileTiff();
+                    if (!printed)
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
@@ -116,7 +125,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         return false;
                     }
-                    PrintInTiff();
+                    if (!PrintInTiff())
+                    {
+                        return false;
+                    }
                 }
 
                 memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.Trim('\\');
