@@ -109,6 +109,25 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Empty(Directory.GetFileSystemEntries(images));
         }
 
+        /// <summary>
+        /// A member whose image cannot be written (a folder holds its name) ends the image output
+        /// for the rest of the run, as a failed output does: the next member is not tried.
+        /// </summary>
+        [Fact]
+        public void AnImageThatCannotBeWrittenEndsTheImageOutput()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string images = ImageSettings("TIFF", true);
+            Directory.CreateDirectory(Path.Combine(images, "sample.tif"));
+            LogUtil.NewLogItem();
+
+            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+
+            string log = Log834.GetLog().ItemLogStringValue();
+            Assert.Single(log.Split('\n'), l => l.Contains("Can't create file sample.tif"));
+            Assert.Equal(new[] { "sample.tif" }, Directory.GetFileSystemEntries(images).Select(Path.GetFileName));
+        }
+
         [Fact]
         public void LetterIWritesOneMultiPageTiffPerInputFile()
         {

@@ -78,8 +78,11 @@ namespace HIPAAEnrollmentMaster.Classes
                     return true;
                 }
 
-                // The inner printer's result is ignored, so its failures still return true here.
-                _prntImage.Print(memberItem, imageFileName, num, transactionType);
+                // The inner printer's failure is passed on, so the caller drops the image output.
+                if (!_prntImage.Print(memberItem, imageFileName, num, transactionType))
+                {
+                    return false;
+                }
             }
             catch (Exception exc)
             {
