@@ -70,8 +70,8 @@ namespace HIPAAEnrollmentMaster.Classes
             if (needToShowOnScreen)
             {
                 // _prntScreen exists only when LogUtil.FormIsVisible was true at construction, so
-                // screen output needs a visible form.
-                _prntScreen.Initialize();
+                // screen output needs a visible form; without it the method returns false below.
+                _prntScreen?.Initialize();
                 // The chained assignment stores Screen both in the settings and in
                 // _typeOfPrinting. Later branches overwrite OutputMode, so the last enabled output
                 // is the one remembered: Image over Printer over Screen.
@@ -127,6 +127,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (_prntPrinter == null
                     && _prntImage == null
                     && _prntExcel == null
+                    && _prntExcelOld == null
                     && _prntAscii == null)
                     return false;
             }
