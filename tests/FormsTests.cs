@@ -203,6 +203,29 @@ namespace HIPAAEnrollmentMaster.Tests
         }
 
         /// <summary>
+        /// An image folder that starts with backslashes, as a network share does, is kept whole
+        /// in the member record.
+        /// </summary>
+        [Theory]
+        [InlineData("PDF", "members.pdf")]
+        [InlineData("TIFF", "members.tif")]
+        public void ShareImageFolderIsKeptWholeInTheRecord(string format, string file)
+        {
+            string share = "\\" + ImageSettings(format, true).Replace('/', '\\');
+            Registry834.GetRegistryWrapper()["ImageFiles"] = share;
+            DynamicArray member = new DynamicArray();
+            member.Field(21).StringValue = "0001";
+
+            Print834 printer = new Print834 { ShortFileName = "members.834" };
+            Assert.True(printer.SetTypeOfPrinting(needToCreateImage: true));
+            Assert.True(printer.Print(member, 1, "834"));
+            printer.Finish();
+
+            Assert.Equal(share, member.Value(13, 1).StringValue);
+            Assert.Equal(file, member.Value(13, 2).StringValue);
+        }
+
+        /// <summary>
         /// The printer here is CUPS with the cups-pdf queue as the default printer (.ci/run), so
         /// each printed member ends as a PDF file in cups-pdf's output folder.
         /// </summary>

@@ -72,9 +72,9 @@ namespace HIPAAEnrollmentMaster.Classes
                     Log834.GetLog().LogEvent("\tThe file '" + _outputDir + _imageFileName + "' has been created");
                 }
 
-                // The image folder, without backslashes, and the file name are written back into
-                // the member record for later steps.
-                memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.Trim('\\');
+                // The image folder, without its trailing backslash, and the file name are written
+                // back into the member record for later steps.
+                memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.TrimEnd('\\');
                 memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.NAME).StringValue = _imageFileName;
             }
             catch (Exception exc)

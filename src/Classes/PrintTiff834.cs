@@ -131,7 +131,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     }
                 }
 
-                memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.Trim('\\');
+                memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.TrimEnd('\\');
                 memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.NAME).StringValue = _imageFileName;
             }
             catch (Exception exc)
