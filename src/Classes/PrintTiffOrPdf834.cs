@@ -142,7 +142,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
         /// <summary>
         /// With no argument the name comes from _shortFileName in the current output folder. A full
-        /// path instead resets _outputDir to that path's folder, without a trailing backslash.
+        /// path instead resets _outputDir to that path's folder, with its trailing backslash.
         /// </summary>
         protected string GenerateImageFileName(string strFileName = "")
         {
@@ -187,7 +187,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 var xi = strFileName.LastIndexOf('\\');
                 // Fails if the path has no backslash, because Substring is then called with a
                 // length of -1.
-                _outputDir = strFileName.Substring(0, xi);
+                _outputDir = strFileName.Substring(0, xi) + "\\";
                 strFileName = strFileName.Substring(xi + 1);
 
                 var iPoint = strFileName.LastIndexOf('.');
