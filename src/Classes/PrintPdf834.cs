@@ -79,6 +79,11 @@ namespace HIPAAEnrollmentMaster.Classes
             }
             catch (Exception exc)
             {
+                // A per-member document that could not be saved is released here.
+                if (!OneFile)
+                {
+                    _pdfFDocument?.Dispose();
+                }
                 Log834.GetLog().ErrorMessage(exc);
                 return false;
             }
