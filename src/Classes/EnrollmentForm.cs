@@ -765,9 +765,7 @@ namespace HIPAAEnrollmentMaster.Classes
 			for (int i = 1; i <= quantity; i++)
 			{
 				DrawBoxWithHeaderOnTop(136, "Employer Name", memberItem.Value(101, i).StringValue.Replace(Unidata.SVM, " "));
-				// The ID qualifier is always read from the first value of field 102, while the
-				// name and ID number come from entity i.
-				DrawBoxWithHeaderOnTop(54, "Employer " + GetID(memberItem.Value(102, 1).StringValue), memberItem.Value(103, i).StringValue);
+				DrawBoxWithHeaderOnTop(54, "Employer " + GetID(memberItem.Value(102, i).StringValue), memberItem.Value(103, i).StringValue);
 
 				NextRow();
 				DrawPERwithContact(memberItem, memberItem.Value(110, i).StringValue, 108, 109, i);
@@ -1151,8 +1149,8 @@ namespace HIPAAEnrollmentMaster.Classes
 		}
 
 		/// <summary>
-		/// Header height = ceil(boxes / 5) rows of 7, plus 4.5 per identification card. Seven boxes
-		/// and one card give 2*7 + 4.5 = 18.5. The first row of three fixed boxes is not included.
+		/// Header height = the first row of three fixed boxes and ceil(boxes / 5) rows of 7, plus
+		/// 4.5 per identification card. Seven boxes and one card give 3*7 + 4.5 = 25.5.
 		/// </summary>
 		private static float CountHeightInCoverageHeader(DynamicArray memberItem, int X)
 		{
@@ -1162,7 +1160,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
 			// Divides by 5d so that Ceiling sees a fraction. Integer division would drop a partly
 			// filled row.
-			int rows = (int)Math.Ceiling(boxes / 5d);
+			int rows = 1 + (int)Math.Ceiling(boxes / 5d);
 			return _rowHeight * rows + memberItem.Value(206, X).count * _lineHeight;
 		}
 
@@ -1237,8 +1235,7 @@ namespace HIPAAEnrollmentMaster.Classes
 					DrawBoxWithHeaderOnTop(50, DictionariesMethods.RefLookUpInDict(Dictionaries834.LocationQualifier, memberItem.SubValue(237, X, i).StringValue),
 						memberItem.SubValue(238, X, i).StringValue);
 					DrawBoxWithHeaderOnTop(12, "Country", memberItem.SubValue(236, X, i).StringValue);
-					// Both Country and Subdivision read from value 236.
-					DrawBoxWithHeaderOnTop(15, "Subdivision", memberItem.SubValue(236, X, i).StringValue);
+					DrawBoxWithHeaderOnTop(15, "Subdivision", memberItem.SubValue(239, X, i).StringValue);
 					NextTableRow(rowStart);
 				}
 
@@ -1420,10 +1417,10 @@ namespace HIPAAEnrollmentMaster.Classes
 
 			if (currentReporting == 1)
 			{
-				// The first check covers the 4-high label plus one row (11). It adds a row when
-				// the first entry has more than two references.
+				// The first check covers the 4-high label plus the rows of the first entry, one
+				// row for one reference and a row more for each further four.
 				int firstRefCount = memberItem.Value(187, 1).count;
-				if (CheckForNewPage(11 + (firstRefCount > 2 ? 7 : 0)))
+				if (CheckForNewPage(4 + _rowHeight * (1 + (int)Math.Ceiling((firstRefCount - 1) / 4f))))
 					return false;
 
 				DrawHeaderLabel("Reporting Categories Information");
@@ -1459,7 +1456,7 @@ namespace HIPAAEnrollmentMaster.Classes
 					memberItem.SubValue(188, i, 1).StringValue, singleLine);
 
 				// Moves past the second half of a double-height first row.
-				if (memberItem.SubValue(188, i, 1).StringValue.Length >= 21)
+				if (memberItem.SubValue(188, i, 1).StringValue.Length > 21)
 					_currentYPos += _rowHeight;
 
 				NextTableRow(tableStart);
