@@ -91,6 +91,43 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Contains("(Enrollment Record)", File.ReadAllText(file));
         }
 
+        /// <summary>
+        /// One PDF per input file: a file without members gives no PDF and no error.
+        /// </summary>
+        [Fact]
+        public void OneFilePdfOfAFileWithoutMembersEndsWithoutError()
+        {
+            string input = Path.Combine(TestEnvironment.NewFolder("in"), "empty.834");
+            File.WriteAllText(input, "ISA*00*          *00*          *ZZ*SPONSOR01      *ZZ*PAYER01        *240115*1230*^*00501*000000101*0*T*:~"
+                + "GS*BE*SPONSOR01*PAYER01*20240115*1230*101*X*005010X220A1~GE*0*101~IEA*1*000000101~");
+            string images = ImageSettings("PDF", false);
+            LogUtil.NewLogItem();
+
+            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            Assert.Empty(Directory.GetFileSystemEntries(images));
+        }
+
+        /// <summary>
+        /// A member whose image cannot be written (a folder holds its name) ends the image output
+        /// for the rest of the run, as a failed output does: the next member is not tried.
+        /// </summary>
+        [Fact]
+        public void AnImageThatCannotBeWrittenEndsTheImageOutput()
+        {
+            string input = TestEnvironment.CopyOfDataFile("sample.834");
+            string images = ImageSettings("TIFF", true);
+            Directory.CreateDirectory(Path.Combine(images, "sample.tif"));
+            LogUtil.NewLogItem();
+
+            TestEnvironment.RunCommandLine(input + ",I", ImagesLicensed);
+
+            string log = Log834.GetLog().ItemLogStringValue();
+            Assert.Single(log.Split('\n'), l => l.Contains("Can't create file sample.tif"));
+            Assert.Equal(new[] { "sample.tif" }, Directory.GetFileSystemEntries(images).Select(Path.GetFileName));
+        }
+
         [Fact]
         public void LetterIWritesOneMultiPageTiffPerInputFile()
         {
@@ -163,6 +200,29 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Equal(expected, member.Value(13, 1).StringValue);
             Assert.Equal("members.pdf", member.Value(13, 2).StringValue);
             Assert.True(File.Exists(Path.Combine(expected.Replace('\\', Path.DirectorySeparatorChar), "members.pdf")));
+        }
+
+        /// <summary>
+        /// An image folder that starts with backslashes, as a network share does, is kept whole
+        /// in the member record.
+        /// </summary>
+        [Theory]
+        [InlineData("PDF", "members.pdf")]
+        [InlineData("TIFF", "members.tif")]
+        public void ShareImageFolderIsKeptWholeInTheRecord(string format, string file)
+        {
+            string share = "\\" + ImageSettings(format, true).Replace('/', '\\');
+            Registry834.GetRegistryWrapper()["ImageFiles"] = share;
+            DynamicArray member = new DynamicArray();
+            member.Field(21).StringValue = "0001";
+
+            Print834 printer = new Print834 { ShortFileName = "members.834" };
+            Assert.True(printer.SetTypeOfPrinting(needToCreateImage: true));
+            Assert.True(printer.Print(member, 1, "834"));
+            printer.Finish();
+
+            Assert.Equal(share, member.Value(13, 1).StringValue);
+            Assert.Equal(file, member.Value(13, 2).StringValue);
         }
 
         /// <summary>

@@ -72,13 +72,18 @@ namespace HIPAAEnrollmentMaster.Classes
                     Log834.GetLog().LogEvent("\tThe file '" + _outputDir + _imageFileName + "' has been created");
                 }
 
-                // The image folder, without backslashes, and the file name are written back into
-                // the member record for later steps.
-                memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.Trim('\\');
+                // The image folder, without its trailing backslash, and the file name are written
+                // back into the member record for later steps.
+                memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.PATH).StringValue = _outputDir.TrimEnd('\\');
                 memberItem.Value((int)EnrollmentDetail.IMAGE, (int)GenericImageElements.NAME).StringValue = _imageFileName;
             }
             catch (Exception exc)
             {
+                // A per-member document that could not be saved is released here.
+                if (!OneFile)
+                {
+                    _pdfFDocument?.Dispose();
+                }
                 Log834.GetLog().ErrorMessage(exc);
                 return false;
             }
@@ -108,7 +113,8 @@ namespace HIPAAEnrollmentMaster.Classes
 
         public override void Finish()
         {
-            if (OneFile)
+            // A run that printed no member has no document, and no file is written.
+            if (OneFile && _pdfFDocument != null)
             {
                 _pdfFDocument.Options.CompressContentStreams = _useCompression;
                 _pdfFDocument.Save(_outputDir + _imageFileName);
