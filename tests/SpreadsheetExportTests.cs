@@ -161,6 +161,24 @@ namespace HIPAAEnrollmentMaster.Tests
         }
 
         [Fact]
+        public void AFieldNamedTwiceStopsTheExportWithAnErrorAndNoFile()
+        {
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            foreach (string[] run in new[] { new[] { "xlsx", "EnrollmentFieldsExport", "Member\\MemberLastName" }, new[] { "xlsx", "EnrollmentDetailFieldsExport", "Coverage\\Description" },
+                new[] { "xlsx", "EnrollmentReportingCategoryFieldsExport", "Category\\Name" }, new[] { "csv", "EnrollmentFieldsExport", "Member\\MemberLastName" } })
+            {
+                string output = UseExport(run[0]);
+                reg[run[1]] += FM + "Again" + FM + run[2];
+
+                string log = Run("E");
+
+                Assert.Contains("Error: ", log);
+                Assert.DoesNotContain("has been created", log);
+                Assert.Empty(Directory.GetFiles(output));
+            }
+        }
+
+        [Fact]
         public void MissingFolderOrFieldsStopTheExportAndAFileWithoutMembersGivesAnEmptyOne()
         {
             Registry834 reg = Registry834.GetRegistryWrapper();

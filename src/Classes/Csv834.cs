@@ -41,8 +41,12 @@ namespace HIPAAEnrollmentMaster.Classes
             lstReportingCategory = new List<CsvMappingClass>();
         }
 
+        /// <summary>
+        /// Drops the text, so a Save after a failed WriteLine writes no file.
+        /// </summary>
         public override void Close()
         {
+            sb = null;
         }
 
 

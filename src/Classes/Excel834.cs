@@ -308,7 +308,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                         // The field name maps to its column so row writers can find it.
                         // Dictionary.Add throws on a duplicate name, and the catch at the end of
-                        // this method then stops the whole table.
+                        // this method passes the error on to WriteLine.
                         _dictHeaderFields.Add(sentences1[1], column);
 
                         if (dict.ContainsKey(sentences1[1]))
@@ -368,6 +368,7 @@ namespace HIPAAEnrollmentMaster.Classes
             }
             catch(Exception)
             {
+                throw;
             }            
         }
 
@@ -503,6 +504,7 @@ namespace HIPAAEnrollmentMaster.Classes
             }
             catch
             {
+                throw;
             }
         }
 
@@ -635,6 +637,7 @@ namespace HIPAAEnrollmentMaster.Classes
             }
             catch
             {
+                throw;
             }
         }
         /// <summary>
