@@ -161,6 +161,48 @@ namespace HIPAAEnrollmentMaster.Tests
         }
 
         [Fact]
+        public void AFieldListLeftEmptyGivesSectionsWithOnlyTheIdColumnAndTheOthersInFull()
+        {
+            string output = UseExport("ods");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            reg["EnrollmentFieldsExport"] = "";
+            reg["EnrollmentReportingCategoryFieldsExport"] = "";
+
+            string log = Run("E");
+
+            Assert.Contains("sample.ods' has been created", log);
+            List<string[]> rows;
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(output, "sample.ods")))
+            {
+                XNamespace table = "urn:oasis:names:tc:opendocument:xmlns:table:1.0";
+                rows = XDocument.Load(zip.GetEntry("content.xml").Open()).Descendants(table + "table-row")
+                    .Select(r => r.Elements().Where(c => c.Name.LocalName.EndsWith("table-cell")).Select(c => string.Join("\n", c.Elements().Select(p => p.Value))).ToArray())
+                    .ToList();
+            }
+            int enrollment = rows.FindIndex(r => r[0] == "Enrollment Master");
+            Assert.Equal(new[] { new[] { "Id" }, new[] { "1" }, new[] { "2" } }, rows.Skip(enrollment + 2).Take(3));
+            AssertColumns(rows.Skip(rows.FindIndex(r => r[0] == "Benefit") + 2), new[] { "Id", "Enrollment Id", "Plan" },
+                new[] { "1", "1", "PPO PLAN" }, new[] { "2", "1", "DENTAL PLAN" }, new[] { "3", "2", "PPO PLAN" }, new[] { "4", "2", "DENTAL PLAN" });
+            Assert.Equal(new[] { new[] { "Id" }, new[] { "1" } }, rows.Skip(rows.FindIndex(r => r[0] == "Reporting Category") + 2).Take(2));
+
+            output = UseExport("csv");
+            reg["EnrollmentFieldsExport"] = "";
+            Run("E");
+            string[] lines = File.ReadAllLines(Path.Combine(output, "sample.csv"));
+            Assert.Equal(new[] { "Enrollment", "Id,", "1,", "2,", "", "Benefit" }, lines.Skip(1).Take(6));
+            Assert.StartsWith("1,1,021,HLT,PPO PLAN,", lines[8]);
+
+            output = UseExport("csv");
+            reg["EnrollmentDetailFieldsExport"] = "";
+            Run("E");
+            lines = File.ReadAllLines(Path.Combine(output, "sample.csv"));
+            int benefit = Array.IndexOf(lines, "Benefit");
+            Assert.Contains(",SMITH,JOHN,", lines[benefit - 3]);
+            Assert.Equal(new[] { "Id,", "1,", "2,", "3,", "4,", "", "Reporting category" }, lines.Skip(benefit + 1).Take(7));
+            Assert.Equal("1,1,PLAN YEAR,17,2024,01/01/2024,,", lines[benefit + 9]);
+        }
+
+        [Fact]
         public void AFieldNamedTwiceStopsTheExportWithAnErrorAndNoFile()
         {
             Registry834 reg = Registry834.GetRegistryWrapper();

@@ -104,17 +104,14 @@ namespace HIPAAEnrollmentMaster.Classes
         /// <summary>
         /// Writes all three sections in order: enrollment, benefit, then reporting category. Each
         /// section has a title line, a heading line built from its configured field list, and then
-        /// rows. If no enrollment fields are configured, nothing at all is written.
+        /// rows. A field list that is not configured gives a section with only the Id column.
         /// </summary>
         private void EnrollmentHeader(List<DynamicArray> lstitem)
         {
             RowNumer = 0;
-            // Only the enrollment list is checked here. The benefit and reporting category lists
-            // are read below without a null check.
-            if (EnrollmentNodesFields == null || EnrollmentNodesFields.Count() == 0)
-            {
-                return;
-            }
+            EnrollmentNodesFields = EnrollmentNodesFields ?? new DynamicArray();
+            BenifitNodesFields = BenifitNodesFields ?? new DynamicArray();
+            ReportingCategoryNodesField = ReportingCategoryNodesField ?? new DynamicArray();
             sb.Append(Environment.NewLine);
             sb.Append("Enrollment");
             sb.Append(Environment.NewLine);

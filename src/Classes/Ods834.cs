@@ -65,12 +65,11 @@ namespace HIPAAEnrollmentMaster.Classes
         /// </summary>
         private void WriteHeader(DynamicArray item)
         {
-            // Returns before the benefit and reporting category maps are built as well, so later
-            // steps that use those maps fail when no enrollment fields are configured.
-            if (EnrollmentNodesFields == null || EnrollmentNodesFields.Count() == 0)
-            {
-                return;
-            }
+            // A field list that is not configured gives a section with only the Id column, so the
+            // maps and row buffers of all three sections are still built.
+            EnrollmentNodesFields = EnrollmentNodesFields ?? new DynamicArray();
+            BenifitNodesFields = BenifitNodesFields ?? new DynamicArray();
+            ReportingCategoryNodesField = ReportingCategoryNodesField ?? new DynamicArray();
             // y is the next column index, since column 0 is "Id". num2 marks the column where the
             // current group started.
             var y = 1;
