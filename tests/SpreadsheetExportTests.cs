@@ -136,14 +136,20 @@ namespace HIPAAEnrollmentMaster.Tests
             Registry834 reg = Registry834.GetRegistryWrapper();
             reg["ExcelHeaderFields"] = string.Join(FM, "FileDate" + VM + "File Date", "PolicyNumber", "NumberOfRecords" + VM + "Records", "FileName");
             reg["ExcelTableFields"] = string.Join(FM, "Member Name" + VM + "Member", "Member Name\\MemberLastName" + VM + "Last Name",
-                "Member Name\\MemberFirstName", "Coverage", "Coverage\\CoverageDescription" + VM + "Plans");
+                "Member Name\\MemberFirstName", "Coverage", "Coverage\\CoverageDescription" + VM + "Plans", "Coverage\\COB_Begin");
+            // The first member's first coverage has an amount and other insurance that begins on
+            // 03/01/2023.
+            List<string> segments = File.ReadAllLines(TestEnvironment.DataFile("sample.834")).ToList();
+            segments.InsertRange(segments.IndexOf("DTP*348*D8*20240201~") + 1, new[] { "AMT*P3*125~", "COB*P*POL9*1~", "DTP*344*D8*20230301~" });
+            string input = Path.Combine(TestEnvironment.NewFolder("in"), "sample.834");
+            File.WriteAllLines(input, segments.Select(l => l.Replace("SE*35*", "SE*38*")));
             // The template is looked for in the program's folder, which under the test runner is
             // the test host's; the shipped copy is put there for the run.
             string template = Path.Combine(Application.StartupPath, "Template.xls");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template.xls"), template, true);
             try
             {
-                Run("E");
+                Run("E", input);
             }
             finally
             {
@@ -155,8 +161,8 @@ namespace HIPAAEnrollmentMaster.Tests
                 List<string[]> rows = Rows(package.Workbook.Worksheets.Single());
                 AssertColumns(rows, new[] { "File Date", "PolicyNumber", "Records", "FileName" }, new[] { "01/15/2024", "POLICY123", "2", "sample.834" });
                 Assert.Equal(new[] { "Member", "", "Coverage" }, rows[3].Take(3));
-                AssertColumns(rows.Skip(4), new[] { "Last Name", "MemberFirstName", "Plans" },
-                    new[] { "SMITH", "JOHN", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN" }, new[] { "SMITH", "JANE", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN" });
+                AssertColumns(rows.Skip(4), new[] { "Last Name", "MemberFirstName", "Plans", "COB_Begin" },
+                    new[] { "SMITH", "JOHN", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN", "03/01/2023" }, new[] { "SMITH", "JANE", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN", "" });
             }
         }
 

@@ -539,9 +539,7 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
                     innerResultsString[20] += res1 + memberItem.SubValue(252, i, 1).StringValue;
                     innerResultsString[25] += res1 + DictionariesMethods.RefLookUpInDict(Dictionaries834.COBCode, memberItem.SubValue(253, i, 1).StringValue);
                     innerResultsString[21] += res1 + memberItem.TextValue(266, i, 1, 1).StringValue;//COBSSN
-                    // nn here still holds the position found by the last successful Locate in this
-                    // coverage, or a value left over from an earlier coverage.
-                    innerResultsString[22] += res1 + memberItem.Oconv("D4/", 272, i, 1, nn);
+                    innerResultsString[22] += res1 + memberItem.Oconv("D4/", 272, i, 1);
                     innerResultsString[23] += res1 + memberItem.Oconv("D4/", 273, i, 1);
 
                 }
