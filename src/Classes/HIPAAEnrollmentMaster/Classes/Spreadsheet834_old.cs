@@ -67,7 +67,7 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
                 { "SubscriberSSN", 14f * koef},
                 { "CommunicationNumber1", 14f * koef },
                 { "CommunicationNumber2", 14f * koef },
-                { "CommunicationNumber23", 30f * koef},
+                { "CommunicationNumber3", 30f * koef},
                 { "MemberAddress1", 45f * koef},
                 { "MemberAddress2", 45f * koef},
                 { "MemberCity", 40f * koef},
