@@ -136,14 +136,20 @@ namespace HIPAAEnrollmentMaster.Tests
             Registry834 reg = Registry834.GetRegistryWrapper();
             reg["ExcelHeaderFields"] = string.Join(FM, "FileDate" + VM + "File Date", "PolicyNumber", "NumberOfRecords" + VM + "Records", "FileName");
             reg["ExcelTableFields"] = string.Join(FM, "Member Name" + VM + "Member", "Member Name\\MemberLastName" + VM + "Last Name",
-                "Member Name\\MemberFirstName", "Coverage", "Coverage\\CoverageDescription" + VM + "Plans");
+                "Member Name\\MemberFirstName", "Coverage", "Coverage\\CoverageDescription" + VM + "Plans", "Coverage\\COB_Begin");
+            // The first member's first coverage has an amount and other insurance that begins on
+            // 03/01/2023.
+            List<string> segments = File.ReadAllLines(TestEnvironment.DataFile("sample.834")).ToList();
+            segments.InsertRange(segments.IndexOf("DTP*348*D8*20240201~") + 1, new[] { "AMT*P3*125~", "COB*P*POL9*1~", "DTP*344*D8*20230301~" });
+            string input = Path.Combine(TestEnvironment.NewFolder("in"), "sample.834");
+            File.WriteAllLines(input, segments.Select(l => l.Replace("SE*35*", "SE*38*")));
             // The template is looked for in the program's folder, which under the test runner is
             // the test host's; the shipped copy is put there for the run.
             string template = Path.Combine(Application.StartupPath, "Template.xls");
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Template.xls"), template, true);
             try
             {
-                Run("E");
+                Run("E", input);
             }
             finally
             {
@@ -155,8 +161,68 @@ namespace HIPAAEnrollmentMaster.Tests
                 List<string[]> rows = Rows(package.Workbook.Worksheets.Single());
                 AssertColumns(rows, new[] { "File Date", "PolicyNumber", "Records", "FileName" }, new[] { "01/15/2024", "POLICY123", "2", "sample.834" });
                 Assert.Equal(new[] { "Member", "", "Coverage" }, rows[3].Take(3));
-                AssertColumns(rows.Skip(4), new[] { "Last Name", "MemberFirstName", "Plans" },
-                    new[] { "SMITH", "JOHN", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN" }, new[] { "SMITH", "JANE", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN" });
+                AssertColumns(rows.Skip(4), new[] { "Last Name", "MemberFirstName", "Plans", "COB_Begin" },
+                    new[] { "SMITH", "JOHN", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN", "03/01/2023" }, new[] { "SMITH", "JANE", "PPO PLAN" + Environment.NewLine + "DENTAL PLAN", "" });
+            }
+        }
+
+        [Fact]
+        public void AFieldListLeftEmptyGivesSectionsWithOnlyTheIdColumnAndTheOthersInFull()
+        {
+            string output = UseExport("ods");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            reg["EnrollmentFieldsExport"] = "";
+            reg["EnrollmentReportingCategoryFieldsExport"] = "";
+
+            string log = Run("E");
+
+            Assert.Contains("sample.ods' has been created", log);
+            List<string[]> rows;
+            using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(output, "sample.ods")))
+            {
+                XNamespace table = "urn:oasis:names:tc:opendocument:xmlns:table:1.0";
+                rows = XDocument.Load(zip.GetEntry("content.xml").Open()).Descendants(table + "table-row")
+                    .Select(r => r.Elements().Where(c => c.Name.LocalName.EndsWith("table-cell")).Select(c => string.Join("\n", c.Elements().Select(p => p.Value))).ToArray())
+                    .ToList();
+            }
+            int enrollment = rows.FindIndex(r => r[0] == "Enrollment Master");
+            Assert.Equal(new[] { new[] { "Id" }, new[] { "1" }, new[] { "2" } }, rows.Skip(enrollment + 2).Take(3));
+            AssertColumns(rows.Skip(rows.FindIndex(r => r[0] == "Benefit") + 2), new[] { "Id", "Enrollment Id", "Plan" },
+                new[] { "1", "1", "PPO PLAN" }, new[] { "2", "1", "DENTAL PLAN" }, new[] { "3", "2", "PPO PLAN" }, new[] { "4", "2", "DENTAL PLAN" });
+            Assert.Equal(new[] { new[] { "Id" }, new[] { "1" } }, rows.Skip(rows.FindIndex(r => r[0] == "Reporting Category") + 2).Take(2));
+
+            output = UseExport("csv");
+            reg["EnrollmentFieldsExport"] = "";
+            Run("E");
+            string[] lines = File.ReadAllLines(Path.Combine(output, "sample.csv"));
+            Assert.Equal(new[] { "Enrollment", "Id,", "1,", "2,", "", "Benefit" }, lines.Skip(1).Take(6));
+            Assert.StartsWith("1,1,021,HLT,PPO PLAN,", lines[8]);
+
+            output = UseExport("csv");
+            reg["EnrollmentDetailFieldsExport"] = "";
+            Run("E");
+            lines = File.ReadAllLines(Path.Combine(output, "sample.csv"));
+            int benefit = Array.IndexOf(lines, "Benefit");
+            Assert.Contains(",SMITH,JOHN,", lines[benefit - 3]);
+            Assert.Equal(new[] { "Id,", "1,", "2,", "3,", "4,", "", "Reporting category" }, lines.Skip(benefit + 1).Take(7));
+            Assert.Equal("1,1,PLAN YEAR,17,2024,01/01/2024,,", lines[benefit + 9]);
+        }
+
+        [Fact]
+        public void AFieldNamedTwiceStopsTheExportWithAnErrorAndNoFile()
+        {
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            foreach (string[] run in new[] { new[] { "xlsx", "EnrollmentFieldsExport", "Member\\MemberLastName" }, new[] { "xlsx", "EnrollmentDetailFieldsExport", "Coverage\\Description" },
+                new[] { "xlsx", "EnrollmentReportingCategoryFieldsExport", "Category\\Name" }, new[] { "csv", "EnrollmentFieldsExport", "Member\\MemberLastName" } })
+            {
+                string output = UseExport(run[0]);
+                reg[run[1]] += FM + "Again" + FM + run[2];
+
+                string log = Run("E");
+
+                Assert.Contains("Error: ", log);
+                Assert.DoesNotContain("has been created", log);
+                Assert.Empty(Directory.GetFiles(output));
             }
         }
 
