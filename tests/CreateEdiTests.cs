@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
@@ -133,6 +135,43 @@ namespace HIPAAEnrollmentMaster.Tests
             }
         }
 
+        [Fact]
+        public void RecordsLeftOutByTheComplianceCheckLeaveTheCountsOfTheWrittenSetsRight()
+        {
+            ExportSample();
+            for (int i = 0; i < 2; i++)
+            {
+                TestEnvironment.RunCommandLine(TestEnvironment.CopyOfDataFile("sample.834") + ",X", new ProgramLicense { DatabaseIsLicensed = true });
+            }
+            // Records 1, 3 and 5 are the subscriber, 2, 4 and 6 the dependent; each pair has a
+            // sponsor of its own. Those without a subscriber number fail the check: each set
+            // starts with one, and the last set has no other.
+            _database.Execute("UPDATE EDI_Enrollment SET SponsorID = CASE WHEN ID > 4 THEN '300000000' WHEN ID > 2 THEN '200000000' ELSE SponsorID END");
+            _database.Execute("UPDATE EDI_Enrollment SET SubscriberNumber = NULL WHERE ID IN (1, 3, 5, 6)");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string exchange = TestEnvironment.NewFolder("exchange");
+            File.WriteAllLines(Path.Combine(exchange, "Settings.txt"), new[] { "CheckOutgoingFiles=Yes", "HaltOutgoingFiles=Yes" });
+            string outbox = TestEnvironment.NewFolder("outbox");
+            reg["OutboxDir"] = outbox;
+            reg["EdiExchangeDir"] = exchange;
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+            }
+            finally
+            {
+                reg["EdiExchangeDir"] = null;
+            }
+
+            Assert.Contains("Number of rejected records: 4", Log834.GetLog().ItemLogStringValue());
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Equal(2, segments.Count(s => s.StartsWith("ST*")));
+            AssertEachSetIsCounted(segments);
+            Assert.Equal("GE*2", string.Join("*", segments[segments.Count - 2].Split('*').Take(2)));
+            Assert.Equal(2, segments.Count(s => s.StartsWith("INS*N*")));
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.
@@ -159,6 +198,33 @@ namespace HIPAAEnrollmentMaster.Tests
             reader.ClaimIsReady += (sender, e) => members.Add(reader.mitemMember.StringValue.Split((char)254));
             reader.Parse(file);
             return members;
+        }
+
+        /// <summary>
+        /// The segments of an 834 file as written, without their terminators.
+        /// </summary>
+        private static List<string> Segments(string file)
+        {
+            return File.ReadAllText(file).Split('~').Select(s => s.Trim()).Where(s => s != "").ToList();
+        }
+
+        /// <summary>
+        /// Each SE01 is the number of segments of its own transaction set, ST and SE included.
+        /// </summary>
+        private static void AssertEachSetIsCounted(List<string> segments)
+        {
+            int start = 0;
+            for (int i = 0; i < segments.Count; i++)
+            {
+                if (segments[i].StartsWith("ST*"))
+                {
+                    start = i;
+                }
+                else if (segments[i].StartsWith("SE*"))
+                {
+                    Assert.Equal((i - start + 1).ToString(), segments[i].Split('*')[1]);
+                }
+            }
         }
 
         private static IEnumerable<string> Comparable(string[] member)

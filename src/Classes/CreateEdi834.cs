@@ -233,9 +233,10 @@ namespace HIPAAEnrollmentMaster.Classes
                                     _log.LogEvent("\tRecord is not included in outgoing file.");
                                     lBadRecord = true;
                                     // Rewinds the segment counter to its value after the last
-                                    // accepted record. The rejected record's segments are then
-                                    // left out of the SE count, and the next record continues from
-                                    // there.
+                                    // accepted record of this set, or after its 1000 loop when
+                                    // none was accepted yet. The rejected record's segments are
+                                    // then left out of the SE count, and the next record continues
+                                    // from there.
                                     mlngSegmentCounter = _lastGoodEnrollment.SegmentCount;
                                     _log.LogEvent("");
                                     LocalAbort++;
@@ -606,8 +607,9 @@ namespace HIPAAEnrollmentMaster.Classes
         }
 
         /// <summary>
-        /// Closes the open transaction set and moves it into the interchange. The quantity totals
-        /// are reset whether or not anything was written, so each ST counts only its own members.
+        /// Closes the open transaction set and moves it into the interchange, or gives back the ST
+        /// number of a set that has nothing to write. The quantity totals are reset whether or not
+        /// anything was written, so each ST counts only its own members.
         /// </summary>
         private void AddTransactionSet()
         {
@@ -629,6 +631,14 @@ namespace HIPAAEnrollmentMaster.Classes
                 // object and skip it.
                 PrependLoop(_ediHeader);
                 InterChange.Append(TransactionSet);
+            }
+            else if (!_loop1000.IsInResult && _loop1000.SegmentCount > 0)
+            {
+                // Every record of this set was rejected, so the set is not written. Its ST number
+                // is given back here, before the group's GE counts it, and not again in Loop_1000.
+                TransactionSetCount -= 1;
+                _STCountInGroup -= 1;
+                _loop1000.SegmentCount = 0;
             }
             TransactionSet = new StringBuilder();
             _memberTotal = 0;
@@ -742,9 +752,9 @@ namespace HIPAAEnrollmentMaster.Classes
         /// </summary>
         private void Loop_1000()
         {
-            // The previous 1000 loop was built but never written, for example because every record
-            // under it was rejected. Its ST number is given back so control numbers stay
-            // consecutive.
+            // The previous 1000 loop was built but never written, and its set was not closed
+            // through AddTransactionSet, which gives the number back itself. Its ST number is
+            // given back so control numbers stay consecutive.
             if (_loop1000 != null && !_loop1000.IsInResult && _loop1000.SegmentCount > 0)
             {
                 TransactionSetCount -= 1;
@@ -762,6 +772,8 @@ namespace HIPAAEnrollmentMaster.Classes
             // Valid only because ST_834 reset the counter at the start of this method. For
             // example, ST, BGN, REF, one DTP, N1 P5, N1 IN, one N1 BO and one ACT give 8.
             _loop1000.SegmentCount = mlngSegmentCounter;
+            // A new set has no accepted record yet, so a rejected one rolls back to its 1000 loop.
+            _lastGoodEnrollment.SegmentCount = mlngSegmentCounter;
         }
 
         private void Loop_1000C()  
