@@ -172,6 +172,32 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Equal(2, segments.Count(s => s.StartsWith("INS*N*")));
         }
 
+        [Fact]
+        public void EachFunctionalGroupOfAGroupedFileClosesWithItsOwnControlNumber()
+        {
+            ExportSample();
+            _database.Execute("UPDATE EDI_Enrollment SET ReceiversApplicationCode = 'OTHERAPP', AppRecieverCode = 'OTHERAPP' WHERE ID = 2");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string outbox = TestEnvironment.NewFolder("outbox");
+            reg["OutboxDir"] = outbox;
+            reg["GroupByGS03"] = "True";
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+            }
+            finally
+            {
+                reg["GroupByGS03"] = null;
+            }
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            List<string[]> segments = Segments(Path.Combine(outbox, "members.834")).Select(s => s.Split('*')).ToList();
+            List<string> groups = segments.Where(s => s[0] == "GS").Select(s => s[6]).ToList();
+            Assert.Equal(2, groups.Count);
+            Assert.Equal(groups, segments.Where(s => s[0] == "GE").Select(s => s[2]));
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.

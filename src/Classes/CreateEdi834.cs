@@ -700,13 +700,15 @@ namespace HIPAAEnrollmentMaster.Classes
         }
 
         /// <summary>
-        /// Rebuilds GS with a new group control number in element 6. Element 2 takes Value(14,2)
+        /// Rebuilds GS with a new group control number in element 6: the last 9 digits of a tick
+        /// id without leading zeros, as GE02 sends it. Element 2 takes Value(14,2)
         /// and element 3 takes Value(14,1), and each keeps its existing value when the record's
         /// value is empty.
         /// </summary>
         private void Rework_GS_Segment()
         {
             GroupID = CreateUtil.CreateTickId();
+            if (GroupID.Length > 9) GroupID = GroupID.Substring(GroupID.Length - 9).TrimStart('0');
             string[] sArray = GS_Segment.Split(Convert.ToChar(ES));
             GS_Segment = "";
             for (int i = 0; i <= sArray.Length - 1; i++)
