@@ -921,9 +921,9 @@ namespace HIPAAEnrollmentMaster.Classes
         private void Loop_2310(int bcount)
         {
             int X = 1;
-            for (int j = bcount; j <= Enrollment.Value(225, bcount).count; j++)
+            for (int j = 1; j <= Enrollment.Value(225, bcount).count; j++)
             {
-                _loop2000.StringValue.Append(LX_834(X, bcount));
+                _loop2000.StringValue.Append(LX_834(X, j));
                 _loop2000.StringValue.Append(NM1_834("2310", bcount));
                 _loop2000.StringValue.Append(N3_834("2310", bcount));
                 _loop2000.StringValue.Append(N4_834("2310", bcount));
@@ -1620,8 +1620,8 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             if (string.IsNullOrEmpty(Enrollment.Field(245).StringValue))
                 return string.Empty;
-            // The subvalue is indexed by the benefit number in both positions.
-            return TrimSegment("PRV" + ES + "OT" + ES + "PXC" + ES + Enrollment.SubValue(245, bcount, bcount).StringValue, 2);
+            // The subvalue is indexed by the benefit number and the provider of the current LX.
+            return TrimSegment("PRV" + ES + "OT" + ES + "PXC" + ES + Enrollment.SubValue(245, bcount, mLX_Counter).StringValue, 2);
         }
 
         private string COB_834(int bcount)
