@@ -973,7 +973,7 @@ namespace HIPAAEnrollmentMaster.Classes
             int policyNumberCount = Enrollment.Field(187).count;
             int validationCodeCount = Enrollment.Field(189).count;
             int max = 0;
-            if (supplementalInformationCount > policyNumberCount && supplementalInformationCount > validationCodeCount)
+            if (supplementalInformationCount >= policyNumberCount && supplementalInformationCount >= validationCodeCount)
             {
                 max = supplementalInformationCount;
             }
