@@ -356,7 +356,7 @@ namespace HIPAAEnrollmentMaster.Classes
             FieldInArray("MaintenanceReason", _enrollmentItem.Field(38));
             FieldInArray("BenefitStatus", _enrollmentItem.Field(39));
             FieldInArray("MedicarePlanCode", _enrollmentItem.Value(40, 1));
-            FieldInArray("MedicareEligibilityReason", _enrollmentItem.Value(40, 1));
+            FieldInArray("MedicareEligibilityReason", _enrollmentItem.Value(40, 2));
             FieldInArray("COBRACode", _enrollmentItem.Field(41));
             FieldInArray("EmploymentStatus", _enrollmentItem.Field(42));
             FieldInArray("StudentStatus", _enrollmentItem.Field(43));
