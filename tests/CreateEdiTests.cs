@@ -198,6 +198,31 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Equal(groups, segments.Where(s => s[0] == "GE").Select(s => s[2]));
         }
 
+        [Fact]
+        public void ProvidersMedicareCodesEmployerNamesAndUndatedCategoriesAreWrittenWhole()
+        {
+            ExportSample();
+            _database.Execute("UPDATE EDI_Enrollment SET MedicarePlanCode = 'C', MedicareEligibilityReason = '1', EmployerName = 'ROE', "
+                + "EmployerFirstName = 'ANN', EmployerPrefix = 'DR', EmployerSuffix = 'JR' WHERE ID = 1");
+            _database.Execute("UPDATE EDI_Benefits SET ProviderType = 'P3', ProviderLastName = 'DOE', PCP_TaxInfo = '207Q00000X', "
+                + "Provider2Type = 'P3', Provider2LastName = 'POE', PCP2_TaxInfo = '208D00000X' WHERE EnrollmentID = 1 AND InsuranceLine = 'DEN'");
+            _database.Execute("UPDATE EDI_ReportingCategories SET EffectiveDateStart = NULL, EffectiveDateEnd = NULL");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Contains("INS*Y*18*021*28*A*C:1**FT", segments);
+            Assert.Contains("NM1*36*1*ROE*ANN**DR*JR", segments);
+            Assert.Equal(new[] { "LX*1", "NM1*P3*1*DOE", "PRV*OT*PXC*207Q00000X", "LX*2", "NM1*P3*1*POE", "PRV*OT*PXC*208D00000X" },
+                segments.SkipWhile(s => s != "HD*021**DEN*DENTAL PLAN*FAM").Skip(2).Take(6));
+            Assert.Equal(new[] { "LS*2700", "LX*1", "N1*75*PLAN YEAR", "REF*17*2024", "LE*2700" }, segments.SkipWhile(s => s != "LS*2700").Take(5));
+            AssertEachSetIsCounted(segments);
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.

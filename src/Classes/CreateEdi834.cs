@@ -1338,7 +1338,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     return "NM1" + ES + "31" + ES + "1" + ST;
                 case "2100D":
                     if (Enrollment.SubValue(101, Count, 2).StringValue != "")
-                        result = "NM1" + ES + "36" + ES + "1" + ES + Enrollment.SubValue(101, Count, 1).StringValue + ES + Enrollment.SubValue(101, Count, 2).StringValue + ES + Enrollment.SubValue(101, Count, 3).StringValue + ES + ES + Enrollment.SubValue(101, Count, 4).StringValue + ES;
+                        result = "NM1" + ES + "36" + ES + "1" + ES + Enrollment.SubValue(101, Count, 1).StringValue + ES + Enrollment.SubValue(101, Count, 2).StringValue + ES + Enrollment.SubValue(101, Count, 3).StringValue + ES + Enrollment.SubValue(101, Count, 4).StringValue + ES + Enrollment.SubValue(101, Count, 5).StringValue + ES;
                     else
                         result = "NM1" + ES + "36" + ES + "2" + ES + Enrollment.SubValue(101, Count, 1).StringValue + MES(5);
                     result = result + Enrollment.SubValue(102, Count, 1).StringValue + ES + Enrollment.Value(103, Count).StringValue;
