@@ -986,7 +986,8 @@ namespace HIPAAEnrollmentMaster.Classes
                 max = validationCodeCount;
             }
             if (max == 0) return;
-            // The LS and LE segments also bypass TrimSegment and are counted together below.
+            // The LS and LE segments also bypass TrimSegment and are counted together below; LE is
+            // not written for the 318 version.
             _loop2000.StringValue.Append("LS" + ES + "2700" + ST);
             var entityType = "2750";
             for (int i = 1; i <= max; i++)
@@ -999,7 +1000,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 _loop2000.StringValue.Append(DTP_834(entityType, i));
             }
             if (!Version.Contains("318")) _loop2000.StringValue.Append("LE" + ES + "2700" + ST);
-            mlngSegmentCounter += 2;
+            mlngSegmentCounter += Version.Contains("318") ? 1 : 2;
         }
 
         private string SE_834()
