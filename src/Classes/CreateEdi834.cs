@@ -1217,8 +1217,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     if (Version.Contains("318"))
                     {
                         result = "DMG" + ES + "D8" + ES + DateFormat(Enrollment.Oconv("D4/", 92)) + ES + Enrollment.Field(93).StringValue + ES;
-                        if (!string.IsNullOrEmpty(Enrollment.Field(91).StringValue))
-                            result += Enrollment.Field(91).StringValue + ES;
+                        result += Enrollment.Field(91).StringValue + ES;
                         for (int i = 1; i <= Enrollment.Field(76).count; i++)
                         {
                             result = result + ((i > 1) ? RS : "") + Enrollment.SubValue(90, i, 1).StringValue;
