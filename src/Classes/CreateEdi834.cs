@@ -1218,7 +1218,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         result = "DMG" + ES + "D8" + ES + DateFormat(Enrollment.Oconv("D4/", 92)) + ES + Enrollment.Field(93).StringValue + ES;
                         result += Enrollment.Field(91).StringValue + ES;
-                        for (int i = 1; i <= Enrollment.Field(76).count; i++)
+                        for (int i = 1; i <= Enrollment.Field(90).count; i++)
                         {
                             result = result + ((i > 1) ? RS : "") + Enrollment.SubValue(90, i, 1).StringValue;
                         }
