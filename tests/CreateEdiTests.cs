@@ -223,6 +223,29 @@ namespace HIPAAEnrollmentMaster.Tests
             AssertEachSetIsCounted(segments);
         }
 
+        [Fact]
+        public void A318FileCountsItsSegmentsAndWritesTheBrokerAndTheIncorrectRaces()
+        {
+            ExportSample();
+            Registry834.GetRegistryWrapper()["GS"] = TestEnvironment.AppSetting("GS").Replace("005010X220A1", "005010X318");
+            _database.Execute("UPDATE EDI_Enrollment SET Broker = 'AGENCY', BrokerEntityCode = 'BO', BrokerIDType = '94', BrokerID = 'B123'");
+            _database.Execute("UPDATE EDI_Enrollment SET MemberRace1 = '7', IncorrectBirthday = '05/16/1980', IncorrectSex = 'F', "
+                + "IncorrectMemberRace1 = '7', IncorrectMemberRace2_1 = '8' WHERE ID = 1");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Equal("ST*834*0001*005010X318", segments[2]);
+            Assert.Contains("N1*BO*AGENCY*94*B123", segments);
+            Assert.Contains("DMG*D8*19800516*F**7^8", segments);
+            Assert.Contains("LS*2700", segments);
+            AssertEachSetIsCounted(segments);
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.

@@ -785,7 +785,7 @@ namespace HIPAAEnrollmentMaster.Classes
             for (int i = 1; i <= Enrollment.Field(8).count; i++)
             {
 
-                _loop1000A_C.StringValue.Append(Version.Contains("318") ? N1_834("ACV") : N1_834("BO", i));
+                _loop1000A_C.StringValue.Append(Version.Contains("318") ? N1_834("ACV", i) : N1_834("BO", i));
                 if (!Version.Contains("318")) _loop1000A_C.StringValue.Append(ACT_834(i));
             }
         }
