@@ -246,6 +246,30 @@ namespace HIPAAEnrollmentMaster.Tests
             AssertEachSetIsCounted(segments);
         }
 
+        [Fact]
+        public void ADayFirstMachineCultureKeepsTheMonthAndDayOfTheDates()
+        {
+            ExportSample();
+            _database.Execute("UPDATE EDI_ReportingCategories SET EffectiveDateStart = '02/01/2024'");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Contains("DMG*D8*19800515*M*M", segments);
+            Assert.Equal(new[] { "N1*75*PLAN YEAR", "REF*17*2024", "DTP*007*D8*20240201" }, segments.SkipWhile(s => s != "N1*75*PLAN YEAR").Take(3));
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.

@@ -1870,13 +1870,14 @@ namespace HIPAAEnrollmentMaster.Classes
 
         /// <summary>
         /// Converts a parseable date to CCYYMMDD, so a month/day/year string becomes year, month,
-        /// day with no separators. Unparseable text, including empty text, is returned unchanged.
+        /// day with no separators, whatever the machine's culture. Unparseable text, including
+        /// empty text, is returned unchanged.
         /// </summary>
         private static string DateFormat(string strToConvert)
         {
             string result = strToConvert;
             DateTime date;
-            if (DateTime.TryParse(result, out date))
+            if (DateTime.TryParse(result, StringFunc.EngCulture, System.Globalization.DateTimeStyles.None, out date))
                 result = date.ToString("yyyyMMdd");
             return result;
         }

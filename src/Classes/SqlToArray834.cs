@@ -1155,11 +1155,11 @@ namespace HIPAAEnrollmentMaster.Classes
             dtp = DateTime.MinValue;
             string value;
             // True only when the mapped column holds non-blank text that DateTime.TryParse
-            // accepts. The parse reads the text that FieldInString produced: a DateTime column
-            // arrives as "MM/dd/yyyy" in English culture, with " HH:mm:ss" added when it has a
-            // time part. A missing mapping, a blank column or unparsable text gives false, and dtp
+            // accepts in the English culture. The parse reads the text that FieldInString produced:
+            // a DateTime column arrives as "MM/dd/yyyy" in English culture, with " HH:mm:ss" added
+            // when it has a time part. A missing mapping, a blank column or unparsable text gives false, and dtp
             // is left at DateTime.MinValue.
-            return FieldInString(Database834.mDictCategoriesTable, row, currentField, out value) && DateTime.TryParse(value, out dtp);
+            return FieldInString(Database834.mDictCategoriesTable, row, currentField, out value) && DateTime.TryParse(value, StringFunc.EngCulture, System.Globalization.DateTimeStyles.None, out dtp);
         }
 
         /// <summary>
