@@ -270,6 +270,34 @@ namespace HIPAAEnrollmentMaster.Tests
             Assert.Equal(new[] { "N1*75*PLAN YEAR", "REF*17*2024", "DTP*007*D8*20240201" }, segments.SkipWhile(s => s != "N1*75*PLAN YEAR").Take(3));
         }
 
+        [Fact]
+        public void AnOutboxFileThatCannotBeWrittenIsNotSent()
+        {
+            ExportSample();
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string exchange = TestEnvironment.NewFolder("exchange");
+            Directory.CreateDirectory(Path.Combine(exchange, "Partners"));
+            File.WriteAllLines(Path.Combine(exchange, "Partners", "PAYER01.txt"), new[] { "Status=Approved", "SendMethod=FTP" });
+            // A folder in which no file can be made, not even by an administrator.
+            reg["OutboxDir"] = "/proc";
+            reg["EdiExchangeDir"] = exchange;
+            reg["Tested"] = "Yes";
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,,PAYER01");
+            }
+            finally
+            {
+                reg["OutboxDir"] = null;
+                reg["EdiExchangeDir"] = null;
+                reg["Tested"] = null;
+            }
+
+            Assert.Contains("Error", Log834.GetLog().ItemLogStringValue());
+            Assert.False(Directory.Exists(Path.Combine(exchange, "Outgoing")) && Directory.EnumerateFiles(Path.Combine(exchange, "Outgoing"), "*", SearchOption.AllDirectories).Any());
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.

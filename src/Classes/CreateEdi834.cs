@@ -470,7 +470,8 @@ namespace HIPAAEnrollmentMaster.Classes
         private FileNames.FileNameCreator _fc;
         /// <summary>
         /// The file name comes from FileNameCreator using the outbox directory. A failure to
-        /// produce a name returns false without writing anything.
+        /// produce a name returns false without writing anything, and a failed write returns false
+        /// with no file name.
         /// </summary>
         public bool WriteToDefaultFile(string fileID, string tradingPartnerID, CompanySetup companyItem, TradingPartnerUtility tradingPartner, System.DateTime dateToUse, string frequency, out string resultFileName)
         {
@@ -485,8 +486,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (!_fc.GetDefaultFileName(fileID,
                                         reg.RegistryValue("OutboxDir"), this, companyItem, tradingPartner))
                     return false;
+                if (!WriteToFile(_fc.FileName))
+                    return false;
                 resultFileName = _fc.FileName;
-                WriteToFile(resultFileName);
             }
             catch (Exception ex)
             {
