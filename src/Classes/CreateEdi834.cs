@@ -453,10 +453,10 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (InterChange == null || InterChange.Length == 0)
                     return false;
 
-                StreamWriter outfile = new StreamWriter(FileName, false);
-                outfile.Write(InterChange.ToString());
-                outfile.Close();
-                outfile.Dispose();
+                using (StreamWriter outfile = new StreamWriter(FileName, false))
+                {
+                    outfile.Write(InterChange.ToString());
+                }
                 Log834.GetLog().LogEvent("File is saved: " + FileName);
             }
             catch (Exception ex)
@@ -1804,7 +1804,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         string dateKind = Enrollment.Value(28, i).StringValue;
                         // Only date qualifiers listed for the version are sent in the 1000 DTP.
                         // Other qualifiers in field 28 are skipped.
-                        if (srtDTP.Contains(dateKind))
+                        if (srtDTP.Split(' ').Contains(dateKind))
                         {
                             tstr = "DTP" + ES + dateKind + ES + "D8" + ES + DateFormat(Enrollment.Oconv("D4/", 29, i));
                             result += TrimSegment(tstr, 10);
