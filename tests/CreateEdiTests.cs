@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using HIPAABase.License;
 using HIPAAEnrollmentMaster.Classes;
@@ -133,6 +135,169 @@ namespace HIPAAEnrollmentMaster.Tests
             }
         }
 
+        [Fact]
+        public void RecordsLeftOutByTheComplianceCheckLeaveTheCountsOfTheWrittenSetsRight()
+        {
+            ExportSample();
+            for (int i = 0; i < 2; i++)
+            {
+                TestEnvironment.RunCommandLine(TestEnvironment.CopyOfDataFile("sample.834") + ",X", new ProgramLicense { DatabaseIsLicensed = true });
+            }
+            // Records 1, 3 and 5 are the subscriber, 2, 4 and 6 the dependent; each pair has a
+            // sponsor of its own. Those without a subscriber number fail the check: each set
+            // starts with one, and the last set has no other.
+            _database.Execute("UPDATE EDI_Enrollment SET SponsorID = CASE WHEN ID > 4 THEN '300000000' WHEN ID > 2 THEN '200000000' ELSE SponsorID END");
+            _database.Execute("UPDATE EDI_Enrollment SET SubscriberNumber = NULL WHERE ID IN (1, 3, 5, 6)");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string exchange = TestEnvironment.NewFolder("exchange");
+            File.WriteAllLines(Path.Combine(exchange, "Settings.txt"), new[] { "CheckOutgoingFiles=Yes", "HaltOutgoingFiles=Yes" });
+            string outbox = TestEnvironment.NewFolder("outbox");
+            reg["OutboxDir"] = outbox;
+            reg["EdiExchangeDir"] = exchange;
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+            }
+            finally
+            {
+                reg["EdiExchangeDir"] = null;
+            }
+
+            Assert.Contains("Number of rejected records: 4", Log834.GetLog().ItemLogStringValue());
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Equal(2, segments.Count(s => s.StartsWith("ST*")));
+            AssertEachSetIsCounted(segments);
+            Assert.Equal("GE*2", string.Join("*", segments[segments.Count - 2].Split('*').Take(2)));
+            Assert.Equal(2, segments.Count(s => s.StartsWith("INS*N*")));
+        }
+
+        [Fact]
+        public void EachFunctionalGroupOfAGroupedFileClosesWithItsOwnControlNumber()
+        {
+            ExportSample();
+            _database.Execute("UPDATE EDI_Enrollment SET ReceiversApplicationCode = 'OTHERAPP', AppRecieverCode = 'OTHERAPP' WHERE ID = 2");
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string outbox = TestEnvironment.NewFolder("outbox");
+            reg["OutboxDir"] = outbox;
+            reg["GroupByGS03"] = "True";
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+            }
+            finally
+            {
+                reg["GroupByGS03"] = null;
+            }
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            List<string[]> segments = Segments(Path.Combine(outbox, "members.834")).Select(s => s.Split('*')).ToList();
+            List<string> groups = segments.Where(s => s[0] == "GS").Select(s => s[6]).ToList();
+            Assert.Equal(2, groups.Count);
+            Assert.Equal(groups, segments.Where(s => s[0] == "GE").Select(s => s[2]));
+        }
+
+        [Fact]
+        public void ProvidersMedicareCodesEmployerNamesAndUndatedCategoriesAreWrittenWhole()
+        {
+            ExportSample();
+            _database.Execute("UPDATE EDI_Enrollment SET MedicarePlanCode = 'C', MedicareEligibilityReason = '1', EmployerName = 'ROE', "
+                + "EmployerFirstName = 'ANN', EmployerPrefix = 'DR', EmployerSuffix = 'JR' WHERE ID = 1");
+            _database.Execute("UPDATE EDI_Benefits SET ProviderType = 'P3', ProviderLastName = 'DOE', PCP_TaxInfo = '207Q00000X', "
+                + "Provider2Type = 'P3', Provider2LastName = 'POE', PCP2_TaxInfo = '208D00000X' WHERE EnrollmentID = 1 AND InsuranceLine = 'DEN'");
+            _database.Execute("UPDATE EDI_ReportingCategories SET EffectiveDateStart = NULL, EffectiveDateEnd = NULL");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Contains("INS*Y*18*021*28*A*C:1**FT", segments);
+            Assert.Contains("NM1*36*1*ROE*ANN**DR*JR", segments);
+            Assert.Equal(new[] { "LX*1", "NM1*P3*1*DOE", "PRV*OT*PXC*207Q00000X", "LX*2", "NM1*P3*1*POE", "PRV*OT*PXC*208D00000X" },
+                segments.SkipWhile(s => s != "HD*021**DEN*DENTAL PLAN*FAM").Skip(2).Take(6));
+            Assert.Equal(new[] { "LS*2700", "LX*1", "N1*75*PLAN YEAR", "REF*17*2024", "LE*2700" }, segments.SkipWhile(s => s != "LS*2700").Take(5));
+            AssertEachSetIsCounted(segments);
+        }
+
+        [Fact]
+        public void A318FileCountsItsSegmentsAndWritesTheBrokerAndTheIncorrectRaces()
+        {
+            ExportSample();
+            Registry834.GetRegistryWrapper()["GS"] = TestEnvironment.AppSetting("GS").Replace("005010X220A1", "005010X318");
+            _database.Execute("UPDATE EDI_Enrollment SET Broker = 'AGENCY', BrokerEntityCode = 'BO', BrokerIDType = '94', BrokerID = 'B123'");
+            _database.Execute("UPDATE EDI_Enrollment SET MemberRace1 = '7', IncorrectBirthday = '05/16/1980', IncorrectSex = 'F', "
+                + "IncorrectMemberRace1 = '7', IncorrectMemberRace2_1 = '8' WHERE ID = 1");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+
+            LogUtil.NewLogItem();
+            TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+
+            Assert.DoesNotContain("Error", Log834.GetLog().ItemLogStringValue());
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Equal("ST*834*0001*005010X318", segments[2]);
+            Assert.Contains("N1*BO*AGENCY*94*B123", segments);
+            Assert.Contains("DMG*D8*19800516*F**7^8", segments);
+            Assert.Contains("LS*2700", segments);
+            AssertEachSetIsCounted(segments);
+        }
+
+        [Fact]
+        public void ADayFirstMachineCultureKeepsTheMonthAndDayOfTheDates()
+        {
+            ExportSample();
+            _database.Execute("UPDATE EDI_ReportingCategories SET EffectiveDateStart = '02/01/2024'");
+            string outbox = TestEnvironment.NewFolder("outbox");
+            Registry834.GetRegistryWrapper()["OutboxDir"] = outbox;
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,members.834");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            List<string> segments = Segments(Path.Combine(outbox, "members.834"));
+            Assert.Contains("DMG*D8*19800515*M*M", segments);
+            Assert.Equal(new[] { "N1*75*PLAN YEAR", "REF*17*2024", "DTP*007*D8*20240201" }, segments.SkipWhile(s => s != "N1*75*PLAN YEAR").Take(3));
+        }
+
+        [Fact]
+        public void AnOutboxFileThatCannotBeWrittenIsNotSent()
+        {
+            ExportSample();
+            Registry834 reg = Registry834.GetRegistryWrapper();
+            string exchange = TestEnvironment.NewFolder("exchange");
+            Directory.CreateDirectory(Path.Combine(exchange, "Partners"));
+            File.WriteAllLines(Path.Combine(exchange, "Partners", "PAYER01.txt"), new[] { "Status=Approved", "SendMethod=FTP" });
+            // A folder in which no file can be made, not even by an administrator.
+            reg["OutboxDir"] = "/proc";
+            reg["EdiExchangeDir"] = exchange;
+            reg["Tested"] = "Yes";
+            try
+            {
+                LogUtil.NewLogItem();
+                TestEnvironment.RunCommandLine("SELECT ID FROM EDI_Enrollment,EDI,,PAYER01");
+            }
+            finally
+            {
+                reg["OutboxDir"] = null;
+                reg["EdiExchangeDir"] = null;
+                reg["Tested"] = null;
+            }
+
+            Assert.Contains("Error", Log834.GetLog().ItemLogStringValue());
+            Assert.False(Directory.Exists(Path.Combine(exchange, "Outgoing")) && Directory.EnumerateFiles(Path.Combine(exchange, "Outgoing"), "*", SearchOption.AllDirectories).Any());
+        }
+
         /// <summary>
         /// Makes the four tables anew through the Create Tables window, exports the sample with X
         /// and takes the shipped envelope settings.
@@ -159,6 +324,33 @@ namespace HIPAAEnrollmentMaster.Tests
             reader.ClaimIsReady += (sender, e) => members.Add(reader.mitemMember.StringValue.Split((char)254));
             reader.Parse(file);
             return members;
+        }
+
+        /// <summary>
+        /// The segments of an 834 file as written, without their terminators.
+        /// </summary>
+        private static List<string> Segments(string file)
+        {
+            return File.ReadAllText(file).Split('~').Select(s => s.Trim()).Where(s => s != "").ToList();
+        }
+
+        /// <summary>
+        /// Each SE01 is the number of segments of its own transaction set, ST and SE included.
+        /// </summary>
+        private static void AssertEachSetIsCounted(List<string> segments)
+        {
+            int start = 0;
+            for (int i = 0; i < segments.Count; i++)
+            {
+                if (segments[i].StartsWith("ST*"))
+                {
+                    start = i;
+                }
+                else if (segments[i].StartsWith("SE*"))
+                {
+                    Assert.Equal((i - start + 1).ToString(), segments[i].Split('*')[1]);
+                }
+            }
         }
 
         private static IEnumerable<string> Comparable(string[] member)

@@ -233,9 +233,10 @@ namespace HIPAAEnrollmentMaster.Classes
                                     _log.LogEvent("\tRecord is not included in outgoing file.");
                                     lBadRecord = true;
                                     // Rewinds the segment counter to its value after the last
-                                    // accepted record. The rejected record's segments are then
-                                    // left out of the SE count, and the next record continues from
-                                    // there.
+                                    // accepted record of this set, or after its 1000 loop when
+                                    // none was accepted yet. The rejected record's segments are
+                                    // then left out of the SE count, and the next record continues
+                                    // from there.
                                     mlngSegmentCounter = _lastGoodEnrollment.SegmentCount;
                                     _log.LogEvent("");
                                     LocalAbort++;
@@ -452,10 +453,10 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (InterChange == null || InterChange.Length == 0)
                     return false;
 
-                StreamWriter outfile = new StreamWriter(FileName, false);
-                outfile.Write(InterChange.ToString());
-                outfile.Close();
-                outfile.Dispose();
+                using (StreamWriter outfile = new StreamWriter(FileName, false))
+                {
+                    outfile.Write(InterChange.ToString());
+                }
                 Log834.GetLog().LogEvent("File is saved: " + FileName);
             }
             catch (Exception ex)
@@ -469,7 +470,8 @@ namespace HIPAAEnrollmentMaster.Classes
         private FileNames.FileNameCreator _fc;
         /// <summary>
         /// The file name comes from FileNameCreator using the outbox directory. A failure to
-        /// produce a name returns false without writing anything.
+        /// produce a name returns false without writing anything, and a failed write returns false
+        /// with no file name.
         /// </summary>
         public bool WriteToDefaultFile(string fileID, string tradingPartnerID, CompanySetup companyItem, TradingPartnerUtility tradingPartner, System.DateTime dateToUse, string frequency, out string resultFileName)
         {
@@ -484,8 +486,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (!_fc.GetDefaultFileName(fileID,
                                         reg.RegistryValue("OutboxDir"), this, companyItem, tradingPartner))
                     return false;
+                if (!WriteToFile(_fc.FileName))
+                    return false;
                 resultFileName = _fc.FileName;
-                WriteToFile(resultFileName);
             }
             catch (Exception ex)
             {
@@ -606,8 +609,9 @@ namespace HIPAAEnrollmentMaster.Classes
         }
 
         /// <summary>
-        /// Closes the open transaction set and moves it into the interchange. The quantity totals
-        /// are reset whether or not anything was written, so each ST counts only its own members.
+        /// Closes the open transaction set and moves it into the interchange, or gives back the ST
+        /// number of a set that has nothing to write. The quantity totals are reset whether or not
+        /// anything was written, so each ST counts only its own members.
         /// </summary>
         private void AddTransactionSet()
         {
@@ -629,6 +633,14 @@ namespace HIPAAEnrollmentMaster.Classes
                 // object and skip it.
                 PrependLoop(_ediHeader);
                 InterChange.Append(TransactionSet);
+            }
+            else if (!_loop1000.IsInResult && _loop1000.SegmentCount > 0)
+            {
+                // Every record of this set was rejected, so the set is not written. Its ST number
+                // is given back here, before the group's GE counts it, and not again in Loop_1000.
+                TransactionSetCount -= 1;
+                _STCountInGroup -= 1;
+                _loop1000.SegmentCount = 0;
             }
             TransactionSet = new StringBuilder();
             _memberTotal = 0;
@@ -690,13 +702,15 @@ namespace HIPAAEnrollmentMaster.Classes
         }
 
         /// <summary>
-        /// Rebuilds GS with a new group control number in element 6. Element 2 takes Value(14,2)
+        /// Rebuilds GS with a new group control number in element 6: the last 9 digits of a tick
+        /// id without leading zeros, as GE02 sends it. Element 2 takes Value(14,2)
         /// and element 3 takes Value(14,1), and each keeps its existing value when the record's
         /// value is empty.
         /// </summary>
         private void Rework_GS_Segment()
         {
             GroupID = CreateUtil.CreateTickId();
+            if (GroupID.Length > 9) GroupID = GroupID.Substring(GroupID.Length - 9).TrimStart('0');
             string[] sArray = GS_Segment.Split(Convert.ToChar(ES));
             GS_Segment = "";
             for (int i = 0; i <= sArray.Length - 1; i++)
@@ -742,9 +756,9 @@ namespace HIPAAEnrollmentMaster.Classes
         /// </summary>
         private void Loop_1000()
         {
-            // The previous 1000 loop was built but never written, for example because every record
-            // under it was rejected. Its ST number is given back so control numbers stay
-            // consecutive.
+            // The previous 1000 loop was built but never written, and its set was not closed
+            // through AddTransactionSet, which gives the number back itself. Its ST number is
+            // given back so control numbers stay consecutive.
             if (_loop1000 != null && !_loop1000.IsInResult && _loop1000.SegmentCount > 0)
             {
                 TransactionSetCount -= 1;
@@ -762,6 +776,8 @@ namespace HIPAAEnrollmentMaster.Classes
             // Valid only because ST_834 reset the counter at the start of this method. For
             // example, ST, BGN, REF, one DTP, N1 P5, N1 IN, one N1 BO and one ACT give 8.
             _loop1000.SegmentCount = mlngSegmentCounter;
+            // A new set has no accepted record yet, so a rejected one rolls back to its 1000 loop.
+            _lastGoodEnrollment.SegmentCount = mlngSegmentCounter;
         }
 
         private void Loop_1000C()  
@@ -771,7 +787,7 @@ namespace HIPAAEnrollmentMaster.Classes
             for (int i = 1; i <= Enrollment.Field(8).count; i++)
             {
 
-                _loop1000A_C.StringValue.Append(Version.Contains("318") ? N1_834("ACV") : N1_834("BO", i));
+                _loop1000A_C.StringValue.Append(Version.Contains("318") ? N1_834("ACV", i) : N1_834("BO", i));
                 if (!Version.Contains("318")) _loop1000A_C.StringValue.Append(ACT_834(i));
             }
         }
@@ -907,9 +923,9 @@ namespace HIPAAEnrollmentMaster.Classes
         private void Loop_2310(int bcount)
         {
             int X = 1;
-            for (int j = bcount; j <= Enrollment.Value(225, bcount).count; j++)
+            for (int j = 1; j <= Enrollment.Value(225, bcount).count; j++)
             {
-                _loop2000.StringValue.Append(LX_834(X, bcount));
+                _loop2000.StringValue.Append(LX_834(X, j));
                 _loop2000.StringValue.Append(NM1_834("2310", bcount));
                 _loop2000.StringValue.Append(N3_834("2310", bcount));
                 _loop2000.StringValue.Append(N4_834("2310", bcount));
@@ -959,7 +975,7 @@ namespace HIPAAEnrollmentMaster.Classes
             int policyNumberCount = Enrollment.Field(187).count;
             int validationCodeCount = Enrollment.Field(189).count;
             int max = 0;
-            if (supplementalInformationCount > policyNumberCount && supplementalInformationCount > validationCodeCount)
+            if (supplementalInformationCount >= policyNumberCount && supplementalInformationCount >= validationCodeCount)
             {
                 max = supplementalInformationCount;
             }
@@ -972,7 +988,8 @@ namespace HIPAAEnrollmentMaster.Classes
                 max = validationCodeCount;
             }
             if (max == 0) return;
-            // The LS and LE segments also bypass TrimSegment and are counted together below.
+            // The LS and LE segments also bypass TrimSegment and are counted together below; LE is
+            // not written for the 318 version.
             _loop2000.StringValue.Append("LS" + ES + "2700" + ST);
             var entityType = "2750";
             for (int i = 1; i <= max; i++)
@@ -985,7 +1002,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 _loop2000.StringValue.Append(DTP_834(entityType, i));
             }
             if (!Version.Contains("318")) _loop2000.StringValue.Append("LE" + ES + "2700" + ST);
-            mlngSegmentCounter += 2;
+            mlngSegmentCounter += Version.Contains("318") ? 1 : 2;
         }
 
         private string SE_834()
@@ -1202,9 +1219,8 @@ namespace HIPAAEnrollmentMaster.Classes
                     if (Version.Contains("318"))
                     {
                         result = "DMG" + ES + "D8" + ES + DateFormat(Enrollment.Oconv("D4/", 92)) + ES + Enrollment.Field(93).StringValue + ES;
-                        if (!string.IsNullOrEmpty(Enrollment.Field(91).StringValue))
-                            result += Enrollment.Field(91).StringValue + ES;
-                        for (int i = 1; i <= Enrollment.Field(76).count; i++)
+                        result += Enrollment.Field(91).StringValue + ES;
+                        for (int i = 1; i <= Enrollment.Field(90).count; i++)
                         {
                             result = result + ((i > 1) ? RS : "") + Enrollment.SubValue(90, i, 1).StringValue;
                         }
@@ -1324,7 +1340,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     return "NM1" + ES + "31" + ES + "1" + ST;
                 case "2100D":
                     if (Enrollment.SubValue(101, Count, 2).StringValue != "")
-                        result = "NM1" + ES + "36" + ES + "1" + ES + Enrollment.SubValue(101, Count, 1).StringValue + ES + Enrollment.SubValue(101, Count, 2).StringValue + ES + Enrollment.SubValue(101, Count, 3).StringValue + ES + ES + Enrollment.SubValue(101, Count, 4).StringValue + ES;
+                        result = "NM1" + ES + "36" + ES + "1" + ES + Enrollment.SubValue(101, Count, 1).StringValue + ES + Enrollment.SubValue(101, Count, 2).StringValue + ES + Enrollment.SubValue(101, Count, 3).StringValue + ES + Enrollment.SubValue(101, Count, 4).StringValue + ES + Enrollment.SubValue(101, Count, 5).StringValue + ES;
                     else
                         result = "NM1" + ES + "36" + ES + "2" + ES + Enrollment.SubValue(101, Count, 1).StringValue + MES(5);
                     result = result + Enrollment.SubValue(102, Count, 1).StringValue + ES + Enrollment.Value(103, Count).StringValue;
@@ -1606,8 +1622,8 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             if (string.IsNullOrEmpty(Enrollment.Field(245).StringValue))
                 return string.Empty;
-            // The subvalue is indexed by the benefit number in both positions.
-            return TrimSegment("PRV" + ES + "OT" + ES + "PXC" + ES + Enrollment.SubValue(245, bcount, bcount).StringValue, 2);
+            // The subvalue is indexed by the benefit number and the provider of the current LX.
+            return TrimSegment("PRV" + ES + "OT" + ES + "PXC" + ES + Enrollment.SubValue(245, bcount, mLX_Counter).StringValue, 2);
         }
 
         private string COB_834(int bcount)
@@ -1788,7 +1804,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         string dateKind = Enrollment.Value(28, i).StringValue;
                         // Only date qualifiers listed for the version are sent in the 1000 DTP.
                         // Other qualifiers in field 28 are skipped.
-                        if (srtDTP.Contains(dateKind))
+                        if (srtDTP.Split(' ').Contains(dateKind))
                         {
                             tstr = "DTP" + ES + dateKind + ES + "D8" + ES + DateFormat(Enrollment.Oconv("D4/", 29, i));
                             result += TrimSegment(tstr, 10);
@@ -1856,13 +1872,14 @@ namespace HIPAAEnrollmentMaster.Classes
 
         /// <summary>
         /// Converts a parseable date to CCYYMMDD, so a month/day/year string becomes year, month,
-        /// day with no separators. Unparseable text, including empty text, is returned unchanged.
+        /// day with no separators, whatever the machine's culture. Unparseable text, including
+        /// empty text, is returned unchanged.
         /// </summary>
         private static string DateFormat(string strToConvert)
         {
             string result = strToConvert;
             DateTime date;
-            if (DateTime.TryParse(result, out date))
+            if (DateTime.TryParse(result, StringFunc.EngCulture, System.Globalization.DateTimeStyles.None, out date))
                 result = date.ToString("yyyyMMdd");
             return result;
         }
