@@ -333,7 +333,7 @@ namespace HIPAAEnrollmentMaster.Classes
         private void NM1_Handler(List<etElement> elements)
         {
             var count = elements.Count;
-            int num1;
+            int elementNumber;
             // For the X318 version these entity codes go straight to field 157 and return, so the
             // general switch below never sees them and mLX_CounterReporting is left unchanged.
             if (X12Version.Contains("X318"))
@@ -354,13 +354,13 @@ namespace HIPAAEnrollmentMaster.Classes
                     case "X4":
                     case "EXS":
                         mstrLoopId = "2100E";
-                        num1 = 1;
+                        elementNumber = 1;
                         // Copies every element, including the entity code, into consecutive values
                         // of field 157, value n from element n.
-                        while (num1 <= count)
+                        while (elementNumber <= count)
                         {
-                            mitemMember.Value(157, num1).StringValue = elements[num1 - 1].DataAsString;
-                            num1++;
+                            mitemMember.Value(157, elementNumber).StringValue = elements[elementNumber - 1].DataAsString;
+                            elementNumber++;
                         }
                         return;
                 } // switch
@@ -380,11 +380,11 @@ namespace HIPAAEnrollmentMaster.Classes
                     mHDCounter = 0;
                     mLXCounter = 0;
                     mCOB_Counter = 0;
-                    var num2 = 1;
-                    while (num2 <= count)
+                    elementNumber = 1;
+                    while (elementNumber <= count)
                     {
-                        mitemMember.Value(61, num2).StringValue = elements[num2 - 1].DataAsString;
-                        num2++;
+                        mitemMember.Value(61, elementNumber).StringValue = elements[elementNumber - 1].DataAsString;
+                        elementNumber++;
                     }
                     // For a subscriber (INS01 = Y) the name is remembered; for a dependent the
                     // last subscriber's name is copied into field 60. This relies on the
@@ -396,11 +396,11 @@ namespace HIPAAEnrollmentMaster.Classes
                     break;
                 case "70":
                     mstrLoopId = "2100B";
-                    var num3 = 1;
-                    while (num3 <= count)
+                    elementNumber = 1;
+                    while (elementNumber <= count)
                     {
-                        mitemMember.Value(87, num3).StringValue = elements[num3 - 1].DataAsString;
-                        num3++;
+                        mitemMember.Value(87, elementNumber).StringValue = elements[elementNumber - 1].DataAsString;
+                        elementNumber++;
                     }
                     break;
                 case "ES":
@@ -485,11 +485,11 @@ namespace HIPAAEnrollmentMaster.Classes
                 case "J6":
                 case "EXS":
                     mstrLoopId = "2100G";
-                    var num4 = 1;
-                    while (num4 <= count)
+                    elementNumber = 1;
+                    while (elementNumber <= count)
                     {
-                        mitemMember.Value(157, num4).StringValue = elements[num4 - 1].DataAsString;
-                        num4++;
+                        mitemMember.Value(157, elementNumber).StringValue = elements[elementNumber - 1].DataAsString;
+                        elementNumber++;
                     }
                     break;
                 case "38":
@@ -684,33 +684,33 @@ namespace HIPAAEnrollmentMaster.Classes
                     // Contact numbers come in qualifier and number pairs from element 3 onward; a
                     // value of -1 appends a new value. An odd trailing qualifier fails on its
                     // missing number and the rest is dropped.
-                    var num1 = 2;
-                    while (num1 < elements.Count)
+                    var elementIndex = 2;
+                    while (elementIndex < elements.Count)
                     {
-                        mitemMember.Value(67, -1).StringValue = elements[num1].DataAsString;
-                        mitemMember.Value(68, -1).StringValue = elements[num1 + 1].DataAsString;
-                        num1 += 2;
+                        mitemMember.Value(67, -1).StringValue = elements[elementIndex].DataAsString;
+                        mitemMember.Value(68, -1).StringValue = elements[elementIndex + 1].DataAsString;
+                        elementIndex += 2;
                     }
                     break;
                 case "2100D":
                     if (elements.Count > 1) mitemMember.Value(110, mintEmployerCounter).StringValue = elements[1].DataAsString;
-                    var num2 = 2;
-                    while (num2 < elements.Count)
+                    elementIndex = 2;
+                    while (elementIndex < elements.Count)
                     {
-                        mitemMember.SubValue(108, mintEmployerCounter, -1).StringValue = elements[num2].DataAsString;
-                        mitemMember.SubValue(109, mintEmployerCounter, -1).StringValue = elements[num2 + 1].DataAsString;
-                        num2 += 2;
+                        mitemMember.SubValue(108, mintEmployerCounter, -1).StringValue = elements[elementIndex].DataAsString;
+                        mitemMember.SubValue(109, mintEmployerCounter, -1).StringValue = elements[elementIndex + 1].DataAsString;
+                        elementIndex += 2;
                     }
                     break;
                 case "2100E":
                     if (X12Version.Contains("X318"))
                     {
-                        var num3 = 2;
-                        while (num3 < elements.Count)
+                        elementIndex = 2;
+                        while (elementIndex < elements.Count)
                         {
-                            mitemMember.Value(163, -1).StringValue = elements[num3].DataAsString;
-                            mitemMember.Value(164, -1).StringValue = elements[num3 + 1].DataAsString;
-                            num3 += 2;
+                            mitemMember.Value(163, -1).StringValue = elements[elementIndex].DataAsString;
+                            mitemMember.Value(164, -1).StringValue = elements[elementIndex + 1].DataAsString;
+                            elementIndex += 2;
                         }
                     }
                     else
@@ -726,40 +726,40 @@ namespace HIPAAEnrollmentMaster.Classes
                     }
                     break;
                 case "2100F":
-                    var num4 = 2;
-                    while (num4 < elements.Count)
+                    elementIndex = 2;
+                    while (elementIndex < elements.Count)
                     {
-                        mitemMember.Value(139, -1).StringValue = elements[num4].DataAsString;
-                        mitemMember.Value(140, -1).StringValue = elements[num4 + 1].DataAsString;
-                        num4 += 2;
+                        mitemMember.Value(139, -1).StringValue = elements[elementIndex].DataAsString;
+                        mitemMember.Value(140, -1).StringValue = elements[elementIndex + 1].DataAsString;
+                        elementIndex += 2;
                     }
                     break;
                 case "2100G":
-                    var num5 = 2;
-                    while (num5 < elements.Count)
+                    elementIndex = 2;
+                    while (elementIndex < elements.Count)
                     {
-                        mitemMember.Value(163, -1).StringValue = elements[num5].DataAsString;
-                        mitemMember.Value(164, -1).StringValue = elements[num5 + 1].DataAsString;
-                        num5 += 2;
+                        mitemMember.Value(163, -1).StringValue = elements[elementIndex].DataAsString;
+                        mitemMember.Value(164, -1).StringValue = elements[elementIndex + 1].DataAsString;
+                        elementIndex += 2;
                     }
                     break;
                 case "2310":
-                    var num6 = 2;
-                    while (num6 < elements.Count)
+                    elementIndex = 2;
+                    while (elementIndex < elements.Count)
                     {
                         // The first pair sets the sub values; later pairs are appended with a text
                         // mark so all numbers stay inside this coverage and LX position.
                         if (mitemMember.SubValue(234, mHDCounter, mLXCounter).StringValue == "")
                         {
-                            mitemMember.SubValue(234, mHDCounter, mLXCounter).StringValue = elements[num6].DataAsString;
-                            mitemMember.SubValue(235, mHDCounter, mLXCounter).StringValue = elements[num6 + 1].DataAsString;
+                            mitemMember.SubValue(234, mHDCounter, mLXCounter).StringValue = elements[elementIndex].DataAsString;
+                            mitemMember.SubValue(235, mHDCounter, mLXCounter).StringValue = elements[elementIndex + 1].DataAsString;
                         }
                         else
                         {
-                            mitemMember.SubValue(234, mHDCounter, mLXCounter).StringValue += Unidata.TM + elements[num6].DataAsString;
-                            mitemMember.SubValue(235, mHDCounter, mLXCounter).StringValue += Unidata.TM + elements[num6 + 1].DataAsString;
+                            mitemMember.SubValue(234, mHDCounter, mLXCounter).StringValue += Unidata.TM + elements[elementIndex].DataAsString;
+                            mitemMember.SubValue(235, mHDCounter, mLXCounter).StringValue += Unidata.TM + elements[elementIndex + 1].DataAsString;
                         }
-                        num6 += 2;
+                        elementIndex += 2;
                     }
                     break;
                 case "2330":
