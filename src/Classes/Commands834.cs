@@ -463,7 +463,7 @@ namespace HIPAAEnrollmentMaster.Classes
         /// <param name="owner">родитель, то есть - основная форма</param>
         public static void ShowEdiEditor(IWin32Window owner, ref string fileName, ref string shortFileName)
         {
-            EdiCommands.ShowEditor(owner, ref fileName, ref shortFileName, "Edi834", "ViewEDIFile.htm", (LogUtil)Log834.GetLog());
+            EdiCommands.ShowEditor(owner, ref fileName, ref shortFileName, "Edi834", "ViewEDIFile.htm", Log834.GetLog());
         }
 
         private void Hndl_FinishParsing(object sender, EventArgs e)

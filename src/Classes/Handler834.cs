@@ -29,7 +29,7 @@ namespace HIPAAEnrollmentMaster.Classes
         public event EventHandler ClaimIsReady;
 
         public Handler834(string shortFilename)
-            : base("834", (LogUtil) Log834.GetLog())
+            : base("834", Log834.GetLog())
         {
             _shortFilename = shortFilename;
         }
