@@ -642,8 +642,8 @@ namespace HIPAAEnrollmentMaster.Classes
             // the current record.
             if (!_stopFlag && (NeedToShowOnScreen || NeedToCreateImage || NeedToExportToAscii || NeedToPrintForm))
             {
-                bool b = _prnt.Print(_hndl.mitemMember, _hndl.m834Counter, _hndl.StArray[1]);
-                if (NeedToShowOnScreen && !b)
+                bool printed = _prnt.Print(_hndl.mitemMember, _hndl.m834Counter, _hndl.StArray[1]);
+                if (NeedToShowOnScreen && !printed)
                 {
                     _hndl.Stop = true;
                 }
@@ -680,7 +680,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 _log.ErrorMessage("The query to database is empty. The EDI file will not be created!");
                 return;
             }
-            CreateEdi834 xx = new CreateEdi834 { MarketCode = MarketCode };
+            CreateEdi834 ediCreator = new CreateEdi834 { MarketCode = MarketCode };
             TradingPartnerUtility tpUtil = null;
             // Trading partner checks apply only when an ID is given and EDI exchange is used.
             // Otherwise tpUtil can still be null when SendMethod is read below, unless
@@ -705,17 +705,17 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 CompanySetup comp;
                 CompanySetup.ReadCompany(Registry834.GetRegistryWrapper(), _log, out comp);
-                if (!xx.InitializeFromCommandLine(comp, ref tpUtil))
+                if (!ediCreator.InitializeFromCommandLine(comp, ref tpUtil))
                 {
                     return;
                 }
-                xx._tradingPartner = tpUtil;
-                xx.CreateEdi(query, false);
+                ediCreator._tradingPartner = tpUtil;
+                ediCreator.CreateEdi(query, false);
                 if (String.IsNullOrWhiteSpace(path))
                 {
                     string fileID = "";
                     if (comp != null) fileID = comp.FileID;
-                    xx.WriteToDefaultFile(fileID, tradingPartnerID, comp, tpUtil, DateTime.Now, frequency, out path);
+                    ediCreator.WriteToDefaultFile(fileID, tradingPartnerID, comp, tpUtil, DateTime.Now, frequency, out path);
                 }
                 else
                 {
@@ -724,13 +724,13 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         return;
                     }
-                    xx.WriteToFile(path);
+                    ediCreator.WriteToFile(path);
                 }
                 // Only FTP partners that are not inactive get the file sent automatically; all
                 // others only get the file written.
                 if (tpUtil.SendMethod == "FTP" && tpUtil.Status != "Inactive")
                 {
-                    xx.SendToTP(path);
+                    ediCreator.SendToTP(path);
                 }
             }
             catch (Exception ex)
