@@ -22,8 +22,8 @@ namespace HIPAAEnrollmentMaster.Classes
         private ComplianceCheck _chk;
         private Print834 _prnt;
         private Handler834 _hndl;
-        private PrintExcel834 _print834 = null;
-        private PrintExcel834_old _print834Old = null;
+        private PrintExcel834 _printExcel834 = null;
+        private PrintExcel834_old _printExcel834Old = null;
         private SqlExport834 _sqlExp;
         private string _printerNameAutoprocess;
         private Thread _complianceThread = null;
@@ -359,18 +359,18 @@ namespace HIPAAEnrollmentMaster.Classes
                     // there.
                     if (Registry834.GetRegistryWrapper()["SpreadsheetFormatExport"] != null && Registry834.GetRegistryWrapper()["SpreadsheetFormatExport"].ToString() == "xlsold")
                     {
-                        _print834Old = new PrintExcel834_old { ShortFileName = ShortFileName };
+                        _printExcel834Old = new PrintExcel834_old { ShortFileName = ShortFileName };
                         _log.LogEvent("\tPayment Spread Sheet will be created");
-                        if (!_print834Old.Initialize())
+                        if (!_printExcel834Old.Initialize())
                         {
                             NeedToExportToExcel = false;
                         }
                     }
                     else
                     {
-                        _print834 = new PrintExcel834 { ShortFileName = ShortFileName };
+                        _printExcel834 = new PrintExcel834 { ShortFileName = ShortFileName };
                         _log.LogEvent("\tPayment Spread Sheet will be created");
-                        if (!_print834.Initialize())
+                        if (!_printExcel834.Initialize())
                         {
                             NeedToExportToExcel = false;
                         }
@@ -482,7 +482,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     for (int i = 0; i < _hndl.lstEnrollment.Count; i++)
                     {
                         DynamicArray item = _hndl.lstEnrollment[i];
-                        _print834Old.Print(item, FileName, i + 1, _hndl.StArray[1]);
+                        _printExcel834Old.Print(item, FileName, i + 1, _hndl.StArray[1]);
                     }
 
                     // Counts runs of equal consecutive values at Value(3, 2), not distinct values.
@@ -499,12 +499,12 @@ namespace HIPAAEnrollmentMaster.Classes
                         }
                     }       
                     _log.LogEvent("Claims have been exported");
-                    _print834Old.Finish();
+                    _printExcel834Old.Finish();
                 }
                 else
                 {
-                    _print834.LstEnrollment = _hndl.lstEnrollment;
-                    _print834.Print(_hndl.lstEnrollment, FileName);
+                    _printExcel834.LstEnrollment = _hndl.lstEnrollment;
+                    _printExcel834.Print(_hndl.lstEnrollment, FileName);
                     int paymentQntt = 0;
                     string trN = string.Empty;
                     foreach (DynamicArray itm in _hndl.lstEnrollment)
@@ -515,9 +515,9 @@ namespace HIPAAEnrollmentMaster.Classes
                             trN = itm.Value(3, 2).StringValue;
                         }
                     }
-                    _log.LogEvent("\t" + paymentQntt.ToString() + " Payments with " + _print834.LstEnrollment.Count.ToString() + " claims have been exported");
+                    _log.LogEvent("\t" + paymentQntt.ToString() + " Payments with " + _printExcel834.LstEnrollment.Count.ToString() + " claims have been exported");
 
-                    _print834.Finish();
+                    _printExcel834.Finish();
                 }
             }
 
