@@ -49,7 +49,7 @@ namespace HIPAAEnrollmentMaster
 				// The mutex is taken before either mode branches; ok is false when another process
 				// already holds the name, and both the window and the command line refuse to run
 				// then.
-				var m = new Mutex(true, "HIPAAEnrollmentMaster", out ok);
+				var mutex = new Mutex(true, "HIPAAEnrollmentMaster", out ok);
 				License = ProgramLicenseCreator.License834(Log834.GetLog(), RegistryUtil.GetRegistryWrapper());
 
 				var checker = new ProgramLicenseChecker(License, !LogUtil.FormIsVisible, Log834.GetLog(),
@@ -93,7 +93,7 @@ namespace HIPAAEnrollmentMaster
 				}
 				// Keeps the mutex reachable until here so the collector cannot release the
 				// single-instance lock while the program is still working.
-				GC.KeepAlive(m);
+				GC.KeepAlive(mutex);
 			}
 			catch (Exception e)
 			{
