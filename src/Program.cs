@@ -253,7 +253,7 @@ namespace HIPAAEnrollmentMaster
 					if (mode.Equals("IM", StringComparison.OrdinalIgnoreCase))
 					{
 						Import834 import834 = new Import834();
-						string file = Convert.ToString(args[0]).Trim();
+						string file = args[0].Trim();
 						bool needToImport = false;
 						if (args.Length > 2)
 						{
