@@ -278,15 +278,15 @@ namespace HIPAAEnrollmentMaster
 						}
 						try
 						{
-							string tpLoopID = args.Length < 4 ? "" : args[3].Trim();
-							string tpName = args.Length < 5 ? "" : args[4].Trim();
-							string univTp = args.Length < 6 ? "" : args[5].Trim();
-							string fileID = args.Length < 3 ? "" : args[2].Trim();
+							string tradingPartnerID = args.Length < 4 ? "" : args[3].Trim();
+							string marketCode = args.Length < 5 ? "" : args[4].Trim();
+							string frequency = args.Length < 6 ? "" : args[5].Trim();
+							string outputPath = args.Length < 3 ? "" : args[2].Trim();
 							if (License.MainKeyIsRevoked)
 							{
 								return;
 							}
-							cmd.CreateEdiFile(args[0].Trim(), fileID, tpLoopID, tpName, univTp);
+							cmd.CreateEdiFile(args[0].Trim(), outputPath, tradingPartnerID, marketCode, frequency);
 						}
 						catch (Exception e)
 						{
