@@ -49,7 +49,7 @@ namespace HIPAAEnrollmentMaster
 				// The mutex is taken before either mode branches; ok is false when another process
 				// already holds the name, and both the window and the command line refuse to run
 				// then.
-				var m = new Mutex(true, "HIPAAEnrollmentMaster", out ok);
+				var mutex = new Mutex(true, "HIPAAEnrollmentMaster", out ok);
 				License = ProgramLicenseCreator.License834(Log834.GetLog(), RegistryUtil.GetRegistryWrapper());
 
 				var checker = new ProgramLicenseChecker(License, !LogUtil.FormIsVisible, Log834.GetLog(),
@@ -93,7 +93,7 @@ namespace HIPAAEnrollmentMaster
 				}
 				// Keeps the mutex reachable until here so the collector cannot release the
 				// single-instance lock while the program is still working.
-				GC.KeepAlive(m);
+				GC.KeepAlive(mutex);
 			}
 			catch (Exception e)
 			{
@@ -253,7 +253,7 @@ namespace HIPAAEnrollmentMaster
 					if (mode.Equals("IM", StringComparison.OrdinalIgnoreCase))
 					{
 						Import834 import834 = new Import834();
-						string file = Convert.ToString(args[0]).Trim();
+						string file = args[0].Trim();
 						bool needToImport = false;
 						if (args.Length > 2)
 						{
@@ -278,15 +278,15 @@ namespace HIPAAEnrollmentMaster
 						}
 						try
 						{
-							string tpLoopID = args.Length < 4 ? "" : args[3].Trim();
-							string tpName = args.Length < 5 ? "" : args[4].Trim();
-							string univTp = args.Length < 6 ? "" : args[5].Trim();
-							string fileID = args.Length < 3 ? "" : args[2].Trim();
+							string tradingPartnerID = args.Length < 4 ? "" : args[3].Trim();
+							string marketCode = args.Length < 5 ? "" : args[4].Trim();
+							string frequency = args.Length < 6 ? "" : args[5].Trim();
+							string outputPath = args.Length < 3 ? "" : args[2].Trim();
 							if (License.MainKeyIsRevoked)
 							{
 								return;
 							}
-							cmd.CreateEdiFile(args[0].Trim(), fileID, tpLoopID, tpName, univTp);
+							cmd.CreateEdiFile(args[0].Trim(), outputPath, tradingPartnerID, marketCode, frequency);
 						}
 						catch (Exception e)
 						{

@@ -22,8 +22,8 @@ namespace HIPAAEnrollmentMaster.Classes
         private ComplianceCheck _chk;
         private Print834 _prnt;
         private Handler834 _hndl;
-        private PrintExcel834 _print834 = null;
-        private PrintExcel834_old _print834Old = null;
+        private PrintExcel834 _printExcel834 = null;
+        private PrintExcel834_old _printExcel834Old = null;
         private SqlExport834 _sqlExp;
         private string _printerNameAutoprocess;
         private Thread _complianceThread = null;
@@ -359,18 +359,18 @@ namespace HIPAAEnrollmentMaster.Classes
                     // there.
                     if (Registry834.GetRegistryWrapper()["SpreadsheetFormatExport"] != null && Registry834.GetRegistryWrapper()["SpreadsheetFormatExport"].ToString() == "xlsold")
                     {
-                        _print834Old = new PrintExcel834_old { ShortFileName = ShortFileName };
+                        _printExcel834Old = new PrintExcel834_old { ShortFileName = ShortFileName };
                         _log.LogEvent("\tPayment Spread Sheet will be created");
-                        if (!_print834Old.Initialize())
+                        if (!_printExcel834Old.Initialize())
                         {
                             NeedToExportToExcel = false;
                         }
                     }
                     else
                     {
-                        _print834 = new PrintExcel834 { ShortFileName = ShortFileName };
+                        _printExcel834 = new PrintExcel834 { ShortFileName = ShortFileName };
                         _log.LogEvent("\tPayment Spread Sheet will be created");
-                        if (!_print834.Initialize())
+                        if (!_printExcel834.Initialize())
                         {
                             NeedToExportToExcel = false;
                         }
@@ -463,7 +463,7 @@ namespace HIPAAEnrollmentMaster.Classes
         /// <param name="owner">родитель, то есть - основная форма</param>
         public static void ShowEdiEditor(IWin32Window owner, ref string fileName, ref string shortFileName)
         {
-            EdiCommands.ShowEditor(owner, ref fileName, ref shortFileName, "Edi834", "ViewEDIFile.htm", (LogUtil)Log834.GetLog());
+            EdiCommands.ShowEditor(owner, ref fileName, ref shortFileName, "Edi834", "ViewEDIFile.htm", Log834.GetLog());
         }
 
         private void Hndl_FinishParsing(object sender, EventArgs e)
@@ -482,7 +482,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     for (int i = 0; i < _hndl.lstEnrollment.Count; i++)
                     {
                         DynamicArray item = _hndl.lstEnrollment[i];
-                        _print834Old.Print(item, FileName, i + 1, _hndl.StArray[1]);
+                        _printExcel834Old.Print(item, FileName, i + 1, _hndl.StArray[1]);
                     }
 
                     // Counts runs of equal consecutive values at Value(3, 2), not distinct values.
@@ -499,12 +499,12 @@ namespace HIPAAEnrollmentMaster.Classes
                         }
                     }       
                     _log.LogEvent("Claims have been exported");
-                    _print834Old.Finish();
+                    _printExcel834Old.Finish();
                 }
                 else
                 {
-                    _print834.LstEnrollment = _hndl.lstEnrollment;
-                    _print834.Print(_hndl.lstEnrollment, FileName);
+                    _printExcel834.LstEnrollment = _hndl.lstEnrollment;
+                    _printExcel834.Print(_hndl.lstEnrollment, FileName);
                     int paymentQntt = 0;
                     string trN = string.Empty;
                     foreach (DynamicArray itm in _hndl.lstEnrollment)
@@ -515,9 +515,9 @@ namespace HIPAAEnrollmentMaster.Classes
                             trN = itm.Value(3, 2).StringValue;
                         }
                     }
-                    _log.LogEvent("\t" + paymentQntt.ToString() + " Payments with " + _print834.LstEnrollment.Count.ToString() + " claims have been exported");
+                    _log.LogEvent("\t" + paymentQntt.ToString() + " Payments with " + _printExcel834.LstEnrollment.Count.ToString() + " claims have been exported");
 
-                    _print834.Finish();
+                    _printExcel834.Finish();
                 }
             }
 
@@ -642,8 +642,8 @@ namespace HIPAAEnrollmentMaster.Classes
             // the current record.
             if (!_stopFlag && (NeedToShowOnScreen || NeedToCreateImage || NeedToExportToAscii || NeedToPrintForm))
             {
-                bool b = _prnt.Print(_hndl.mitemMember, _hndl.m834Counter, _hndl.StArray[1]);
-                if (NeedToShowOnScreen && !b)
+                bool printed = _prnt.Print(_hndl.mitemMember, _hndl.m834Counter, _hndl.StArray[1]);
+                if (NeedToShowOnScreen && !printed)
                 {
                     _hndl.Stop = true;
                 }
@@ -680,7 +680,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 _log.ErrorMessage("The query to database is empty. The EDI file will not be created!");
                 return;
             }
-            CreateEdi834 xx = new CreateEdi834 { MarketCode = MarketCode };
+            CreateEdi834 ediCreator = new CreateEdi834 { MarketCode = MarketCode };
             TradingPartnerUtility tpUtil = null;
             // Trading partner checks apply only when an ID is given and EDI exchange is used.
             // Otherwise tpUtil can still be null when SendMethod is read below, unless
@@ -705,17 +705,17 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 CompanySetup comp;
                 CompanySetup.ReadCompany(Registry834.GetRegistryWrapper(), _log, out comp);
-                if (!xx.InitializeFromCommandLine(comp, ref tpUtil))
+                if (!ediCreator.InitializeFromCommandLine(comp, ref tpUtil))
                 {
                     return;
                 }
-                xx._tradingPartner = tpUtil;
-                xx.CreateEdi(query, false);
+                ediCreator._tradingPartner = tpUtil;
+                ediCreator.CreateEdi(query, false);
                 if (String.IsNullOrWhiteSpace(path))
                 {
                     string fileID = "";
                     if (comp != null) fileID = comp.FileID;
-                    xx.WriteToDefaultFile(fileID, tradingPartnerID, comp, tpUtil, DateTime.Now, frequency, out path);
+                    ediCreator.WriteToDefaultFile(fileID, tradingPartnerID, comp, tpUtil, DateTime.Now, frequency, out path);
                 }
                 else
                 {
@@ -724,13 +724,13 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         return;
                     }
-                    xx.WriteToFile(path);
+                    ediCreator.WriteToFile(path);
                 }
                 // Only FTP partners that are not inactive get the file sent automatically; all
                 // others only get the file written.
                 if (tpUtil.SendMethod == "FTP" && tpUtil.Status != "Inactive")
                 {
-                    xx.SendToTP(path);
+                    ediCreator.SendToTP(path);
                 }
             }
             catch (Exception ex)
