@@ -799,7 +799,7 @@ namespace HIPAAEnrollmentMaster.Classes
         private void Loop_2000()
         {
             _loop2000 = new MainLoop();
-            long tempLong = mlngSegmentCounter;
+            long segmentCounterAtStart = mlngSegmentCounter;
 
             _loop2000.StringValue.Append(INS_834());
 
@@ -820,7 +820,7 @@ namespace HIPAAEnrollmentMaster.Classes
             Loop_2200();
             Loop_2300();
             Loop_2700();
-            _loop2000.SegmentCount = mlngSegmentCounter - tempLong;
+            _loop2000.SegmentCount = mlngSegmentCounter - segmentCounterAtStart;
         }
 
         private void Loop_2100A()
