@@ -711,9 +711,9 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             GroupID = CreateUtil.CreateTickId();
             if (GroupID.Length > 9) GroupID = GroupID.Substring(GroupID.Length - 9).TrimStart('0');
-            string[] sArray = GS_Segment.Split(Convert.ToChar(ES));
+            string[] gsElements = GS_Segment.Split(Convert.ToChar(ES));
             GS_Segment = "";
-            for (int i = 0; i <= sArray.Length - 1; i++)
+            for (int i = 0; i <= gsElements.Length - 1; i++)
             {
                 if (i == 2 & Enrollment.Value(14, 2).StringValue != "")
                 {
@@ -729,7 +729,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 }
                 else
                 {
-                    GS_Segment = GS_Segment + sArray[i] + ES;
+                    GS_Segment = GS_Segment + gsElements[i] + ES;
                 }
             }
             // Removes the separator added after the last element.
