@@ -1317,10 +1317,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     }
                     break;
                 case "2100B":
-                    bool validFirstName = Enrollment.Field(87).StringValue != "";
-                    bool validLastName = Enrollment.Field(92).StringValue != "" || Enrollment.Field(93).StringValue != "";
+                    bool hasIncorrectName = Enrollment.Field(87).StringValue != "";
+                    bool hasIncorrectDemographics = Enrollment.Field(92).StringValue != "" || Enrollment.Field(93).StringValue != "";
                     // The 2100B NM1 is omitted unless field 87, 92 or 93 has a value.
-                    if (!validFirstName && !validLastName)
+                    if (!hasIncorrectName && !hasIncorrectDemographics)
                         return "";
                     // The 2100B name is taken from field 87 when it has a value, otherwise from
                     // field 61.
