@@ -1046,12 +1046,10 @@ namespace HIPAAEnrollmentMaster.Classes
             // partner option.
             if (!_tradingPartner.Options.CopyST02IntoBGN)
             {
-                Guid newId = Guid.NewGuid();
-                wrkTransactionID = newId.ToString().ToUpper();
+                wrkTransactionID = Guid.NewGuid().ToString().ToUpper();
             }
             else wrkTransactionID = TransactionID;
 
-            string transactionId = wrkTransactionID;
             string timezoneCode = Enrollment.Field(24).StringValue != "" ? Enrollment.Field(24).StringValue : TimeQual;
 
             // A record's value overwrites the shared BGN item, so it also applies to following
@@ -1062,7 +1060,7 @@ namespace HIPAAEnrollmentMaster.Classes
             if (!EdiExchange.EdiExchangeIsUsed)
             {
                 mlngSegmentCounter += 1;
-                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + transactionId + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
+                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + wrkTransactionID + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
                 if (mitemBGN.Field(2).StringValue == "00")
                 {
                     mstrBGN = mstrBGN + ES + ES;
@@ -1080,7 +1078,7 @@ namespace HIPAAEnrollmentMaster.Classes
             else
             {
                 mlngSegmentCounter += 1;
-                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + transactionId + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
+                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + wrkTransactionID + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
                 if (mitemBGN.Field(2).StringValue == "00")
                 {
                     mstrBGN = mstrBGN + ES + ES;
