@@ -338,7 +338,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 }
 
                 string resultString = InterChange.ToString();
-                bool result = SendFile.SendFileResponse(_tradingPartner, "834", filePath, ref resultString, firstAndLastIDs);
+                bool result = SendFile.SendFileResponse(_tradingPartner, FILE_TYPE, filePath, ref resultString, firstAndLastIDs);
                 if (result && LogUtil.FormIsVisible)
                 {
                     string resValue = _log.ItemLogStringValue().Trim('\t');
