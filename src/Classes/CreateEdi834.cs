@@ -197,7 +197,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     if (EdiExchange.EdiExchangeIsUsed && EdiExchange.CheckOnComplianceOutgoingFiles)
                         _complianceCheck.Initialize(FILE_TYPE, Version);
 
-                    int LocalAbort = 0;
+                    int rejectedCount = 0;
 
                     for (int j = 1; j <= count; j++)
                     {
@@ -239,7 +239,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                     // from there.
                                     mlngSegmentCounter = _lastGoodEnrollment.SegmentCount;
                                     _log.LogEvent("");
-                                    LocalAbort++;
+                                    rejectedCount++;
                                 }
                             }
                             else
@@ -269,10 +269,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     db.CloseSQLConnection();
                     BuildTrailer();
                     LogUtil.Offset = 0;
-                    _log.LogEvent("\tNumber of accepted records: " + (count - LocalAbort).ToString());
-                    if (LocalAbort > 0)
+                    _log.LogEvent("\tNumber of accepted records: " + (count - rejectedCount).ToString());
+                    if (rejectedCount > 0)
                     {
-                        _log.LogEvent("\tNumber of rejected records: " + LocalAbort.ToString());
+                        _log.LogEvent("\tNumber of rejected records: " + rejectedCount.ToString());
                     }
                     _log.LogEvent("");
                     InvokeCreateEnd(EventArgs.Empty);
