@@ -1304,13 +1304,13 @@ namespace HIPAAEnrollmentMaster.Classes
                         // Qualifier 74 is used when field 87 has a value, otherwise IL. Name
                         // elements come from field 61 starting at its third value.
                         result = Enrollment.Field(87).StringValue != "" ? "NM1" + ES + "74" + ES + "1" : "NM1" + ES + "IL" + ES + "1";
-                        for (int i = 3, loopTo = Enrollment.Field(61).count; i <= loopTo; i++)
+                        for (int i = 3, nameValueCount = Enrollment.Field(61).count; i <= nameValueCount; i++)
                             result = result + ES + ((string)Enrollment.Value(61, i));
                     }
                     else
                     {
                         result = "NM1";
-                        for (int i = 1, loopTo1 = Enrollment.Field(61).count; i <= loopTo1; i++)
+                        for (int i = 1, nameValueCount = Enrollment.Field(61).count; i <= nameValueCount; i++)
                             result = result + ES + ((string)Enrollment.Value(61, i));
                     }
                     break;
@@ -1325,7 +1325,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     int NameIndex = (Enrollment.Field(87).StringValue != "" ? 87 : 61);
                     result = "NM1" + ES + "70" + ES + "1";
 
-                    for (int i = 3, loopTo2 = Enrollment.Field(NameIndex).count; i <= loopTo2; i++)
+                    for (int i = 3, nameValueCount = Enrollment.Field(NameIndex).count; i <= nameValueCount; i++)
                         result = result + ES + ((string)Enrollment.Value(NameIndex, i));
 
                     break;
@@ -1349,7 +1349,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         if (Enrollment.Field(157).StringValue == "")
                             return "";
                         result = "NM1" + ES + Enrollment.Value(157, 1).StringValue + ES + "1" + ES;
-                        for (int i = 3, loopTo3 = Enrollment.Field(157).count; i <= loopTo3; i++)
+                        for (int i = 3, nameValueCount = Enrollment.Field(157).count; i <= nameValueCount; i++)
                             result = result + Enrollment.Value(157, i).StringValue + ES;
                     }
                     else
@@ -1369,7 +1369,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     if (Enrollment.Field(157).StringValue == "")
                         return "";
                     result = "NM1" + ES + Enrollment.Value(157, 1).StringValue + ES + "1" + ES;
-                    for (int i = 3, loopTo4 = Enrollment.Field(157).count; i <= loopTo4; i++)
+                    for (int i = 3, nameValueCount = Enrollment.Field(157).count; i <= nameValueCount; i++)
                         result = result + Enrollment.Value(157, i).StringValue + ES;
                     break;
                 case "2100H":
@@ -1446,7 +1446,7 @@ namespace HIPAAEnrollmentMaster.Classes
             if (string.IsNullOrEmpty((string)Enrollment.Field(98)))
                 return string.Empty;
             resultStr = "EC";
-            for (int i = 1, loopTo = Enrollment.Field(98).count; i <= loopTo; i++)
+            for (int i = 1, classCodeCount = Enrollment.Field(98).count; i <= classCodeCount; i++)
                 resultStr += string.Format("{0}{1}", ES, Enrollment.Value(98, i));
             return TrimSegment(resultStr, 2);
         }
@@ -1559,41 +1559,41 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 case "2100A":
                     resultPER = "PER" + ES + "IP" + ES + ES;
-                    for (int i = 1, loopTo = Enrollment.Field(67).count; i <= loopTo; i++)
+                    for (int i = 1, commCount = Enrollment.Field(67).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.Value(67, i).StringValue + ES + Enrollment.Value(68, i).StringValue + ES;
                     break;
                 case "2100D":
                     resultPER = "PER" + ES + "EP" + ES + ES;
-                    for (int i = 1, loopTo1 = Enrollment.Value(108, acount).count; i <= loopTo1; i++)
+                    for (int i = 1, commCount = Enrollment.Value(108, acount).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.SubValue(108, acount, i).StringValue + ES + Enrollment.SubValue(109, acount, i).StringValue + ES;
                     break;
                 case "2100E":
                     if (Version.Contains("318"))
                     {
                         resultPER = "PER" + ES + "RP" + ES + ES;
-                        for (int i = 1, loopTo2 = Enrollment.Field(163).count; i <= loopTo2; i++)
+                        for (int i = 1, commCount = Enrollment.Field(163).count; i <= commCount; i++)
                             resultPER = resultPER + Enrollment.Value(163, i).StringValue + ES + Enrollment.Value(164, i).StringValue + ES;
                     }
                     else
                     {
                         resultPER = "PER" + ES + "EP" + ES + ES;
-                        for (int i = 1, loopTo3 = Enrollment.Value(121, acount).count; i <= loopTo3; i++)
+                        for (int i = 1, commCount = Enrollment.Value(121, acount).count; i <= commCount; i++)
                             resultPER = resultPER + Enrollment.SubValue(121, acount, i).StringValue + ES + Enrollment.SubValue(122, acount, i).StringValue + ES;
                     }
                     break;
                 case "2100F":
                     resultPER = "PER" + ES + "PQ" + ES + ES;
-                    for (int i = 1, loopTo4 = Enrollment.Field(139).count; i <= loopTo4; i++)
+                    for (int i = 1, commCount = Enrollment.Field(139).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.Value(139, i).StringValue + ES + Enrollment.Value(140, i).StringValue + ES;
                     break;
                 case "2100G":
                     resultPER = "PER" + ES + "RP" + ES + ES;
-                    for (int i = 1, loopTo5 = Enrollment.Field(163).count; i <= loopTo5; i++)
+                    for (int i = 1, commCount = Enrollment.Field(163).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.Value(163, i).StringValue + ES + Enrollment.Value(164, i).StringValue + ES;
                     break;
                 case "2310":
                     resultPER = "PER" + ES + "IC" + ES + ES;
-                    for (int i = 1, loopTo6 = Enrollment.SubValue(234, acount, mLX_Counter).count; i <= loopTo6; i++)
+                    for (int i = 1, commCount = Enrollment.SubValue(234, acount, mLX_Counter).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.TextValue(234, acount, mLX_Counter, i).StringValue + ES + Enrollment.TextValue(235, acount, mLX_Counter, i).StringValue + ES;
                     break;
                 case "2330":
