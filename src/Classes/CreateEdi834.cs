@@ -1785,7 +1785,7 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             string result = "";
             string srtDTP = "", tstr, stmp;
-            int maxBenefits;
+            int maxDtpSegments;
             switch (aLoop)
             {
                 case "1000":
@@ -1825,9 +1825,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 case "2300":
                     // The number of emitted 2300 DTP segments per benefit is capped at 4, or 6 for
                     // 5010. Dropped empty segments do not count toward the cap.
-                    maxBenefits = 4;
-                    if (Version.Contains("5010")) maxBenefits = 6;
-                    int counterForMaxBenefits = 0;
+                    maxDtpSegments = 4;
+                    if (Version.Contains("5010")) maxDtpSegments = 6;
+                    int dtpSegmentsWritten = 0;
                     for (int i = 1; i <= Enrollment.Value(199, bcount).count; i++)
                     {
                         if (Version != "005010X220A1" && !"300 343 543 695".Contains(Enrollment.SubValue(199, bcount, i).StringValue))
@@ -1844,8 +1844,8 @@ namespace HIPAAEnrollmentMaster.Classes
                         result += tstr;
                         if (tstr != "")
                         {
-                            counterForMaxBenefits += 1;
-                            if (counterForMaxBenefits >= maxBenefits)
+                            dtpSegmentsWritten += 1;
+                            if (dtpSegmentsWritten >= maxDtpSegments)
                                 break;
                         }
 
