@@ -991,15 +991,15 @@ namespace HIPAAEnrollmentMaster.Classes
             // The LS and LE segments also bypass TrimSegment and are counted together below; LE is
             // not written for the 318 version.
             _loop2000.StringValue.Append("LS" + ES + "2700" + ST);
-            var entityType = "2750";
+            var loopId = "2750";
             for (int i = 1; i <= max; i++)
             {
                 _loop2000.StringValue.Append(String.Format("LX{1}{0}{2}", i, ES, ST));
                 // LX is built here without TrimSegment, so it is counted by hand.
                 mlngSegmentCounter += 1;
-                _loop2000.StringValue.Append(N1_834(entityType, i));
-                _loop2000.StringValue.Append(REF_834(entityType, i));
-                _loop2000.StringValue.Append(DTP_834(entityType, i));
+                _loop2000.StringValue.Append(N1_834(loopId, i));
+                _loop2000.StringValue.Append(REF_834(loopId, i));
+                _loop2000.StringValue.Append(DTP_834(loopId, i));
             }
             if (!Version.Contains("318")) _loop2000.StringValue.Append("LE" + ES + "2700" + ST);
             mlngSegmentCounter += Version.Contains("318") ? 1 : 2;
