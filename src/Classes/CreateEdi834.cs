@@ -197,7 +197,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     if (EdiExchange.EdiExchangeIsUsed && EdiExchange.CheckOnComplianceOutgoingFiles)
                         _complianceCheck.Initialize(FILE_TYPE, Version);
 
-                    int LocalAbort = 0;
+                    int rejectedCount = 0;
 
                     for (int j = 1; j <= count; j++)
                     {
@@ -239,7 +239,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                     // from there.
                                     mlngSegmentCounter = _lastGoodEnrollment.SegmentCount;
                                     _log.LogEvent("");
-                                    LocalAbort++;
+                                    rejectedCount++;
                                 }
                             }
                             else
@@ -269,10 +269,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     db.CloseSQLConnection();
                     BuildTrailer();
                     LogUtil.Offset = 0;
-                    _log.LogEvent("\tNumber of accepted records: " + (count - LocalAbort).ToString());
-                    if (LocalAbort > 0)
+                    _log.LogEvent("\tNumber of accepted records: " + (count - rejectedCount).ToString());
+                    if (rejectedCount > 0)
                     {
-                        _log.LogEvent("\tNumber of rejected records: " + LocalAbort.ToString());
+                        _log.LogEvent("\tNumber of rejected records: " + rejectedCount.ToString());
                     }
                     _log.LogEvent("");
                     InvokeCreateEnd(EventArgs.Empty);
@@ -338,7 +338,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 }
 
                 string resultString = InterChange.ToString();
-                bool result = SendFile.SendFileResponse(_tradingPartner, "834", filePath, ref resultString, firstAndLastIDs);
+                bool result = SendFile.SendFileResponse(_tradingPartner, FILE_TYPE, filePath, ref resultString, firstAndLastIDs);
                 if (result && LogUtil.FormIsVisible)
                 {
                     string resValue = _log.ItemLogStringValue().Trim('\t');
@@ -711,9 +711,9 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             GroupID = CreateUtil.CreateTickId();
             if (GroupID.Length > 9) GroupID = GroupID.Substring(GroupID.Length - 9).TrimStart('0');
-            string[] sArray = GS_Segment.Split(Convert.ToChar(ES));
+            string[] gsElements = GS_Segment.Split(Convert.ToChar(ES));
             GS_Segment = "";
-            for (int i = 0; i <= sArray.Length - 1; i++)
+            for (int i = 0; i <= gsElements.Length - 1; i++)
             {
                 if (i == 2 & Enrollment.Value(14, 2).StringValue != "")
                 {
@@ -729,7 +729,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 }
                 else
                 {
-                    GS_Segment = GS_Segment + sArray[i] + ES;
+                    GS_Segment = GS_Segment + gsElements[i] + ES;
                 }
             }
             // Removes the separator added after the last element.
@@ -799,7 +799,7 @@ namespace HIPAAEnrollmentMaster.Classes
         private void Loop_2000()
         {
             _loop2000 = new MainLoop();
-            long tempLong = mlngSegmentCounter;
+            long segmentCounterAtStart = mlngSegmentCounter;
 
             _loop2000.StringValue.Append(INS_834());
 
@@ -820,7 +820,7 @@ namespace HIPAAEnrollmentMaster.Classes
             Loop_2200();
             Loop_2300();
             Loop_2700();
-            _loop2000.SegmentCount = mlngSegmentCounter - tempLong;
+            _loop2000.SegmentCount = mlngSegmentCounter - segmentCounterAtStart;
         }
 
         private void Loop_2100A()
@@ -991,15 +991,15 @@ namespace HIPAAEnrollmentMaster.Classes
             // The LS and LE segments also bypass TrimSegment and are counted together below; LE is
             // not written for the 318 version.
             _loop2000.StringValue.Append("LS" + ES + "2700" + ST);
-            var entityType = "2750";
+            var loopId = "2750";
             for (int i = 1; i <= max; i++)
             {
                 _loop2000.StringValue.Append(String.Format("LX{1}{0}{2}", i, ES, ST));
                 // LX is built here without TrimSegment, so it is counted by hand.
                 mlngSegmentCounter += 1;
-                _loop2000.StringValue.Append(N1_834(entityType, i));
-                _loop2000.StringValue.Append(REF_834(entityType, i));
-                _loop2000.StringValue.Append(DTP_834(entityType, i));
+                _loop2000.StringValue.Append(N1_834(loopId, i));
+                _loop2000.StringValue.Append(REF_834(loopId, i));
+                _loop2000.StringValue.Append(DTP_834(loopId, i));
             }
             if (!Version.Contains("318")) _loop2000.StringValue.Append("LE" + ES + "2700" + ST);
             mlngSegmentCounter += Version.Contains("318") ? 1 : 2;
@@ -1046,12 +1046,10 @@ namespace HIPAAEnrollmentMaster.Classes
             // partner option.
             if (!_tradingPartner.Options.CopyST02IntoBGN)
             {
-                Guid newId = Guid.NewGuid();
-                wrkTransactionID = newId.ToString().ToUpper();
+                wrkTransactionID = Guid.NewGuid().ToString().ToUpper();
             }
             else wrkTransactionID = TransactionID;
 
-            string transactionId = wrkTransactionID;
             string timezoneCode = Enrollment.Field(24).StringValue != "" ? Enrollment.Field(24).StringValue : TimeQual;
 
             // A record's value overwrites the shared BGN item, so it also applies to following
@@ -1062,7 +1060,7 @@ namespace HIPAAEnrollmentMaster.Classes
             if (!EdiExchange.EdiExchangeIsUsed)
             {
                 mlngSegmentCounter += 1;
-                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + transactionId + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
+                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + wrkTransactionID + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
                 if (mitemBGN.Field(2).StringValue == "00")
                 {
                     mstrBGN = mstrBGN + ES + ES;
@@ -1080,7 +1078,7 @@ namespace HIPAAEnrollmentMaster.Classes
             else
             {
                 mlngSegmentCounter += 1;
-                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + transactionId + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
+                string mstrBGN = "BGN" + ES + mitemBGN.Field(2).StringValue + ES + wrkTransactionID + ES + DateTime.Now.ToString("yyyyMMdd") + ES + DateTime.Now.ToString("HHmm") + ES + timezoneCode + ES;
                 if (mitemBGN.Field(2).StringValue == "00")
                 {
                     mstrBGN = mstrBGN + ES + ES;
@@ -1306,28 +1304,28 @@ namespace HIPAAEnrollmentMaster.Classes
                         // Qualifier 74 is used when field 87 has a value, otherwise IL. Name
                         // elements come from field 61 starting at its third value.
                         result = Enrollment.Field(87).StringValue != "" ? "NM1" + ES + "74" + ES + "1" : "NM1" + ES + "IL" + ES + "1";
-                        for (int i = 3, loopTo = Enrollment.Field(61).count; i <= loopTo; i++)
+                        for (int i = 3, nameValueCount = Enrollment.Field(61).count; i <= nameValueCount; i++)
                             result = result + ES + ((string)Enrollment.Value(61, i));
                     }
                     else
                     {
                         result = "NM1";
-                        for (int i = 1, loopTo1 = Enrollment.Field(61).count; i <= loopTo1; i++)
+                        for (int i = 1, nameValueCount = Enrollment.Field(61).count; i <= nameValueCount; i++)
                             result = result + ES + ((string)Enrollment.Value(61, i));
                     }
                     break;
                 case "2100B":
-                    bool validFirstName = Enrollment.Field(87).StringValue != "";
-                    bool validLastName = Enrollment.Field(92).StringValue != "" || Enrollment.Field(93).StringValue != "";
+                    bool hasIncorrectName = Enrollment.Field(87).StringValue != "";
+                    bool hasIncorrectDemographics = Enrollment.Field(92).StringValue != "" || Enrollment.Field(93).StringValue != "";
                     // The 2100B NM1 is omitted unless field 87, 92 or 93 has a value.
-                    if (!validFirstName && !validLastName)
+                    if (!hasIncorrectName && !hasIncorrectDemographics)
                         return "";
                     // The 2100B name is taken from field 87 when it has a value, otherwise from
                     // field 61.
                     int NameIndex = (Enrollment.Field(87).StringValue != "" ? 87 : 61);
                     result = "NM1" + ES + "70" + ES + "1";
 
-                    for (int i = 3, loopTo2 = Enrollment.Field(NameIndex).count; i <= loopTo2; i++)
+                    for (int i = 3, nameValueCount = Enrollment.Field(NameIndex).count; i <= nameValueCount; i++)
                         result = result + ES + ((string)Enrollment.Value(NameIndex, i));
 
                     break;
@@ -1351,7 +1349,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         if (Enrollment.Field(157).StringValue == "")
                             return "";
                         result = "NM1" + ES + Enrollment.Value(157, 1).StringValue + ES + "1" + ES;
-                        for (int i = 3, loopTo3 = Enrollment.Field(157).count; i <= loopTo3; i++)
+                        for (int i = 3, nameValueCount = Enrollment.Field(157).count; i <= nameValueCount; i++)
                             result = result + Enrollment.Value(157, i).StringValue + ES;
                     }
                     else
@@ -1371,7 +1369,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     if (Enrollment.Field(157).StringValue == "")
                         return "";
                     result = "NM1" + ES + Enrollment.Value(157, 1).StringValue + ES + "1" + ES;
-                    for (int i = 3, loopTo4 = Enrollment.Field(157).count; i <= loopTo4; i++)
+                    for (int i = 3, nameValueCount = Enrollment.Field(157).count; i <= nameValueCount; i++)
                         result = result + Enrollment.Value(157, i).StringValue + ES;
                     break;
                 case "2100H":
@@ -1448,7 +1446,7 @@ namespace HIPAAEnrollmentMaster.Classes
             if (string.IsNullOrEmpty((string)Enrollment.Field(98)))
                 return string.Empty;
             resultStr = "EC";
-            for (int i = 1, loopTo = Enrollment.Field(98).count; i <= loopTo; i++)
+            for (int i = 1, classCodeCount = Enrollment.Field(98).count; i <= classCodeCount; i++)
                 resultStr += string.Format("{0}{1}", ES, Enrollment.Value(98, i));
             return TrimSegment(resultStr, 2);
         }
@@ -1561,41 +1559,41 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 case "2100A":
                     resultPER = "PER" + ES + "IP" + ES + ES;
-                    for (int i = 1, loopTo = Enrollment.Field(67).count; i <= loopTo; i++)
+                    for (int i = 1, commCount = Enrollment.Field(67).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.Value(67, i).StringValue + ES + Enrollment.Value(68, i).StringValue + ES;
                     break;
                 case "2100D":
                     resultPER = "PER" + ES + "EP" + ES + ES;
-                    for (int i = 1, loopTo1 = Enrollment.Value(108, acount).count; i <= loopTo1; i++)
+                    for (int i = 1, commCount = Enrollment.Value(108, acount).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.SubValue(108, acount, i).StringValue + ES + Enrollment.SubValue(109, acount, i).StringValue + ES;
                     break;
                 case "2100E":
                     if (Version.Contains("318"))
                     {
                         resultPER = "PER" + ES + "RP" + ES + ES;
-                        for (int i = 1, loopTo2 = Enrollment.Field(163).count; i <= loopTo2; i++)
+                        for (int i = 1, commCount = Enrollment.Field(163).count; i <= commCount; i++)
                             resultPER = resultPER + Enrollment.Value(163, i).StringValue + ES + Enrollment.Value(164, i).StringValue + ES;
                     }
                     else
                     {
                         resultPER = "PER" + ES + "EP" + ES + ES;
-                        for (int i = 1, loopTo3 = Enrollment.Value(121, acount).count; i <= loopTo3; i++)
+                        for (int i = 1, commCount = Enrollment.Value(121, acount).count; i <= commCount; i++)
                             resultPER = resultPER + Enrollment.SubValue(121, acount, i).StringValue + ES + Enrollment.SubValue(122, acount, i).StringValue + ES;
                     }
                     break;
                 case "2100F":
                     resultPER = "PER" + ES + "PQ" + ES + ES;
-                    for (int i = 1, loopTo4 = Enrollment.Field(139).count; i <= loopTo4; i++)
+                    for (int i = 1, commCount = Enrollment.Field(139).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.Value(139, i).StringValue + ES + Enrollment.Value(140, i).StringValue + ES;
                     break;
                 case "2100G":
                     resultPER = "PER" + ES + "RP" + ES + ES;
-                    for (int i = 1, loopTo5 = Enrollment.Field(163).count; i <= loopTo5; i++)
+                    for (int i = 1, commCount = Enrollment.Field(163).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.Value(163, i).StringValue + ES + Enrollment.Value(164, i).StringValue + ES;
                     break;
                 case "2310":
                     resultPER = "PER" + ES + "IC" + ES + ES;
-                    for (int i = 1, loopTo6 = Enrollment.SubValue(234, acount, mLX_Counter).count; i <= loopTo6; i++)
+                    for (int i = 1, commCount = Enrollment.SubValue(234, acount, mLX_Counter).count; i <= commCount; i++)
                         resultPER = resultPER + Enrollment.TextValue(234, acount, mLX_Counter, i).StringValue + ES + Enrollment.TextValue(235, acount, mLX_Counter, i).StringValue + ES;
                     break;
                 case "2330":
@@ -1787,7 +1785,7 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             string result = "";
             string srtDTP = "", tstr, stmp;
-            int maxBenefits;
+            int maxDtpSegments;
             switch (aLoop)
             {
                 case "1000":
@@ -1827,9 +1825,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 case "2300":
                     // The number of emitted 2300 DTP segments per benefit is capped at 4, or 6 for
                     // 5010. Dropped empty segments do not count toward the cap.
-                    maxBenefits = 4;
-                    if (Version.Contains("5010")) maxBenefits = 6;
-                    int counterForMaxBenefits = 0;
+                    maxDtpSegments = 4;
+                    if (Version.Contains("5010")) maxDtpSegments = 6;
+                    int dtpSegmentsWritten = 0;
                     for (int i = 1; i <= Enrollment.Value(199, bcount).count; i++)
                     {
                         if (Version != "005010X220A1" && !"300 343 543 695".Contains(Enrollment.SubValue(199, bcount, i).StringValue))
@@ -1846,8 +1844,8 @@ namespace HIPAAEnrollmentMaster.Classes
                         result += tstr;
                         if (tstr != "")
                         {
-                            counterForMaxBenefits += 1;
-                            if (counterForMaxBenefits >= maxBenefits)
+                            dtpSegmentsWritten += 1;
+                            if (dtpSegmentsWritten >= maxDtpSegments)
                                 break;
                         }
 
