@@ -1579,32 +1579,32 @@ namespace HIPAAEnrollmentMaster.Classes
         }
 
         /// <summary>
-        /// Returns true when errors exist, despite the variable name, and marks each erring row in
+        /// Returns true when errors exist and marks each erring row in
         /// all three tables as Failed. The key is compared as text, so "007" and "7" are different
         /// keys.
         /// </summary>
         private bool CheckErrorExists(string enrollmentID, DataSet ds)
         {
-            bool isValid = false;
+            bool hasErrors = false;
 
             ds.Tables[ENROLLMENT_TABLE_NAME].Rows.Cast<DataRow>().ToList().Where(row => ((Convert.ToString(row[ENROLLMENT_ID_COLUMN]) == enrollmentID) && (!(string.IsNullOrEmpty(row[ERROR_MESSAGE].ToString()))))).ToList().ForEach(row =>
             {
-                isValid = true;
+                hasErrors = true;
                 row[STATUS_COLUMN] = ROW_PROCESS_FAILED;
             });
 
             ds.Tables[ENROLLMENT_BENEFIT_TABLE_NAME].Rows.Cast<DataRow>().ToList().Where(row => ((Convert.ToString(row[ENROLLMENT_ID_COLUMN]) == enrollmentID) && (!(string.IsNullOrEmpty(row[ERROR_MESSAGE].ToString()))))).ToList().ForEach(row =>
             {
-                isValid = true;
+                hasErrors = true;
                 row[STATUS_COLUMN] = ROW_PROCESS_FAILED;
             });
 
             ds.Tables[REPORTING_CATEGORIES_TABLE_NAME].Rows.Cast<DataRow>().ToList().Where(row => ((Convert.ToString(row[ENROLLMENT_ID_COLUMN]) == enrollmentID) && (!(string.IsNullOrEmpty(row[ERROR_MESSAGE].ToString()))))).ToList().ForEach(row =>
             {
-                isValid = true;
+                hasErrors = true;
                 row[STATUS_COLUMN] = ROW_PROCESS_FAILED;
             });
-            return isValid;
+            return hasErrors;
         }
 
         /// <summary>
