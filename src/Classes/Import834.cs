@@ -1466,12 +1466,12 @@ namespace HIPAAEnrollmentMaster.Classes
             }
 
             string strSQLQuery = string.Empty;
-            string strProviderNPI = string.Empty;
+            string enrollmentID = string.Empty;
             long newEnrollmentId = 0;
             foreach (DataRow dr in dt.Rows)
             {
                 strSQLQuery = string.Empty;
-                strProviderNPI = string.Empty;
+                enrollmentID = string.Empty;
                 try
                 {
                     var clmImportStatus = ROW_PROCESS_FAILED;
@@ -1480,23 +1480,23 @@ namespace HIPAAEnrollmentMaster.Classes
                     dr[STATUS_COLUMN] = clmImportStatus;
                     // The sheet's EnrollmentID is only a grouping key that links a header to its
                     // benefit and category rows.
-                    strProviderNPI = dr[ENROLLMENT_ID_COLUMN].ToString();
+                    enrollmentID = dr[ENROLLMENT_ID_COLUMN].ToString();
 
                     newEnrollmentId = 0;
-                    bool isValidationFailedForProvider = false;
+                    bool isValidationFailed = false;
                     if (IsValidateDataBeforeSave)
                     {
                         // True means some row for this key in any of the three tables carries a
                         // validation error. The whole group is then skipped and nothing for it is
                         // inserted.
-                        isValidationFailedForProvider = CheckErrorExists(Convert.ToString(strProviderNPI), ds);
-                        if (!isValidationFailedForProvider)
+                        isValidationFailed = CheckErrorExists(enrollmentID, ds);
+                        if (!isValidationFailed)
                         {
-                            UpdateAllTableStatus(ds, strProviderNPI);
+                            UpdateAllTableStatus(ds, enrollmentID);
                         }
                     }
 
-                    if (!isValidationFailedForProvider)
+                    if (!isValidationFailed)
                     {
                         List<object> values = new List<object>();
                         foreach (string columnName in dbColumns)
@@ -1525,7 +1525,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                 dr[STATUS_COLUMN] = ROW_PROCESS_SUCCESS;
                                 // When a child insert fails, the header just inserted is deleted
                                 // so that no enrollment is left without its benefits.
-                                if (!InsertIntoClaimDetail(_db, ds, newEnrollmentId, strProviderNPI))
+                                if (!InsertIntoClaimDetail(_db, ds, newEnrollmentId, enrollmentID))
                                 {
                                     string strDeleteQuery = string.Format("DELETE FROM {0} WHERE ID = '{1}'", ENROLLMENT_TABLE_NAME, newEnrollmentId);
                                     _db.ExecuteCommand(strDeleteQuery, true);
@@ -1537,7 +1537,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         }
                         // Reached only when the insert reports zero rows. Every table's rows for
                         // this key are marked Failed.
-                        UpdateAllTableStatus(ds, strProviderNPI);
+                        UpdateAllTableStatus(ds, enrollmentID);
                         dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
                         dr[ERROR_MESSAGE] = "Inserted record return id is 0";
                     }
@@ -1556,7 +1556,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         string strErrorMessage = (!string.IsNullOrEmpty(ex.Message) ? ex.Message : string.Empty);
                         dr[ERROR_MESSAGE] = strErrorMessage;
 
-                        UpdateAllTableStatus(ds, strProviderNPI);
+                        UpdateAllTableStatus(ds, enrollmentID);
                         continue;
                     }
                 }
