@@ -1474,10 +1474,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 enrollmentID = string.Empty;
                 try
                 {
-                    var clmImportStatus = ROW_PROCESS_FAILED;
                     // Each row starts as Failed and becomes Success only after its header and all
                     // child inserts complete.
-                    dr[STATUS_COLUMN] = clmImportStatus;
+                    dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
                     // The sheet's EnrollmentID is only a grouping key that links a header to its
                     // benefit and category rows.
                     enrollmentID = dr[ENROLLMENT_ID_COLUMN].ToString();
