@@ -455,28 +455,28 @@ namespace HIPAAEnrollmentMaster.Classes
                                         // column 1 holds the prefix. For example, sheet column 5
                                         // fills index 3. Cells beyond the header width are
                                         // dropped.
-                                        int count = col - 2;
+                                        int columnIndex = col - 2;
                                         if (strPrefix == ENROLLMENT_PREFIX)
                                         {
-                                            if (count < dtEnrollment.Columns.Count)
+                                            if (columnIndex < dtEnrollment.Columns.Count)
                                             {
                                                 // The text NULL, in any case, is stored as a
                                                 // database null rather than as the word.
-                                                dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                             }
                                         }
                                         else if (strPrefix == ENROLLMENT_BENEFIT_PREFIX)
                                         {
-                                            if (count < dtEnrollmentBenefit.Columns.Count)
+                                            if (columnIndex < dtEnrollmentBenefit.Columns.Count)
                                             {
-                                                dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                             }
                                         }
                                         else if (strPrefix == REPORTING_CATEGORIES_PREFIX)
                                         {
-                                            if (count < dtReportingCategory.Columns.Count)
+                                            if (columnIndex < dtReportingCategory.Columns.Count)
                                             {
-                                                dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                             }
                                         }
                                     }
@@ -596,26 +596,26 @@ namespace HIPAAEnrollmentMaster.Classes
                                         {
                                             // The prefix occupies column 1, so the DataTable index
                                             // is the sheet column minus 2.
-                                            int count = col - 2;
+                                            int columnIndex = col - 2;
                                             if (strPrefix == ENROLLMENT_PREFIX)
                                             {
-                                                if (count < dtEnrollment.Columns.Count)
+                                                if (columnIndex < dtEnrollment.Columns.Count)
                                                 {
-                                                    dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                    dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                                 }
                                             }
                                             else if (strPrefix == ENROLLMENT_BENEFIT_PREFIX)
                                             {
-                                                if (count < dtEnrollmentBenefit.Columns.Count)
+                                                if (columnIndex < dtEnrollmentBenefit.Columns.Count)
                                                 {
-                                                    dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                    dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                                 }
                                             }
                                             else if (strPrefix == REPORTING_CATEGORIES_PREFIX)
                                             {
-                                                if (count < dtReportingCategory.Columns.Count)
+                                                if (columnIndex < dtReportingCategory.Columns.Count)
                                                 {
-                                                    dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                    dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                                 }
                                             }
                                         }
