@@ -1515,7 +1515,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             }
                         }
 
-                        if (ExecuteInsert(_db, "EDI_Enrollment", dbColumns, values) > 0)
+                        if (ExecuteInsert(_db, ENROLLMENT_TABLE_NAME, dbColumns, values) > 0)
                         {
                             // The new id read back is what links the child rows. If it cannot be
                             // parsed, the row keeps its Failed status without any message.
@@ -1655,7 +1655,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         
                     }
 
-                    if (ExecuteInsert(db, "EDI_Benefits", columns, values) > 0)
+                    if (ExecuteInsert(db, ENROLLMENT_BENEFIT_TABLE_NAME, columns, values) > 0)
                     {
                         dr[STATUS_COLUMN] = ROW_PROCESS_SUCCESS;
                     }
@@ -1714,7 +1714,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             }
                         }
 
-                        if (ExecuteInsert(db, "EDI_ReportingCategories", lstColumns, values) > 0)
+                        if (ExecuteInsert(db, REPORTING_CATEGORIES_TABLE_NAME, lstColumns, values) > 0)
                         {
                             dr[STATUS_COLUMN] = ROW_PROCESS_SUCCESS;
                         }
