@@ -962,12 +962,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     DbDataAdapter sqlDateAdapnewForSchem = _db.provider.CreateDataAdapter();
                     sqlDateAdapnewForSchem.SelectCommand = sqlCmdFORSchema;
 
-                    DataTable objReturn = new DataTable(tableName);
+                    DataTable schemaTable = new DataTable(tableName);
 
                     // FillSchema loads the column types, nullability and MaxLength that the later
                     // validation relies on.
-                    sqlDateAdapnewForSchem.FillSchema(objReturn, SchemaType.Mapped);
-                    sqlDateAdapnewForSchem.Fill(objReturn);
+                    sqlDateAdapnewForSchem.FillSchema(schemaTable, SchemaType.Mapped);
+                    sqlDateAdapnewForSchem.Fill(schemaTable);
 
                     foreach (DataColumn column in dt.Columns)
                     {
@@ -975,7 +975,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         // DataColumnCollection.Contains ignores case when only one name matches,
                         // so a case difference alone is not reported.
                         if (!columnName.Equals(ERROR_MESSAGE, StringComparison.OrdinalIgnoreCase) && !columnName.Equals(STATUS_COLUMN, StringComparison.OrdinalIgnoreCase) && !columnName.Equals(ENROLLMENT_ID_COLUMN, StringComparison.OrdinalIgnoreCase))
-                            if (!objReturn.Columns.Contains(columnName))
+                            if (!schemaTable.Columns.Contains(columnName))
                                 listExcelColumn.Add(columnName);
                     }
                 }
@@ -1079,10 +1079,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     DbDataAdapter sqlDateAdapnewForSchem = _db.provider.CreateDataAdapter();
                     sqlDateAdapnewForSchem.SelectCommand = sqlCmdFORSchema;
 
-                    DataTable objReturn = new DataTable(tableName);
+                    DataTable schemaTable = new DataTable(tableName);
 
-                    sqlDateAdapnewForSchem.FillSchema(objReturn, SchemaType.Mapped);
-                    sqlDateAdapnewForSchem.Fill(objReturn);
+                    sqlDateAdapnewForSchem.FillSchema(schemaTable, SchemaType.Mapped);
+                    sqlDateAdapnewForSchem.Fill(schemaTable);
 
                     foreach (DataRow dr in dt.Rows)
                     {
@@ -1097,11 +1097,11 @@ namespace HIPAAEnrollmentMaster.Classes
                             {
                                 if (!strColumnName.Equals(errorMessage, StringComparison.OrdinalIgnoreCase) && !strColumnName.Equals(status, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    if (objReturn.Columns.Contains(strColumnName))
+                                    if (schemaTable.Columns.Contains(strColumnName))
                                     {
                                         // Required means the database column disallows nulls;
                                         // whitespace counts as missing.
-                                        if (!objReturn.Columns[strColumnName].AllowDBNull)
+                                        if (!schemaTable.Columns[strColumnName].AllowDBNull)
                                         {
                                             if (string.IsNullOrWhiteSpace(value))
                                             {
@@ -1112,7 +1112,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                         if (!string.IsNullOrWhiteSpace(strColumnName))
                                         {
                                             //for String
-                                            if (objReturn.Columns[strColumnName].DataType == typeof(System.String))
+                                            if (schemaTable.Columns[strColumnName].DataType == typeof(System.String))
                                             {
                                                 if (string.IsNullOrEmpty(value.Trim()))
                                                 {
@@ -1123,7 +1123,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                                     // MaxLength is -1 or 0 for unlimited types, so only
                                                     // a positive limit is enforced. For example, a limit
                                                     // of 10 rejects an 11-character value.
-                                                    int maxLen = objReturn.Columns[strColumnName].MaxLength;
+                                                    int maxLen = schemaTable.Columns[strColumnName].MaxLength;
                                                     if (maxLen > 0)
                                                     {
                                                         if (maxLen < value.Length)
@@ -1134,7 +1134,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                                 }
                                             }
                                             // for Boolean
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Boolean))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Boolean))
                                             {
                                                 try
                                                 {
@@ -1156,7 +1156,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                                 }
                                             }
                                             //for Long
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Int64))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Int64))
                                             {
                                                 try
                                                 {
@@ -1176,7 +1176,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             //for Double
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Double))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Double))
                                             {
                                                 try
                                                 {
@@ -1196,7 +1196,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             // for DateTime
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.DateTime))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.DateTime))
                                             {
                                                 try
                                                 {
@@ -1220,7 +1220,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             // for TimeSpan
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.TimeSpan))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.TimeSpan))
                                             {
                                                 try
                                                 {
@@ -1243,7 +1243,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             // for Decimal,Money,SmallMoney
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Decimal))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Decimal))
                                             {
                                                 try
                                                 {
