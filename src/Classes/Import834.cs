@@ -1747,10 +1747,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     // their EnrollmentID column, matching how they were inserted.
                     string strDelete = string.Format("DELETE FROM {0} WHERE ID = {1}", ENROLLMENT_TABLE_NAME, newEnrollmentId);
                     db.ExecuteCommand(strDelete, true);
-                    string Query = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", ENROLLMENT_BENEFIT_TABLE_NAME, newEnrollmentId);
-                    db.ExecuteCommand(Query, true);
-                    string Query1 = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", REPORTING_CATEGORIES_TABLE_NAME, newEnrollmentId);
-                    db.ExecuteCommand(Query1, true);
+                    string strDeleteBenefits = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", ENROLLMENT_BENEFIT_TABLE_NAME, newEnrollmentId);
+                    db.ExecuteCommand(strDeleteBenefits, true);
+                    string strDeleteCategories = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", REPORTING_CATEGORIES_TABLE_NAME, newEnrollmentId);
+                    db.ExecuteCommand(strDeleteCategories, true);
                     UpdateAllTableStatus(ds, enrollmentNum);
                 }
                 return !(failedBenefitCount > 0);
