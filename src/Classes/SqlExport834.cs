@@ -500,8 +500,8 @@ namespace HIPAAEnrollmentMaster.Classes
             WriteInRow(newRow, "Weight", Enrollment.Field(86).StringValue);
 
 
-            countProvider = Math.Min(Enrollment.Field(81).count, 3);
-            for (var i = 1; i <= countProvider; i++)
+            var countLanguage = Math.Min(Enrollment.Field(81).count, 3);
+            for (var i = 1; i <= countLanguage; i++)
             {
                 // The first language has no number. At most three are written, giving "Language",
                 // "Language2" and "Language3".
