@@ -20,7 +20,7 @@ namespace HIPAAEnrollmentMaster.Classes
         private string _benefitsTableName;
         private string _categoriesTableName;
 
-        private string mstrTP_ID;
+        private string mstrEnrollmentID;
 
         private string _version;
 
@@ -41,7 +41,7 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             _reg = Registry834.GetRegistryWrapper();
             _log = Log834.GetLog();
-            mstrTP_ID = "";
+            mstrEnrollmentID = "";
             RecordCount_834 = 0;
             RecordIDs = new DynamicArray();
         }
@@ -140,11 +140,11 @@ namespace HIPAAEnrollmentMaster.Classes
                         // 2 the most recent one.
                         if (RecordIDs.Field(1).StringValue == "")
                         {
-                            RecordIDs.Value(1, 1).StringValue = mstrTP_ID;
+                            RecordIDs.Value(1, 1).StringValue = mstrEnrollmentID;
                         }
                         else
                         {
-                            RecordIDs.Value(1, 2).StringValue = mstrTP_ID;
+                            RecordIDs.Value(1, 2).StringValue = mstrEnrollmentID;
                         }
                     }
                 }
@@ -258,7 +258,7 @@ namespace HIPAAEnrollmentMaster.Classes
             var newRow = _enrollmentTable.NewRow();
             // Reset before each header so an ID from the previous enrollment cannot be reused if
             // this insert yields none.
-            mstrTP_ID = "";
+            mstrEnrollmentID = "";
 
             WriteInRow(newRow, "TradingPartnerID", Enrollment.Value(1, 1).StringValue);
 
@@ -640,9 +640,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 // row links to it through EnrollmentID. If no ID comes back, WriteHeader returns
                 // false and WriteSQLEnrollmentRecord skips details and categories for this
                 // enrollment.
-                mstrTP_ID = GetLastID(_enrollmentTableContainsPK, _enrollmentTableName, "");
-                Enrollment.ItemID = mstrTP_ID;
-                if (string.IsNullOrEmpty(mstrTP_ID))
+                mstrEnrollmentID = GetLastID(_enrollmentTableContainsPK, _enrollmentTableName, "");
+                Enrollment.ItemID = mstrEnrollmentID;
+                if (string.IsNullOrEmpty(mstrEnrollmentID))
                 {
                     _log.ErrorMessage("Can't identify ID for current record. Enrollment details will not be added.");
                     return false;
@@ -714,7 +714,7 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 var newRow = _benefitsTable.NewRow();
 
-                WriteInLineRow(newRow, X, "EnrollmentID", mstrTP_ID);
+                WriteInLineRow(newRow, X, "EnrollmentID", mstrEnrollmentID);
 
                 WriteInLineRow(newRow, X, "MaintenanceType", Enrollment.Value(195, X).StringValue);
 
@@ -1111,7 +1111,7 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 var newRow = _categoriesTable.NewRow();
 
-                WriteInCategoriesRow(newRow, X, "EnrollmentID", mstrTP_ID);
+                WriteInCategoriesRow(newRow, X, "EnrollmentID", mstrEnrollmentID);
                 WriteInCategoriesRow(newRow, X, "Name", Enrollment.Value(186, X).StringValue);
 
                 // Twelve qualifier/ID pairs are always attempted per category, whether or not that
