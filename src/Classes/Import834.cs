@@ -455,28 +455,28 @@ namespace HIPAAEnrollmentMaster.Classes
                                         // column 1 holds the prefix. For example, sheet column 5
                                         // fills index 3. Cells beyond the header width are
                                         // dropped.
-                                        int count = col - 2;
+                                        int columnIndex = col - 2;
                                         if (strPrefix == ENROLLMENT_PREFIX)
                                         {
-                                            if (count < dtEnrollment.Columns.Count)
+                                            if (columnIndex < dtEnrollment.Columns.Count)
                                             {
                                                 // The text NULL, in any case, is stored as a
                                                 // database null rather than as the word.
-                                                dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                             }
                                         }
                                         else if (strPrefix == ENROLLMENT_BENEFIT_PREFIX)
                                         {
-                                            if (count < dtEnrollmentBenefit.Columns.Count)
+                                            if (columnIndex < dtEnrollmentBenefit.Columns.Count)
                                             {
-                                                dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                             }
                                         }
                                         else if (strPrefix == REPORTING_CATEGORIES_PREFIX)
                                         {
-                                            if (count < dtReportingCategory.Columns.Count)
+                                            if (columnIndex < dtReportingCategory.Columns.Count)
                                             {
-                                                dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                             }
                                         }
                                     }
@@ -596,26 +596,26 @@ namespace HIPAAEnrollmentMaster.Classes
                                         {
                                             // The prefix occupies column 1, so the DataTable index
                                             // is the sheet column minus 2.
-                                            int count = col - 2;
+                                            int columnIndex = col - 2;
                                             if (strPrefix == ENROLLMENT_PREFIX)
                                             {
-                                                if (count < dtEnrollment.Columns.Count)
+                                                if (columnIndex < dtEnrollment.Columns.Count)
                                                 {
-                                                    dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                    dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                                 }
                                             }
                                             else if (strPrefix == ENROLLMENT_BENEFIT_PREFIX)
                                             {
-                                                if (count < dtEnrollmentBenefit.Columns.Count)
+                                                if (columnIndex < dtEnrollmentBenefit.Columns.Count)
                                                 {
-                                                    dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                    dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                                 }
                                             }
                                             else if (strPrefix == REPORTING_CATEGORIES_PREFIX)
                                             {
-                                                if (count < dtReportingCategory.Columns.Count)
+                                                if (columnIndex < dtReportingCategory.Columns.Count)
                                                 {
-                                                    dr[count] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
+                                                    dr[columnIndex] = string.IsNullOrEmpty(cellValue) || Convert.ToString(cellValue).Trim().ToUpper() == "NULL" ? null : cellValue;
                                                 }
                                             }
                                         }
@@ -962,12 +962,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     DbDataAdapter sqlDateAdapnewForSchem = _db.provider.CreateDataAdapter();
                     sqlDateAdapnewForSchem.SelectCommand = sqlCmdFORSchema;
 
-                    DataTable objReturn = new DataTable(tableName);
+                    DataTable schemaTable = new DataTable(tableName);
 
                     // FillSchema loads the column types, nullability and MaxLength that the later
                     // validation relies on.
-                    sqlDateAdapnewForSchem.FillSchema(objReturn, SchemaType.Mapped);
-                    sqlDateAdapnewForSchem.Fill(objReturn);
+                    sqlDateAdapnewForSchem.FillSchema(schemaTable, SchemaType.Mapped);
+                    sqlDateAdapnewForSchem.Fill(schemaTable);
 
                     foreach (DataColumn column in dt.Columns)
                     {
@@ -975,7 +975,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         // DataColumnCollection.Contains ignores case when only one name matches,
                         // so a case difference alone is not reported.
                         if (!columnName.Equals(ERROR_MESSAGE, StringComparison.OrdinalIgnoreCase) && !columnName.Equals(STATUS_COLUMN, StringComparison.OrdinalIgnoreCase) && !columnName.Equals(ENROLLMENT_ID_COLUMN, StringComparison.OrdinalIgnoreCase))
-                            if (!objReturn.Columns.Contains(columnName))
+                            if (!schemaTable.Columns.Contains(columnName))
                                 listExcelColumn.Add(columnName);
                     }
                 }
@@ -1079,10 +1079,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     DbDataAdapter sqlDateAdapnewForSchem = _db.provider.CreateDataAdapter();
                     sqlDateAdapnewForSchem.SelectCommand = sqlCmdFORSchema;
 
-                    DataTable objReturn = new DataTable(tableName);
+                    DataTable schemaTable = new DataTable(tableName);
 
-                    sqlDateAdapnewForSchem.FillSchema(objReturn, SchemaType.Mapped);
-                    sqlDateAdapnewForSchem.Fill(objReturn);
+                    sqlDateAdapnewForSchem.FillSchema(schemaTable, SchemaType.Mapped);
+                    sqlDateAdapnewForSchem.Fill(schemaTable);
 
                     foreach (DataRow dr in dt.Rows)
                     {
@@ -1097,11 +1097,11 @@ namespace HIPAAEnrollmentMaster.Classes
                             {
                                 if (!strColumnName.Equals(errorMessage, StringComparison.OrdinalIgnoreCase) && !strColumnName.Equals(status, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    if (objReturn.Columns.Contains(strColumnName))
+                                    if (schemaTable.Columns.Contains(strColumnName))
                                     {
                                         // Required means the database column disallows nulls;
                                         // whitespace counts as missing.
-                                        if (!objReturn.Columns[strColumnName].AllowDBNull)
+                                        if (!schemaTable.Columns[strColumnName].AllowDBNull)
                                         {
                                             if (string.IsNullOrWhiteSpace(value))
                                             {
@@ -1112,7 +1112,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                         if (!string.IsNullOrWhiteSpace(strColumnName))
                                         {
                                             //for String
-                                            if (objReturn.Columns[strColumnName].DataType == typeof(System.String))
+                                            if (schemaTable.Columns[strColumnName].DataType == typeof(System.String))
                                             {
                                                 if (string.IsNullOrEmpty(value.Trim()))
                                                 {
@@ -1123,7 +1123,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                                     // MaxLength is -1 or 0 for unlimited types, so only
                                                     // a positive limit is enforced. For example, a limit
                                                     // of 10 rejects an 11-character value.
-                                                    int maxLen = objReturn.Columns[strColumnName].MaxLength;
+                                                    int maxLen = schemaTable.Columns[strColumnName].MaxLength;
                                                     if (maxLen > 0)
                                                     {
                                                         if (maxLen < value.Length)
@@ -1134,7 +1134,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                                 }
                                             }
                                             // for Boolean
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Boolean))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Boolean))
                                             {
                                                 try
                                                 {
@@ -1156,7 +1156,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                                 }
                                             }
                                             //for Long
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Int64))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Int64))
                                             {
                                                 try
                                                 {
@@ -1176,7 +1176,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             //for Double
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Double))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Double))
                                             {
                                                 try
                                                 {
@@ -1196,7 +1196,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             // for DateTime
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.DateTime))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.DateTime))
                                             {
                                                 try
                                                 {
@@ -1220,7 +1220,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             // for TimeSpan
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.TimeSpan))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.TimeSpan))
                                             {
                                                 try
                                                 {
@@ -1243,7 +1243,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                                             }
                                             // for Decimal,Money,SmallMoney
-                                            else if (objReturn.Columns[strColumnName].DataType == typeof(System.Decimal))
+                                            else if (schemaTable.Columns[strColumnName].DataType == typeof(System.Decimal))
                                             {
                                                 try
                                                 {
@@ -1466,37 +1466,36 @@ namespace HIPAAEnrollmentMaster.Classes
             }
 
             string strSQLQuery = string.Empty;
-            string strProviderNPI = string.Empty;
+            string enrollmentID = string.Empty;
             long newEnrollmentId = 0;
             foreach (DataRow dr in dt.Rows)
             {
                 strSQLQuery = string.Empty;
-                strProviderNPI = string.Empty;
+                enrollmentID = string.Empty;
                 try
                 {
-                    var clmImportStatus = ROW_PROCESS_FAILED;
                     // Each row starts as Failed and becomes Success only after its header and all
                     // child inserts complete.
-                    dr[STATUS_COLUMN] = clmImportStatus;
+                    dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
                     // The sheet's EnrollmentID is only a grouping key that links a header to its
                     // benefit and category rows.
-                    strProviderNPI = dr[ENROLLMENT_ID_COLUMN].ToString();
+                    enrollmentID = dr[ENROLLMENT_ID_COLUMN].ToString();
 
                     newEnrollmentId = 0;
-                    bool isValidationFailedForProvider = false;
+                    bool isValidationFailed = false;
                     if (IsValidateDataBeforeSave)
                     {
                         // True means some row for this key in any of the three tables carries a
                         // validation error. The whole group is then skipped and nothing for it is
                         // inserted.
-                        isValidationFailedForProvider = CheckErrorExists(Convert.ToString(strProviderNPI), ds);
-                        if (!isValidationFailedForProvider)
+                        isValidationFailed = CheckErrorExists(enrollmentID, ds);
+                        if (!isValidationFailed)
                         {
-                            UpdateAllTableStatus(ds, strProviderNPI);
+                            UpdateAllTableStatus(ds, enrollmentID);
                         }
                     }
 
-                    if (!isValidationFailedForProvider)
+                    if (!isValidationFailed)
                     {
                         List<object> values = new List<object>();
                         foreach (string columnName in dbColumns)
@@ -1516,7 +1515,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             }
                         }
 
-                        if (ExecuteInsert(_db, "EDI_Enrollment", dbColumns, values) > 0)
+                        if (ExecuteInsert(_db, ENROLLMENT_TABLE_NAME, dbColumns, values) > 0)
                         {
                             // The new id read back is what links the child rows. If it cannot be
                             // parsed, the row keeps its Failed status without any message.
@@ -1525,7 +1524,7 @@ namespace HIPAAEnrollmentMaster.Classes
                                 dr[STATUS_COLUMN] = ROW_PROCESS_SUCCESS;
                                 // When a child insert fails, the header just inserted is deleted
                                 // so that no enrollment is left without its benefits.
-                                if (!InsertIntoClaimDetail(_db, ds, newEnrollmentId, strProviderNPI))
+                                if (!InsertIntoClaimDetail(_db, ds, newEnrollmentId, enrollmentID))
                                 {
                                     string strDeleteQuery = string.Format("DELETE FROM {0} WHERE ID = '{1}'", ENROLLMENT_TABLE_NAME, newEnrollmentId);
                                     _db.ExecuteCommand(strDeleteQuery, true);
@@ -1537,7 +1536,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         }
                         // Reached only when the insert reports zero rows. Every table's rows for
                         // this key are marked Failed.
-                        UpdateAllTableStatus(ds, strProviderNPI);
+                        UpdateAllTableStatus(ds, enrollmentID);
                         dr[STATUS_COLUMN] = ROW_PROCESS_FAILED;
                         dr[ERROR_MESSAGE] = "Inserted record return id is 0";
                     }
@@ -1556,7 +1555,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         string strErrorMessage = (!string.IsNullOrEmpty(ex.Message) ? ex.Message : string.Empty);
                         dr[ERROR_MESSAGE] = strErrorMessage;
 
-                        UpdateAllTableStatus(ds, strProviderNPI);
+                        UpdateAllTableStatus(ds, enrollmentID);
                         continue;
                     }
                 }
@@ -1579,32 +1578,32 @@ namespace HIPAAEnrollmentMaster.Classes
         }
 
         /// <summary>
-        /// Returns true when errors exist, despite the variable name, and marks each erring row in
+        /// Returns true when errors exist and marks each erring row in
         /// all three tables as Failed. The key is compared as text, so "007" and "7" are different
         /// keys.
         /// </summary>
         private bool CheckErrorExists(string enrollmentID, DataSet ds)
         {
-            bool isValid = false;
+            bool hasErrors = false;
 
             ds.Tables[ENROLLMENT_TABLE_NAME].Rows.Cast<DataRow>().ToList().Where(row => ((Convert.ToString(row[ENROLLMENT_ID_COLUMN]) == enrollmentID) && (!(string.IsNullOrEmpty(row[ERROR_MESSAGE].ToString()))))).ToList().ForEach(row =>
             {
-                isValid = true;
+                hasErrors = true;
                 row[STATUS_COLUMN] = ROW_PROCESS_FAILED;
             });
 
             ds.Tables[ENROLLMENT_BENEFIT_TABLE_NAME].Rows.Cast<DataRow>().ToList().Where(row => ((Convert.ToString(row[ENROLLMENT_ID_COLUMN]) == enrollmentID) && (!(string.IsNullOrEmpty(row[ERROR_MESSAGE].ToString()))))).ToList().ForEach(row =>
             {
-                isValid = true;
+                hasErrors = true;
                 row[STATUS_COLUMN] = ROW_PROCESS_FAILED;
             });
 
             ds.Tables[REPORTING_CATEGORIES_TABLE_NAME].Rows.Cast<DataRow>().ToList().Where(row => ((Convert.ToString(row[ENROLLMENT_ID_COLUMN]) == enrollmentID) && (!(string.IsNullOrEmpty(row[ERROR_MESSAGE].ToString()))))).ToList().ForEach(row =>
             {
-                isValid = true;
+                hasErrors = true;
                 row[STATUS_COLUMN] = ROW_PROCESS_FAILED;
             });
-            return isValid;
+            return hasErrors;
         }
 
         /// <summary>
@@ -1656,7 +1655,7 @@ namespace HIPAAEnrollmentMaster.Classes
                         
                     }
 
-                    if (ExecuteInsert(db, "EDI_Benefits", columns, values) > 0)
+                    if (ExecuteInsert(db, ENROLLMENT_BENEFIT_TABLE_NAME, columns, values) > 0)
                     {
                         dr[STATUS_COLUMN] = ROW_PROCESS_SUCCESS;
                     }
@@ -1715,7 +1714,7 @@ namespace HIPAAEnrollmentMaster.Classes
                             }
                         }
 
-                        if (ExecuteInsert(db, "EDI_ReportingCategories", lstColumns, values) > 0)
+                        if (ExecuteInsert(db, REPORTING_CATEGORIES_TABLE_NAME, lstColumns, values) > 0)
                         {
                             dr[STATUS_COLUMN] = ROW_PROCESS_SUCCESS;
                         }
@@ -1748,10 +1747,10 @@ namespace HIPAAEnrollmentMaster.Classes
                     // their EnrollmentID column, matching how they were inserted.
                     string strDelete = string.Format("DELETE FROM {0} WHERE ID = {1}", ENROLLMENT_TABLE_NAME, newEnrollmentId);
                     db.ExecuteCommand(strDelete, true);
-                    string Query = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", ENROLLMENT_BENEFIT_TABLE_NAME, newEnrollmentId);
-                    db.ExecuteCommand(Query, true);
-                    string Query1 = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", REPORTING_CATEGORIES_TABLE_NAME, newEnrollmentId);
-                    db.ExecuteCommand(Query1, true);
+                    string strDeleteBenefits = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", ENROLLMENT_BENEFIT_TABLE_NAME, newEnrollmentId);
+                    db.ExecuteCommand(strDeleteBenefits, true);
+                    string strDeleteCategories = string.Format("DELETE FROM {0} WHERE EnrollmentID = '{1}'", REPORTING_CATEGORIES_TABLE_NAME, newEnrollmentId);
+                    db.ExecuteCommand(strDeleteCategories, true);
                     UpdateAllTableStatus(ds, enrollmentNum);
                 }
                 return !(failedBenefitCount > 0);
