@@ -145,8 +145,7 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 // RowNumer is advanced before the row is built, so the base row writer sees 1 for
                 // the first record.
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = str6;
                 // Fills lstEnrollmentMaster values through WriteInHeaderCell, starting empty.
                 lstEnrollmentMaster.ForEach(m => m.Value = string.Empty);
@@ -186,8 +185,7 @@ namespace HIPAAEnrollmentMaster.Classes
             RowNumer = 0;
             foreach (var list in lstitem)
             {
-                var num7 = ClaimNo + 1;
-                ClaimNo = num7;
+                ClaimNo++;
                 // One line for each occurrence of field 195, each starting empty.
                 for (var X3 = 1; X3 <= list.Field(195).count; X3++)
                 {
@@ -231,13 +229,11 @@ namespace HIPAAEnrollmentMaster.Classes
             ClaimNo = 0;
             foreach (var list2 in lstitem)
             {
-                var num11 = ClaimNo + 1;
-                ClaimNo = num11;
+                ClaimNo++;
                 // As with benefits, one line for each occurrence of field 186, each starting empty.
                 for (var X4 = 1; X4 <= list2.Field(186).count; X4++)
                 {
-                    num11 = RowNumer + 1;
-                    RowNumer = num11;
+                    RowNumer++;
                     lstReportingCategory.ForEach(m => m.Value = string.Empty);
                     _items = list2;
                     WriteReportingCategoriesRow(_items, X4);
