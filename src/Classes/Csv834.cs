@@ -141,61 +141,61 @@ namespace HIPAAEnrollmentMaster.Classes
             }
             sb.Append(Environment.NewLine);
             //** Writting Header
-            foreach (var str6 in lstitem)
+            foreach (var memberItem in lstitem)
             {
                 // RowNumer is advanced before the row is built, so the base row writer sees 1 for
                 // the first record.
                 RowNumer++;
-                _items = str6;
+                _items = memberItem;
                 // Fills lstEnrollmentMaster values through WriteInHeaderCell, starting empty.
                 lstEnrollmentMaster.ForEach(m => m.Value = string.Empty);
                 WriteHeaderRow(_items);
-                foreach (var str7 in lstEnrollmentMaster)
+                foreach (var cell in lstEnrollmentMaster)
                 {
                     // Commas inside a value are turned into spaces so they do not shift the
                     // columns. Quotes and line breaks are left as they are.
-                    sb.Append(str7.Value.Replace(",", " ") + ",");
+                    sb.Append(cell.Value.Replace(",", " ") + ",");
                 }
                 sb.Append(Environment.NewLine);
             }
             sb.Append(Environment.NewLine);
             sb.Append("Benefit");
             sb.Append(Environment.NewLine);
-            var num2 = 1;
+            var benefitColumn = 1;
             _dictTableFields = new Dictionary<string, int>();
             _dictTableFields.Add("Id", 0);
             sb.Append("Id,");
             lstBenefits.Add(new CsvMappingClass{key ="Id",Value=string.Empty});
             for (var X2 = 1; X2 <= BenifitNodesFields.Count(); X2++)
             {
-                string[] strArray2 = BenifitNodesFields.Value(X2, 1).StringValue.Split(new[] { "\\" }, 2,
+                string[] parts = BenifitNodesFields.Value(X2, 1).StringValue.Split(new[] { "\\" }, 2,
                                                                                        StringSplitOptions.
                                                                                            RemoveEmptyEntries);
-                if (strArray2.Length > 1)
+                if (parts.Length > 1)
                 {
-                    _dictTableFields.Add(strArray2[1], num2);
-                    sb.Append(strArray2[1] + ",");
-                    lstBenefits.Add(new CsvMappingClass {key = strArray2[1],Value = string.Empty});
-                    num2++;
+                    _dictTableFields.Add(parts[1], benefitColumn);
+                    sb.Append(parts[1] + ",");
+                    lstBenefits.Add(new CsvMappingClass {key = parts[1],Value = string.Empty});
+                    benefitColumn++;
                 }
             }
             sb.Append(Environment.NewLine);
             // ClaimNo is not reset before this loop, so it continues from whatever value it
             // already holds.
             RowNumer = 0;
-            foreach (var list in lstitem)
+            foreach (var memberItem in lstitem)
             {
                 ClaimNo++;
                 // One line for each occurrence of field 195, each starting empty.
-                for (var X3 = 1; X3 <= list.Field(195).count; X3++)
+                for (var X3 = 1; X3 <= memberItem.Field(195).count; X3++)
                 {
                     RowNumer++;
                     lstBenefits.ForEach(m => m.Value = string.Empty);
-                    _items = list;
+                    _items = memberItem;
                     WriteTableRow(_items, X3);
-                    foreach (var obj2 in lstBenefits)
+                    foreach (var cell in lstBenefits)
                     {
-                        sb.Append(obj2.Value.Replace(",", " ") + ",");
+                        sb.Append(cell.Value.Replace(",", " ") + ",");
                     }
                     sb.Append(Environment.NewLine);
                 }
@@ -203,7 +203,7 @@ namespace HIPAAEnrollmentMaster.Classes
             sb.Append(Environment.NewLine);
             sb.Append("Reporting category");
             sb.Append(Environment.NewLine);
-            var num8 = 1;
+            var categoryColumn = 1;
             _dictReportingCategoryFields = new Dictionary<string, int>();
 
             sb.Append("Id,");
@@ -211,15 +211,15 @@ namespace HIPAAEnrollmentMaster.Classes
             lstReportingCategory.Add(new CsvMappingClass {key = "Id",Value = string.Empty});
             for (var X4 = 1; X4 <= ReportingCategoryNodesField.Count(); X4++)
             {
-                string[] strArray3 = ReportingCategoryNodesField.Value(X4, 1).StringValue.Split(new[] { "\\" }, 2,
+                string[] parts = ReportingCategoryNodesField.Value(X4, 1).StringValue.Split(new[] { "\\" }, 2,
                                                                                                 StringSplitOptions.
                                                                                                     RemoveEmptyEntries);
-                if (strArray3.Length > 1)
+                if (parts.Length > 1)
                 {
-                    _dictReportingCategoryFields.Add(strArray3[1], num8);
-                    sb.Append(strArray3[1] + ",");
-                    lstReportingCategory.Add(new CsvMappingClass {key = strArray3[1],Value = string.Empty});
-                    num8++;
+                    _dictReportingCategoryFields.Add(parts[1], categoryColumn);
+                    sb.Append(parts[1] + ",");
+                    lstReportingCategory.Add(new CsvMappingClass {key = parts[1],Value = string.Empty});
+                    categoryColumn++;
                 }
             }
             sb.Append(Environment.NewLine);
@@ -227,15 +227,15 @@ namespace HIPAAEnrollmentMaster.Classes
             // Both counters restart here. RowNumer then counts reporting category occurrences
             // across all records, not records.
             ClaimNo = 0;
-            foreach (var list2 in lstitem)
+            foreach (var memberItem in lstitem)
             {
                 ClaimNo++;
                 // As with benefits, one line for each occurrence of field 186, each starting empty.
-                for (var X4 = 1; X4 <= list2.Field(186).count; X4++)
+                for (var X4 = 1; X4 <= memberItem.Field(186).count; X4++)
                 {
                     RowNumer++;
                     lstReportingCategory.ForEach(m => m.Value = string.Empty);
-                    _items = list2;
+                    _items = memberItem;
                     WriteReportingCategoriesRow(_items, X4);
                     foreach (var eobj in lstReportingCategory)
                     {
@@ -276,10 +276,10 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 return;
             }
-            var obj2 = lstEnrollmentMaster.FirstOrDefault(m => m.key == columnName);
-            if (obj2 != null)
+            var cell = lstEnrollmentMaster.FirstOrDefault(m => m.key == columnName);
+            if (cell != null)
             {
-                obj2.Value = value;
+                cell.Value = value;
             }
         }
         private void WriteInBenefitCell(Dictionary<string, int> dictFields, string columnName, string value)
@@ -288,10 +288,10 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 return;
             }
-            var obj2 = lstBenefits.FirstOrDefault(m => m.key == columnName);
-            if (obj2 != null)
+            var cell = lstBenefits.FirstOrDefault(m => m.key == columnName);
+            if (cell != null)
             {
-                obj2.Value = value;
+                cell.Value = value;
             }
         }
         private void WriteInReportingCategoryCell(Dictionary<string, int> dictFields, string columnName, string value)
@@ -300,10 +300,10 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 return;
             }
-            var obj2 = lstReportingCategory.FirstOrDefault(m => m.key == columnName);
-            if (obj2 != null)
+            var cell = lstReportingCategory.FirstOrDefault(m => m.key == columnName);
+            if (cell != null)
             {
-                obj2.Value = value;
+                cell.Value = value;
             }
         }
     }
