@@ -393,8 +393,7 @@ namespace HIPAAEnrollmentMaster.Classes
             _odsWriter.AddBlankRow(false, false, false, false);
             foreach (var item in lstitem)
             {
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = item;
                 // Rebuilding once per record means only the last build is used. With an empty list
                 // nothing is built, and the header and row writers then find nothing to write.
@@ -406,8 +405,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 foreach (var item in lstitem)
                 {
-                    var num = RowNumer + 1;
-                    RowNumer = num;
+                    RowNumer++;
                     _items = item;
                     WriteEnrollmentHeader(IsMultiSheet);
                 }
@@ -416,8 +414,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 foreach (var item in lstitem)
                 {
-                    var num = RowNumer + 1;
-                    RowNumer = num;
+                    RowNumer++;
                     _items = item;
                     WriteEnrollmentRowValue();
 
@@ -431,8 +428,7 @@ namespace HIPAAEnrollmentMaster.Classes
             _odsWriter.SaveRow(row, true, CellFormat.Header, IsMultiSheet, false, true, false);
             foreach (var item in lstitem)
             {
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = item;
                 WriteBenefitHeader(IsMultiSheet);
             }
@@ -440,8 +436,7 @@ namespace HIPAAEnrollmentMaster.Classes
             ClaimNo = 0;
             foreach (var item in lstitem)
             {
-                var num = ClaimNo + 1;
-                ClaimNo = num;
+                ClaimNo++;
                 // Writes one data row for each occurrence of field 195 in each record.
                 for (var i = 1; i <= item.Field(195).count; i++)
                 {
@@ -457,8 +452,7 @@ namespace HIPAAEnrollmentMaster.Classes
             _odsWriter.SaveRow(row, true, CellFormat.Header, IsMultiSheet, false, false, true);
             foreach (var item in lstitem)
             {
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = item;
                 WriteReportigCategoryHeader(IsMultiSheet);
             }
@@ -466,14 +460,12 @@ namespace HIPAAEnrollmentMaster.Classes
             ClaimNo = 0;
             foreach (var item in lstitem)
             {
-                var num = ClaimNo + 1;
-                ClaimNo = num;
+                ClaimNo++;
                 _items = item;
                 // Writes one row for each occurrence of field 186.
                 for (var i = 1; i <= _items.Field(186).count; i++)
                 {
-                    num = RowNumer + 1;
-                    RowNumer = num;
+                    RowNumer++;
                     WriteReportingCategoryRowValue(i);
                 }
             }
