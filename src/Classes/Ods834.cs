@@ -70,10 +70,10 @@ namespace HIPAAEnrollmentMaster.Classes
             EnrollmentNodesFields = EnrollmentNodesFields ?? new DynamicArray();
             BenifitNodesFields = BenifitNodesFields ?? new DynamicArray();
             ReportingCategoryNodesField = ReportingCategoryNodesField ?? new DynamicArray();
-            // y is the next column index, since column 0 is "Id". num2 marks the column where the
+            // y is the next column index, since column 0 is "Id". groupStart marks the column where the
             // current group started.
             var y = 1;
-            var num2 = 1;
+            var groupStart = 1;
 
             _dictHeaderFields= new Dictionary<string, int>();
             _dictHeaderFields.Add("Id", 0);
@@ -93,8 +93,8 @@ namespace HIPAAEnrollmentMaster.Classes
                     _dictHeaderFields.Add(strArrayAll[1], y);
                     // Column 2 of the field list is a display alias, and the field name is used
                     // when the alias is empty.
-                    var str = EnrollmentNodesFields.Value(X, 2).StringValue != "" ? EnrollmentNodesFields.Value(X, 2).StringValue : strArrayAll[1];
-                    _EnrollmentNodesSubheaderValues.Add(new RowValue(str ,  1 ));
+                    var alias = EnrollmentNodesFields.Value(X, 2).StringValue != "" ? EnrollmentNodesFields.Value(X, 2).StringValue : strArrayAll[1];
+                    _EnrollmentNodesSubheaderValues.Add(new RowValue(alias ,  1 ));
                     y++;
                 }
                 else if (strArrayAll.Length == 1)
@@ -103,7 +103,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     // is emitted before it.
                     if (subheaderHeaderValue != "")
                     {
-                        _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - num2 ));
+                        _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - groupStart ));
                     }
                     subheaderHeaderValue = EnrollmentNodesFields.Value(X, 1).StringValue;
                     headerValue = subheaderHeaderValue;
@@ -111,18 +111,18 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue = EnrollmentNodesFields.Value(X, 2).StringValue;
                     }
-                    num2 = y;
+                    groupStart = y;
                 }
             }
             // Closes the last group, which has no following group line to close it.
             if (subheaderHeaderValue != "")
             {
-                _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - num2 ));
+                _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - groupStart ));
             }
 
             //** BENEFIT HEADER
-            var num3 = 1;
-            var num5 = 1;
+            var benefitColumn = 1;
+            var benefitGroupStart = 1;
             _dictTableFields = new Dictionary<string, int>();
             _dictTableFields.Add("Id", 0);
 
@@ -136,21 +136,21 @@ namespace HIPAAEnrollmentMaster.Classes
             var headerValue1 = "";
             for (var X1 = 1; X1 <= BenifitNodesFields.Count(); X1++)
             {
-                var strArray3 = BenifitNodesFields.Value(X1, 1).StringValue.Split(new[] { "\\" }, 2,
+                var parts = BenifitNodesFields.Value(X1, 1).StringValue.Split(new[] { "\\" }, 2,
                                                                                        StringSplitOptions.
                                                                                            RemoveEmptyEntries);
-                if (strArray3.Length > 1)
+                if (parts.Length > 1)
                 {
-                    _dictTableFields.Add(strArray3[1], num3);
-                    var str2 = BenifitNodesFields.Value(X1, 2).StringValue != "" ? BenifitNodesFields.Value(X1, 2).StringValue : strArray3[1];
-                    _BenefitNodesSubheaderValues.Add(new RowValue(str2, 1));
-                    num3++;
+                    _dictTableFields.Add(parts[1], benefitColumn);
+                    var alias = BenifitNodesFields.Value(X1, 2).StringValue != "" ? BenifitNodesFields.Value(X1, 2).StringValue : parts[1];
+                    _BenefitNodesSubheaderValues.Add(new RowValue(alias, 1));
+                    benefitColumn++;
                 }
-                else if (strArray3.Length == 1)
+                else if (parts.Length == 1)
                 {
                     if (subheaderHeaderValue1 != "")
                     {
-                        _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , num3 - num5 ));
+                        _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , benefitColumn - benefitGroupStart ));
                     }
                     subheaderHeaderValue1 = BenifitNodesFields.Value(X1, 1).StringValue;
                     headerValue1 = subheaderHeaderValue1;
@@ -158,17 +158,17 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue1 = BenifitNodesFields.Value(X1, 2).StringValue;
                     }
-                    num5 = num3;
+                    benefitGroupStart = benefitColumn;
                 }
             }
             if (subheaderHeaderValue1 != "")
             {
-                _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , num3 - num5 ));
+                _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , benefitColumn - benefitGroupStart ));
             }
-            // The same grouping pass for reporting categories, with num8 as the next column and
-            // num9 as the group start.
-            var num8 = 1;
-            var num9 = 1;
+            // The same grouping pass for reporting categories, with categoryColumn as the next
+            // column and categoryGroupStart as the group start.
+            var categoryColumn = 1;
+            var categoryGroupStart = 1;
             _dictReportingCategoryFields = new Dictionary<string, int>();
             _dictReportingCategoryFields.Add("Id", 0);
 
@@ -182,21 +182,21 @@ namespace HIPAAEnrollmentMaster.Classes
             var headerValue2 = "";
             for (var X2 = 1; X2 <= ReportingCategoryNodesField.Count(); X2++)
             {
-                var strArray4 = ReportingCategoryNodesField.Value(X2, 1).StringValue.Split(new[] { "\\" }, 2,
+                var parts = ReportingCategoryNodesField.Value(X2, 1).StringValue.Split(new[] { "\\" }, 2,
                                                                                                 StringSplitOptions.
                                                                                                     RemoveEmptyEntries);
-                if (strArray4.Length > 1)
+                if (parts.Length > 1)
                 {
-                    _dictReportingCategoryFields.Add(strArray4[1], num8);
-                    var str3 = ReportingCategoryNodesField.Value(X2, 2).StringValue != "" ? ReportingCategoryNodesField.Value(X2, 2).StringValue : strArray4[1];
-                    _ReportingCategoryNodesSubheaderValues.Add(new RowValue(str3,1));
-                    num8++;
+                    _dictReportingCategoryFields.Add(parts[1], categoryColumn);
+                    var alias = ReportingCategoryNodesField.Value(X2, 2).StringValue != "" ? ReportingCategoryNodesField.Value(X2, 2).StringValue : parts[1];
+                    _ReportingCategoryNodesSubheaderValues.Add(new RowValue(alias,1));
+                    categoryColumn++;
                 }
-                else if (strArray4.Length == 1)
+                else if (parts.Length == 1)
                 {
                     if (subheaderHeaderValue2 != "")
                     {
-                        _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , num8 - num9 ));
+                        _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , categoryColumn - categoryGroupStart ));
                     }
                     subheaderHeaderValue2 = ReportingCategoryNodesField.Value(X2, 1).StringValue;
                     headerValue2 = subheaderHeaderValue2;
@@ -204,12 +204,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue2 = ReportingCategoryNodesField.Value(X2, 2).StringValue;
                     }
-                    num9 = num8;
+                    categoryGroupStart = categoryColumn;
                 }
             }
             if (subheaderHeaderValue2 != "")
             {
-                _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , num8 - num9 ));
+                _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , categoryColumn - categoryGroupStart ));
             }
         }
         
