@@ -483,9 +483,9 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 return;
             }
-            var num = 0;
-            var num2 = 0;
-            var hashtable2 = FillTableFieldsWidth(0.08f);
+            var column = 0;
+            var groupStart = 0;
+            var widths = FillTableFieldsWidth(0.08f);
            _dictTableFields=new Dictionary<string, int>();
             _EnrollmentFields = new List<Field>();
             _EnrollmentNodesSubheaderValues=new List<RowValue>();
@@ -494,29 +494,28 @@ namespace HIPAAEnrollmentMaster.Classes
             var headerValue = "";
             for (int X = 1; X <= field.Count(); X++)
             {
-                var strArray = field.Value(X, 1).StringValue.Split(new[] { "\\" }, 2, StringSplitOptions.RemoveEmptyEntries);
-                if (strArray.Length > 1)
+                var parts = field.Value(X, 1).StringValue.Split(new[] { "\\" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length > 1)
                 {
                     // Columns here start at 0, because this pass has no "Id" column.
-                    _dictTableFields.Add(strArray[1], num);
+                    _dictTableFields.Add(parts[1], column);
                     var width = 0.67f;
-                    if (hashtable2.ContainsKey(strArray[1]))
+                    if (widths.ContainsKey(parts[1]))
                     {
-                        // Widths come from FillTableFieldsWidth scaled by 0.08, and the value is
-                        // cast from the table's object.
-                        width = (float)hashtable2[strArray[1]];
+                        // Widths come from FillTableFieldsWidth scaled by 0.08.
+                        width = widths[parts[1]];
                     }
-                    var str2 = field.Value(X, 2).StringValue != "" ? field.Value(X, 2).StringValue : strArray[1];
+                    var alias = field.Value(X, 2).StringValue != "" ? field.Value(X, 2).StringValue : parts[1];
                     _odsWriter.SetColumnWidth(width);
-                    _EnrollmentFields.Add(new Field(strArray[1],  str2, (float)Math.Round((double)(width), 2), 1));
-                    _subheaderValues.Add(new RowValue(str2, 1 ));
-                    num++;
+                    _EnrollmentFields.Add(new Field(parts[1],  alias, (float)Math.Round(width, 2), 1));
+                    _subheaderValues.Add(new RowValue(alias, 1 ));
+                    column++;
                 }
-                else if (strArray.Length == 1)
+                else if (parts.Length == 1)
                 {
                     if (subheaderHeaderValue != "")
                     {
-                        _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , num - num2));
+                        _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , column - groupStart));
                     }
                     subheaderHeaderValue = field.Value(X, 1).StringValue;
                     headerValue = subheaderHeaderValue;
@@ -524,12 +523,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue = field.Value(X, 2).StringValue;
                     }
-                    num2 = num;
+                    groupStart = column;
                 }
             }
             if (subheaderHeaderValue != "")
             {
-                _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , num - num2));
+                _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , column - groupStart));
             }
         }
 
