@@ -278,7 +278,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         textHeader = cells[_currentRow, 1].Address[ReferenceStyle: XlReferenceStyle.xlA1].ToString();
                         textHeaderName = cells[_currentRow, 1].Address[ReferenceStyle: XlReferenceStyle.xlA1].ToString();
-                        Range _r = ((_Worksheet)_xls).Range[textHeader, textHeaderName];
+                        Range _r = _xls.Range[textHeader, textHeaderName];
                         _r.Merge(); // об"єдняє визначені клітинки
                         _r.Value2 = "Id"; // вставляє в об"єднані клітинки
                         _xls.Range[_xls.Range[textHeader, textHeaderName], cells[_currentRow, 1]].BorderAround(Type.Missing, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, Type.Missing);  //об"єднані клітинки виділені рамкою
@@ -425,7 +425,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         textHeader = cells[_currentRow, 1].Address[ReferenceStyle: XlReferenceStyle.xlA1].ToString(); 
                         textHeaderName = cells[_currentRow, 1].Address[ReferenceStyle: XlReferenceStyle.xlA1].ToString(); 
-                        Range _r = ((_Worksheet)_xls).Range[textHeader, textHeaderName];
+                        Range _r = _xls.Range[textHeader, textHeaderName];
                         _r.Merge();
                         _r.Value2 = "Id"; 
                         _xls.Range[_xls.Range[textHeader, textHeaderName], cells[_currentRow, 1]].BorderAround(Type.Missing, XlBorderWeight.xlThin, XlColorIndex.xlColorIndexAutomatic, Type.Missing);
