@@ -511,8 +511,7 @@ namespace HIPAAEnrollmentMaster.Classes.HIPAAEnrollmentMaster.Classes
 
                 if (memberItem.Value(201, i).Locate("R", out nn, "AL"))
                 {
-                    var res = memberItem.Oconv("MR2", 202, i, nn);
-                    innerResultsAmounts[6] += res1 + res;
+                    innerResultsAmounts[6] += res1 + memberItem.Oconv("MR2", 202, i, nn);
                 }
 
                 //Provider
