@@ -70,10 +70,10 @@ namespace HIPAAEnrollmentMaster.Classes
             EnrollmentNodesFields = EnrollmentNodesFields ?? new DynamicArray();
             BenifitNodesFields = BenifitNodesFields ?? new DynamicArray();
             ReportingCategoryNodesField = ReportingCategoryNodesField ?? new DynamicArray();
-            // y is the next column index, since column 0 is "Id". num2 marks the column where the
+            // y is the next column index, since column 0 is "Id". groupStart marks the column where the
             // current group started.
             var y = 1;
-            var num2 = 1;
+            var groupStart = 1;
 
             _dictHeaderFields= new Dictionary<string, int>();
             _dictHeaderFields.Add("Id", 0);
@@ -93,8 +93,8 @@ namespace HIPAAEnrollmentMaster.Classes
                     _dictHeaderFields.Add(strArrayAll[1], y);
                     // Column 2 of the field list is a display alias, and the field name is used
                     // when the alias is empty.
-                    var str = EnrollmentNodesFields.Value(X, 2).StringValue != "" ? EnrollmentNodesFields.Value(X, 2).StringValue : strArrayAll[1];
-                    _EnrollmentNodesSubheaderValues.Add(new RowValue(str ,  1 ));
+                    var alias = EnrollmentNodesFields.Value(X, 2).StringValue != "" ? EnrollmentNodesFields.Value(X, 2).StringValue : strArrayAll[1];
+                    _EnrollmentNodesSubheaderValues.Add(new RowValue(alias ,  1 ));
                     y++;
                 }
                 else if (strArrayAll.Length == 1)
@@ -103,7 +103,7 @@ namespace HIPAAEnrollmentMaster.Classes
                     // is emitted before it.
                     if (subheaderHeaderValue != "")
                     {
-                        _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - num2 ));
+                        _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - groupStart ));
                     }
                     subheaderHeaderValue = EnrollmentNodesFields.Value(X, 1).StringValue;
                     headerValue = subheaderHeaderValue;
@@ -111,18 +111,18 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue = EnrollmentNodesFields.Value(X, 2).StringValue;
                     }
-                    num2 = y;
+                    groupStart = y;
                 }
             }
             // Closes the last group, which has no following group line to close it.
             if (subheaderHeaderValue != "")
             {
-                _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - num2 ));
+                _EnrollmentNodesGroupHeaderheaderValues.Add(new RowValue(headerValue , y - groupStart ));
             }
 
             //** BENEFIT HEADER
-            var num3 = 1;
-            var num5 = 1;
+            var benefitColumn = 1;
+            var benefitGroupStart = 1;
             _dictTableFields = new Dictionary<string, int>();
             _dictTableFields.Add("Id", 0);
 
@@ -136,21 +136,21 @@ namespace HIPAAEnrollmentMaster.Classes
             var headerValue1 = "";
             for (var X1 = 1; X1 <= BenifitNodesFields.Count(); X1++)
             {
-                var strArray3 = BenifitNodesFields.Value(X1, 1).StringValue.Split(new[] { "\\" }, 2,
+                var parts = BenifitNodesFields.Value(X1, 1).StringValue.Split(new[] { "\\" }, 2,
                                                                                        StringSplitOptions.
                                                                                            RemoveEmptyEntries);
-                if (strArray3.Length > 1)
+                if (parts.Length > 1)
                 {
-                    _dictTableFields.Add(strArray3[1], num3);
-                    var str2 = BenifitNodesFields.Value(X1, 2).StringValue != "" ? BenifitNodesFields.Value(X1, 2).StringValue : strArray3[1];
-                    _BenefitNodesSubheaderValues.Add(new RowValue(str2, 1));
-                    num3++;
+                    _dictTableFields.Add(parts[1], benefitColumn);
+                    var alias = BenifitNodesFields.Value(X1, 2).StringValue != "" ? BenifitNodesFields.Value(X1, 2).StringValue : parts[1];
+                    _BenefitNodesSubheaderValues.Add(new RowValue(alias, 1));
+                    benefitColumn++;
                 }
-                else if (strArray3.Length == 1)
+                else if (parts.Length == 1)
                 {
                     if (subheaderHeaderValue1 != "")
                     {
-                        _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , num3 - num5 ));
+                        _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , benefitColumn - benefitGroupStart ));
                     }
                     subheaderHeaderValue1 = BenifitNodesFields.Value(X1, 1).StringValue;
                     headerValue1 = subheaderHeaderValue1;
@@ -158,17 +158,17 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue1 = BenifitNodesFields.Value(X1, 2).StringValue;
                     }
-                    num5 = num3;
+                    benefitGroupStart = benefitColumn;
                 }
             }
             if (subheaderHeaderValue1 != "")
             {
-                _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , num3 - num5 ));
+                _BenefitNodesGroupHeaderheaderValues.Add(new RowValue(headerValue1 , benefitColumn - benefitGroupStart ));
             }
-            // The same grouping pass for reporting categories, with num8 as the next column and
-            // num9 as the group start.
-            var num8 = 1;
-            var num9 = 1;
+            // The same grouping pass for reporting categories, with categoryColumn as the next
+            // column and categoryGroupStart as the group start.
+            var categoryColumn = 1;
+            var categoryGroupStart = 1;
             _dictReportingCategoryFields = new Dictionary<string, int>();
             _dictReportingCategoryFields.Add("Id", 0);
 
@@ -182,21 +182,21 @@ namespace HIPAAEnrollmentMaster.Classes
             var headerValue2 = "";
             for (var X2 = 1; X2 <= ReportingCategoryNodesField.Count(); X2++)
             {
-                var strArray4 = ReportingCategoryNodesField.Value(X2, 1).StringValue.Split(new[] { "\\" }, 2,
+                var parts = ReportingCategoryNodesField.Value(X2, 1).StringValue.Split(new[] { "\\" }, 2,
                                                                                                 StringSplitOptions.
                                                                                                     RemoveEmptyEntries);
-                if (strArray4.Length > 1)
+                if (parts.Length > 1)
                 {
-                    _dictReportingCategoryFields.Add(strArray4[1], num8);
-                    var str3 = ReportingCategoryNodesField.Value(X2, 2).StringValue != "" ? ReportingCategoryNodesField.Value(X2, 2).StringValue : strArray4[1];
-                    _ReportingCategoryNodesSubheaderValues.Add(new RowValue(str3,1));
-                    num8++;
+                    _dictReportingCategoryFields.Add(parts[1], categoryColumn);
+                    var alias = ReportingCategoryNodesField.Value(X2, 2).StringValue != "" ? ReportingCategoryNodesField.Value(X2, 2).StringValue : parts[1];
+                    _ReportingCategoryNodesSubheaderValues.Add(new RowValue(alias,1));
+                    categoryColumn++;
                 }
-                else if (strArray4.Length == 1)
+                else if (parts.Length == 1)
                 {
                     if (subheaderHeaderValue2 != "")
                     {
-                        _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , num8 - num9 ));
+                        _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , categoryColumn - categoryGroupStart ));
                     }
                     subheaderHeaderValue2 = ReportingCategoryNodesField.Value(X2, 1).StringValue;
                     headerValue2 = subheaderHeaderValue2;
@@ -204,12 +204,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue2 = ReportingCategoryNodesField.Value(X2, 2).StringValue;
                     }
-                    num9 = num8;
+                    categoryGroupStart = categoryColumn;
                 }
             }
             if (subheaderHeaderValue2 != "")
             {
-                _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , num8 - num9 ));
+                _ReportingCategoryNodesGroupHeaderheaderValues.Add(new RowValue(headerValue2 , categoryColumn - categoryGroupStart ));
             }
         }
         
@@ -393,8 +393,7 @@ namespace HIPAAEnrollmentMaster.Classes
             _odsWriter.AddBlankRow(false, false, false, false);
             foreach (var item in lstitem)
             {
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = item;
                 // Rebuilding once per record means only the last build is used. With an empty list
                 // nothing is built, and the header and row writers then find nothing to write.
@@ -406,8 +405,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 foreach (var item in lstitem)
                 {
-                    var num = RowNumer + 1;
-                    RowNumer = num;
+                    RowNumer++;
                     _items = item;
                     WriteEnrollmentHeader(IsMultiSheet);
                 }
@@ -416,8 +414,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
                 foreach (var item in lstitem)
                 {
-                    var num = RowNumer + 1;
-                    RowNumer = num;
+                    RowNumer++;
                     _items = item;
                     WriteEnrollmentRowValue();
 
@@ -431,8 +428,7 @@ namespace HIPAAEnrollmentMaster.Classes
             _odsWriter.SaveRow(row, true, CellFormat.Header, IsMultiSheet, false, true, false);
             foreach (var item in lstitem)
             {
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = item;
                 WriteBenefitHeader(IsMultiSheet);
             }
@@ -440,8 +436,7 @@ namespace HIPAAEnrollmentMaster.Classes
             ClaimNo = 0;
             foreach (var item in lstitem)
             {
-                var num = ClaimNo + 1;
-                ClaimNo = num;
+                ClaimNo++;
                 // Writes one data row for each occurrence of field 195 in each record.
                 for (var i = 1; i <= item.Field(195).count; i++)
                 {
@@ -457,8 +452,7 @@ namespace HIPAAEnrollmentMaster.Classes
             _odsWriter.SaveRow(row, true, CellFormat.Header, IsMultiSheet, false, false, true);
             foreach (var item in lstitem)
             {
-                var num = RowNumer + 1;
-                RowNumer = num;
+                RowNumer++;
                 _items = item;
                 WriteReportigCategoryHeader(IsMultiSheet);
             }
@@ -466,14 +460,12 @@ namespace HIPAAEnrollmentMaster.Classes
             ClaimNo = 0;
             foreach (var item in lstitem)
             {
-                var num = ClaimNo + 1;
-                ClaimNo = num;
+                ClaimNo++;
                 _items = item;
                 // Writes one row for each occurrence of field 186.
                 for (var i = 1; i <= _items.Field(186).count; i++)
                 {
-                    num = RowNumer + 1;
-                    RowNumer = num;
+                    RowNumer++;
                     WriteReportingCategoryRowValue(i);
                 }
             }
@@ -491,9 +483,9 @@ namespace HIPAAEnrollmentMaster.Classes
             {
                 return;
             }
-            var num = 0;
-            var num2 = 0;
-            var hashtable2 = FillTableFieldsWidth(0.08f);
+            var column = 0;
+            var groupStart = 0;
+            var widths = FillTableFieldsWidth(0.08f);
            _dictTableFields=new Dictionary<string, int>();
             _EnrollmentFields = new List<Field>();
             _EnrollmentNodesSubheaderValues=new List<RowValue>();
@@ -502,29 +494,28 @@ namespace HIPAAEnrollmentMaster.Classes
             var headerValue = "";
             for (int X = 1; X <= field.Count(); X++)
             {
-                var strArray = field.Value(X, 1).StringValue.Split(new[] { "\\" }, 2, StringSplitOptions.RemoveEmptyEntries);
-                if (strArray.Length > 1)
+                var parts = field.Value(X, 1).StringValue.Split(new[] { "\\" }, 2, StringSplitOptions.RemoveEmptyEntries);
+                if (parts.Length > 1)
                 {
                     // Columns here start at 0, because this pass has no "Id" column.
-                    _dictTableFields.Add(strArray[1], num);
+                    _dictTableFields.Add(parts[1], column);
                     var width = 0.67f;
-                    if (hashtable2.ContainsKey(strArray[1]))
+                    if (widths.ContainsKey(parts[1]))
                     {
-                        // Widths come from FillTableFieldsWidth scaled by 0.08, and the value is
-                        // cast from the table's object.
-                        width = (float)hashtable2[strArray[1]];
+                        // Widths come from FillTableFieldsWidth scaled by 0.08.
+                        width = widths[parts[1]];
                     }
-                    var str2 = field.Value(X, 2).StringValue != "" ? field.Value(X, 2).StringValue : strArray[1];
+                    var alias = field.Value(X, 2).StringValue != "" ? field.Value(X, 2).StringValue : parts[1];
                     _odsWriter.SetColumnWidth(width);
-                    _EnrollmentFields.Add(new Field(strArray[1],  str2, (float)Math.Round((double)(width), 2), 1));
-                    _subheaderValues.Add(new RowValue(str2, 1 ));
-                    num++;
+                    _EnrollmentFields.Add(new Field(parts[1],  alias, (float)Math.Round(width, 2), 1));
+                    _subheaderValues.Add(new RowValue(alias, 1 ));
+                    column++;
                 }
-                else if (strArray.Length == 1)
+                else if (parts.Length == 1)
                 {
                     if (subheaderHeaderValue != "")
                     {
-                        _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , num - num2));
+                        _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , column - groupStart));
                     }
                     subheaderHeaderValue = field.Value(X, 1).StringValue;
                     headerValue = subheaderHeaderValue;
@@ -532,12 +523,12 @@ namespace HIPAAEnrollmentMaster.Classes
                     {
                         headerValue = field.Value(X, 2).StringValue;
                     }
-                    num2 = num;
+                    groupStart = column;
                 }
             }
             if (subheaderHeaderValue != "")
             {
-                _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , num - num2));
+                _EnrollmentNodesSubheaderValues.Add(new RowValue(headerValue , column - groupStart));
             }
         }
 
