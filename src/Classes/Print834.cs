@@ -136,7 +136,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return true;
         }
 
-        public bool Print(DynamicArray memberItem, int num, string transactionType)
+        public bool Print(DynamicArray memberItem, int recordNumber, string transactionType)
         {
             Log834 log834 = Log834.GetLog();
             try
@@ -146,17 +146,17 @@ namespace HIPAAEnrollmentMaster.Classes
                 if (_typeOfPrinting == "Screen")
                 {
                     // Cancel in the preview returns false so the caller can stop the run.
-                    if (!_prntScreen.Print(memberItem, "", num, transactionType)) return false;
+                    if (!_prntScreen.Print(memberItem, "", recordNumber, transactionType)) return false;
                 }
                 else
                 {
                     // An output that fails on one record is dropped for the rest of the run while
                     // the others continue. The method still returns true.
-                    if (_prntPrinter != null && !_prntPrinter.Print(memberItem, "", num, transactionType))
+                    if (_prntPrinter != null && !_prntPrinter.Print(memberItem, "", recordNumber, transactionType))
                         _prntPrinter = null;
-                    if (_prntImage != null && !_prntImage.Print(memberItem, ImageFileNameFromCommandLine, num, transactionType))
+                    if (_prntImage != null && !_prntImage.Print(memberItem, ImageFileNameFromCommandLine, recordNumber, transactionType))
                         _prntImage = null;
-                    if (_prntAscii != null && !_prntAscii.Print(memberItem, ImageFileNameFromCommandLine, num, transactionType))
+                    if (_prntAscii != null && !_prntAscii.Print(memberItem, ImageFileNameFromCommandLine, recordNumber, transactionType))
                         _prntAscii = null;
                 }
             }
@@ -251,7 +251,7 @@ namespace HIPAAEnrollmentMaster.Classes
         /// <summary>
         /// Вывод
         /// </summary>
-        public abstract bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType);
+        public abstract bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType);
         public abstract void Finish();
 		
 		public string ShortFileName { set => _shortFileName = value; }
@@ -320,7 +320,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return true;
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             // Stop is checked both before and after the document is built, so a stop arriving in
             // between still skips the dialog.
@@ -386,7 +386,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return true;
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             try
             {
@@ -407,7 +407,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 pd.PrintController = _standardPrintController;
                 // The spool job name joins the short file name with the record number. For
                 // example, "batch" and 3 give "batch_Enr3".
-                pd.DocumentName = _shortFileName + "_Enr" + num;
+                pd.DocumentName = _shortFileName + "_Enr" + recordNumber;
                 // Exceptions from printing are logged and turned into false, which makes Print834
                 // drop this printer.
                 pd.Print();

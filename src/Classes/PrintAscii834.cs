@@ -93,7 +93,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return true;
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             // if "Stop Creating Enrollment Files" then don't continue processing
             if (StopFlag)

@@ -107,14 +107,14 @@ namespace  HIPAAEnrollmentMaster.Classes
 		/// A stopped export still returns true, so the caller sees no error and just skips the
 		/// record.
 		/// </summary>
-		public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+		public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
 		{
 			try
 			{
 				if(this.StopFlag)
 					return true;
 				if (_spreadsheetFile != null)
-					_spreadsheetFile.WriteLine(memberItem, num, transactionType);
+					_spreadsheetFile.WriteLine(memberItem, recordNumber, transactionType);
 			}
 			catch(Exception error)
 			{

@@ -68,7 +68,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return true;
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace HIPAAEnrollmentMaster.Classes
                 }
 
                 // The inner printer's failure is passed on, so the caller drops the image output.
-                if (!_prntImage.Print(memberItem, imageFileName, num, transactionType))
+                if (!_prntImage.Print(memberItem, imageFileName, recordNumber, transactionType))
                 {
                     return false;
                 }

@@ -37,7 +37,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return ret;
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             try
             {

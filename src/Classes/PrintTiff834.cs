@@ -89,7 +89,7 @@ namespace HIPAAEnrollmentMaster.Classes
             }
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             try
             {
