@@ -101,15 +101,15 @@ namespace HIPAAEnrollmentMaster.Classes
                 {
                     name = name.Substring(0, i);
                 }
-                int num = 1;
+                int suffix = 1;
                 string fileName = name;
                 // The counter goes after the base name, e.g. Enroll.xlsx exists, so Enroll_1.xlsx
                 // is tried next; this check uses the name before MakeValidFileName, so after
                 // cleanup the final name can still match an existing file.
                 while (File.Exists(_outputDir + name + "." + SpreadSheetFormat))
                 {
-                    name = fileName + "_" + num;
-                    num++;
+                    name = fileName + "_" + suffix;
+                    suffix++;
                 }
                 // Only an empty short name reaches this, because once a suffix is added the name
                 // can no longer be empty.

@@ -63,14 +63,14 @@ namespace  HIPAAEnrollmentMaster.Classes
 				{
 					name = name.Substring(0,i);
 				}
-				int num = 1;
+				int suffix = 1;
 				string fileName = name;
 				// Picks the first free name by appending a counter, so "Report.txt" becomes
 				// Report.xls, then Report_1.xls, Report_2.xls and so on.
 				while (File.Exists (_outputDir+name+"."+ext))
 				{
-					name = fileName + "_" + num;
-					num++;
+					name = fileName + "_" + suffix;
+					suffix++;
 				}
 				if (name == string.Empty)
 				{
