@@ -102,9 +102,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 return;
             }
 
-            var docToPrint = XGraphics.FromPdfPage(_pdfFDocument.AddPage());
+            var pageGraphics = XGraphics.FromPdfPage(_pdfFDocument.AddPage());
 
-            form.SetGraphics(docToPrint);
+            form.SetGraphics(pageGraphics);
             if (!form.PrintForm(_memberItem))
             {
                 DocToPrint_PrintInPDF();
