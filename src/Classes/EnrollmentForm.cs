@@ -604,7 +604,7 @@ namespace HIPAAEnrollmentMaster.Classes
 			NextRow();
 
 			// Races and Language
-			var rowHeight = _currentYPos;
+			var topPos = _currentYPos;
 
 			var textPos = _currentXPos + _textOffset;
 
@@ -624,8 +624,8 @@ namespace HIPAAEnrollmentMaster.Classes
 
 				DrawText(data, textPos, _currentYPos);
 			}
-			var height = _currentYPos + 4 - rowHeight;
-			_currentYPos = rowHeight;
+			var height = _currentYPos + 4 - topPos;
+			_currentYPos = topPos;
 
 			// Languages
 			_currentXPos += _pageWidth / 2;
@@ -656,9 +656,9 @@ namespace HIPAAEnrollmentMaster.Classes
 			}
 			
 			// Both frames use the taller of the two lists so their bottoms line up.
-			if(height < _currentYPos + 4 - rowHeight)
-				height = _currentYPos + 4 - rowHeight;
-			_currentYPos = rowHeight;
+			if(height < _currentYPos + 4 - topPos)
+				height = _currentYPos + 4 - topPos;
+			_currentYPos = topPos;
 
 			var width = _pageWidth/2;
 
@@ -668,7 +668,7 @@ namespace HIPAAEnrollmentMaster.Classes
 			DrawBox(width, height);
 
 			// Continues below the taller frame.
-			_currentYPos = rowHeight + height;
+			_currentYPos = topPos + height;
 			_currentXPos = _rowStart;
 
 			DrawBoxWithHeaderOnTop(10, "Height", memberItem.Field(85).StringValue);
