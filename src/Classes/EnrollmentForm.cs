@@ -1165,12 +1165,12 @@ namespace HIPAAEnrollmentMaster.Classes
 		}
 
 		// Draw the number and the frame of the first column of a table line
-		private void FinishTableLine(int X, float pintTopHeight, float firstColHeight)
+		private void FinishTableLine(int X, float topPos, float firstColHeight)
 		{
 			// The number is drawn in the 18-point font, centered on the span from topPos to the
 			// current Y. The -4 lifts it by about half the text height.
-			oPrinter.DrawString(X.ToString(StringFunc.EngCulture), _headerFont, _blackBrush, _rowStart, pintTopHeight + (_currentYPos - pintTopHeight) / 2 - 4);
-			oPrinter.DrawRectangle(DrawPen, _rowStart, pintTopHeight, firstColHeight, _currentYPos - pintTopHeight);
+			oPrinter.DrawString(X.ToString(StringFunc.EngCulture), _headerFont, _blackBrush, _rowStart, topPos + (_currentYPos - topPos) / 2 - 4);
+			oPrinter.DrawRectangle(DrawPen, _rowStart, topPos, firstColHeight, _currentYPos - topPos);
 		}
 
 		// Identification cards
