@@ -783,26 +783,26 @@ namespace HIPAAEnrollmentMaster.Classes
 				return;
 
 			float width;
-			int email;
+			int emailPos;
 			// When an "EM" qualifier is present, its position is remembered. The contact name and
 			// email share one 130-wide box, and that slot is left out of the phone boxes below.
 			// 130 + 2*30 = 190.
-			if (memberItem.Value(commQual, entityCount).Locate("EM", out email, "AL"))
+			if (memberItem.Value(commQual, entityCount).Locate("EM", out emailPos, "AL"))
 			{
-				DrawBoxWith2Headers(130, 20, "Contact name", "Email", contactName, memberItem.SubValue(commCode, entityCount, email).StringValue);
+				DrawBoxWith2Headers(130, 20, "Contact name", "Email", contactName, memberItem.SubValue(commCode, entityCount, emailPos).StringValue);
 				width = 30;
 			}
 			else
 			{
-				email = 0;
+				emailPos = 0;
 				DrawBoxWithHeaderOnTop(100, "Contact name", contactName);
 				width = 30;
 			}
 
-			// Without an email, email is 0, so all three slots are drawn: 100 + 3*30 = 190.
+			// Without an email, emailPos is 0, so all three slots are drawn: 100 + 3*30 = 190.
 			for (int i = 1; i <= 3; i++)
 			{
-				if (i != email)
+				if (i != emailPos)
 					DrawBoxWithHeaderOnTop(width, DictionariesMethods.RefLookUpInDict(Dictionaries834.ContactCode, memberItem.SubValue(commQual, entityCount, i).StringValue),
 					StringFunc.Phone(memberItem.SubValue(commCode, entityCount, i).StringValue));
 			}
