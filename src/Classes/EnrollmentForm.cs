@@ -946,8 +946,8 @@ namespace HIPAAEnrollmentMaster.Classes
 			DrawBoxWithHeaderOnTop(50, "First Name", memberItem.Value(157, 4).StringValue);
 			DrawBoxWithHeaderOnTop(25, "Middle", memberItem.Value(157, 5).StringValue);
 
-			string name = DictionariesMethods.RefLookUpInDict(Dictionaries834.IDCode, memberItem.Value(157, 8).StringValue);
-			DrawBoxWithHeaderOnTop(30, name, (memberItem.Value(157, 8).StringValue == "34") ? StringFunc.SSN(memberItem.Value(157, 9).StringValue) : memberItem.Value(157, 9).StringValue);
+			string idName = DictionariesMethods.RefLookUpInDict(Dictionaries834.IDCode, memberItem.Value(157, 8).StringValue);
+			DrawBoxWithHeaderOnTop(30, idName, (memberItem.Value(157, 8).StringValue == "34") ? StringFunc.SSN(memberItem.Value(157, 9).StringValue) : memberItem.Value(157, 9).StringValue);
 
 			NextRow();
 
