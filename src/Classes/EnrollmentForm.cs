@@ -1438,7 +1438,7 @@ namespace HIPAAEnrollmentMaster.Classes
 				// One row for the first reference plus ceil((refCount - 1) / 4) rows for the rest.
 				// Six references give 1 + 2 = 3 rows (21). With zero references, (-1)/4 rounds up
 				// to 0, leaving one row.
-				int rows = 1 + (int)Math.Ceiling((double)((refCount - 1) / 4f));
+				int rows = 1 + (int)Math.Ceiling((refCount - 1) / 4f);
 
 				if (CheckForNewPage(_rowHeight * rows))
 					return false;
