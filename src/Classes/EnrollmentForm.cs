@@ -215,19 +215,19 @@ namespace HIPAAEnrollmentMaster.Classes
 			// A textOffset of 0 or less places the value just after its label, estimated at 1.68
 			// units per character. "Coverage Level" (14 characters) gives 23.52.
 			float offset = textOffset <= 0 ? headerText.Length * 1.68f : textOffset;
-			var headerPos = _currentXPos + offset;
+			var infoPos = _currentXPos + offset;
 
 			DrawHeader(headerText, textPos, _currentYPos);
-			DrawText(information, headerPos, _currentYPos);
+			DrawText(information, infoPos, _currentYPos);
 			// The second label/value pair sits in the lower half of the 7-high box, 3.5 below the
 			// first.
 			var rowPos = _currentYPos + _rowHeight/2;
 
 			offset = textOffset <= 0 ? headerText2.Length * 1.68f : textOffset;
-			headerPos = _currentXPos + offset;
+			infoPos = _currentXPos + offset;
 
 			DrawHeader(headerText2, textPos, rowPos);
-			DrawText(information2, headerPos, rowPos);
+			DrawText(information2, infoPos, rowPos);
 
 			_currentXPos += width;
 		}
@@ -243,14 +243,14 @@ namespace HIPAAEnrollmentMaster.Classes
 			var textPos = _currentXPos + _textOffset;
 
 			float offset = infoOffset <= 0 ? headerText.Length * 1.68f : infoOffset;
-			var headerPos = _currentXPos + offset;
+			var infoPos = _currentXPos + offset;
 			var linePos = _currentYPos + _textOffset;
 
 			DrawHeader(headerText, textPos, linePos);
 			// An empty value leaves only the label, which is how "Identification Cards" is drawn
 			// as a caption cell.
 			if (!string.IsNullOrEmpty(information))
-				DrawText(information, headerPos, linePos);
+				DrawText(information, infoPos, linePos);
 			
 			_currentXPos += width;
 		}
