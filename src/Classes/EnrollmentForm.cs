@@ -215,19 +215,19 @@ namespace HIPAAEnrollmentMaster.Classes
 			// A textOffset of 0 or less places the value just after its label, estimated at 1.68
 			// units per character. "Coverage Level" (14 characters) gives 23.52.
 			float offset = textOffset <= 0 ? headerText.Length * 1.68f : textOffset;
-			var headerPos = _currentXPos + offset;
+			var infoPos = _currentXPos + offset;
 
 			DrawHeader(headerText, textPos, _currentYPos);
-			DrawText(information, headerPos, _currentYPos);
+			DrawText(information, infoPos, _currentYPos);
 			// The second label/value pair sits in the lower half of the 7-high box, 3.5 below the
 			// first.
 			var rowPos = _currentYPos + _rowHeight/2;
 
 			offset = textOffset <= 0 ? headerText2.Length * 1.68f : textOffset;
-			headerPos = _currentXPos + offset;
+			infoPos = _currentXPos + offset;
 
 			DrawHeader(headerText2, textPos, rowPos);
-			DrawText(information2, headerPos, rowPos);
+			DrawText(information2, infoPos, rowPos);
 
 			_currentXPos += width;
 		}
@@ -243,14 +243,14 @@ namespace HIPAAEnrollmentMaster.Classes
 			var textPos = _currentXPos + _textOffset;
 
 			float offset = infoOffset <= 0 ? headerText.Length * 1.68f : infoOffset;
-			var headerPos = _currentXPos + offset;
+			var infoPos = _currentXPos + offset;
 			var linePos = _currentYPos + _textOffset;
 
 			DrawHeader(headerText, textPos, linePos);
 			// An empty value leaves only the label, which is how "Identification Cards" is drawn
 			// as a caption cell.
 			if (!string.IsNullOrEmpty(information))
-				DrawText(information, headerPos, linePos);
+				DrawText(information, infoPos, linePos);
 			
 			_currentXPos += width;
 		}
@@ -604,7 +604,7 @@ namespace HIPAAEnrollmentMaster.Classes
 			NextRow();
 
 			// Races and Language
-			var rowHeight = _currentYPos;
+			var topPos = _currentYPos;
 
 			var textPos = _currentXPos + _textOffset;
 
@@ -624,8 +624,8 @@ namespace HIPAAEnrollmentMaster.Classes
 
 				DrawText(data, textPos, _currentYPos);
 			}
-			var height = _currentYPos + 4 - rowHeight;
-			_currentYPos = rowHeight;
+			var height = _currentYPos + 4 - topPos;
+			_currentYPos = topPos;
 
 			// Languages
 			_currentXPos += _pageWidth / 2;
@@ -656,9 +656,9 @@ namespace HIPAAEnrollmentMaster.Classes
 			}
 			
 			// Both frames use the taller of the two lists so their bottoms line up.
-			if(height < _currentYPos + 4 - rowHeight)
-				height = _currentYPos + 4 - rowHeight;
-			_currentYPos = rowHeight;
+			if(height < _currentYPos + 4 - topPos)
+				height = _currentYPos + 4 - topPos;
+			_currentYPos = topPos;
 
 			var width = _pageWidth/2;
 
@@ -668,7 +668,7 @@ namespace HIPAAEnrollmentMaster.Classes
 			DrawBox(width, height);
 
 			// Continues below the taller frame.
-			_currentYPos = rowHeight + height;
+			_currentYPos = topPos + height;
 			_currentXPos = _rowStart;
 
 			DrawBoxWithHeaderOnTop(10, "Height", memberItem.Field(85).StringValue);
@@ -783,26 +783,26 @@ namespace HIPAAEnrollmentMaster.Classes
 				return;
 
 			float width;
-			int email;
+			int emailPos;
 			// When an "EM" qualifier is present, its position is remembered. The contact name and
 			// email share one 130-wide box, and that slot is left out of the phone boxes below.
 			// 130 + 2*30 = 190.
-			if (memberItem.Value(commQual, entityCount).Locate("EM", out email, "AL"))
+			if (memberItem.Value(commQual, entityCount).Locate("EM", out emailPos, "AL"))
 			{
-				DrawBoxWith2Headers(130, 20, "Contact name", "Email", contactName, memberItem.SubValue(commCode, entityCount, email).StringValue);
+				DrawBoxWith2Headers(130, 20, "Contact name", "Email", contactName, memberItem.SubValue(commCode, entityCount, emailPos).StringValue);
 				width = 30;
 			}
 			else
 			{
-				email = 0;
+				emailPos = 0;
 				DrawBoxWithHeaderOnTop(100, "Contact name", contactName);
 				width = 30;
 			}
 
-			// Without an email, email is 0, so all three slots are drawn: 100 + 3*30 = 190.
+			// Without an email, emailPos is 0, so all three slots are drawn: 100 + 3*30 = 190.
 			for (int i = 1; i <= 3; i++)
 			{
-				if (i != email)
+				if (i != emailPos)
 					DrawBoxWithHeaderOnTop(width, DictionariesMethods.RefLookUpInDict(Dictionaries834.ContactCode, memberItem.SubValue(commQual, entityCount, i).StringValue),
 					StringFunc.Phone(memberItem.SubValue(commCode, entityCount, i).StringValue));
 			}
@@ -946,8 +946,8 @@ namespace HIPAAEnrollmentMaster.Classes
 			DrawBoxWithHeaderOnTop(50, "First Name", memberItem.Value(157, 4).StringValue);
 			DrawBoxWithHeaderOnTop(25, "Middle", memberItem.Value(157, 5).StringValue);
 
-			string name = DictionariesMethods.RefLookUpInDict(Dictionaries834.IDCode, memberItem.Value(157, 8).StringValue);
-			DrawBoxWithHeaderOnTop(30, name, (memberItem.Value(157, 8).StringValue == "34") ? StringFunc.SSN(memberItem.Value(157, 9).StringValue) : memberItem.Value(157, 9).StringValue);
+			string idName = DictionariesMethods.RefLookUpInDict(Dictionaries834.IDCode, memberItem.Value(157, 8).StringValue);
+			DrawBoxWithHeaderOnTop(30, idName, (memberItem.Value(157, 8).StringValue == "34") ? StringFunc.SSN(memberItem.Value(157, 9).StringValue) : memberItem.Value(157, 9).StringValue);
 
 			NextRow();
 
@@ -1165,12 +1165,12 @@ namespace HIPAAEnrollmentMaster.Classes
 		}
 
 		// Draw the number and the frame of the first column of a table line
-		private void FinishTableLine(int X, float pintTopHeight, float firstColHeight)
+		private void FinishTableLine(int X, float topPos, float firstColHeight)
 		{
 			// The number is drawn in the 18-point font, centered on the span from topPos to the
 			// current Y. The -4 lifts it by about half the text height.
-			oPrinter.DrawString(X.ToString(StringFunc.EngCulture), _headerFont, _blackBrush, _rowStart, pintTopHeight + (_currentYPos - pintTopHeight) / 2 - 4);
-			oPrinter.DrawRectangle(DrawPen, _rowStart, pintTopHeight, firstColHeight, _currentYPos - pintTopHeight);
+			oPrinter.DrawString(X.ToString(StringFunc.EngCulture), _headerFont, _blackBrush, _rowStart, topPos + (_currentYPos - topPos) / 2 - 4);
+			oPrinter.DrawRectangle(DrawPen, _rowStart, topPos, firstColHeight, _currentYPos - topPos);
 		}
 
 		// Identification cards
@@ -1438,7 +1438,7 @@ namespace HIPAAEnrollmentMaster.Classes
 				// One row for the first reference plus ceil((refCount - 1) / 4) rows for the rest.
 				// Six references give 1 + 2 = 3 rows (21). With zero references, (-1)/4 rounds up
 				// to 0, leaving one row.
-				int rows = 1 + (int)Math.Ceiling((double)((refCount - 1) / 4f));
+				int rows = 1 + (int)Math.Ceiling((refCount - 1) / 4f);
 
 				if (CheckForNewPage(_rowHeight * rows))
 					return false;

@@ -63,14 +63,14 @@ namespace  HIPAAEnrollmentMaster.Classes
 				{
 					name = name.Substring(0,i);
 				}
-				int num = 1;
+				int suffix = 1;
 				string fileName = name;
 				// Picks the first free name by appending a counter, so "Report.txt" becomes
 				// Report.xls, then Report_1.xls, Report_2.xls and so on.
 				while (File.Exists (_outputDir+name+"."+ext))
 				{
-					name = fileName + "_" + num;
-					num++;
+					name = fileName + "_" + suffix;
+					suffix++;
 				}
 				if (name == string.Empty)
 				{
@@ -107,14 +107,14 @@ namespace  HIPAAEnrollmentMaster.Classes
 		/// A stopped export still returns true, so the caller sees no error and just skips the
 		/// record.
 		/// </summary>
-		public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+		public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
 		{
 			try
 			{
 				if(this.StopFlag)
 					return true;
 				if (_spreadsheetFile != null)
-					_spreadsheetFile.WriteLine(memberItem, num, transactionType);
+					_spreadsheetFile.WriteLine(memberItem, recordNumber, transactionType);
 			}
 			catch(Exception error)
 			{

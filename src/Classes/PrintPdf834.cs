@@ -37,7 +37,7 @@ namespace HIPAAEnrollmentMaster.Classes
             return ret;
         }
 
-        public override bool Print(DynamicArray memberItem, string imageFileName, int num, string transactionType)
+        public override bool Print(DynamicArray memberItem, string imageFileName, int recordNumber, string transactionType)
         {
             try
             {
@@ -102,9 +102,9 @@ namespace HIPAAEnrollmentMaster.Classes
                 return;
             }
 
-            var docToPrint = XGraphics.FromPdfPage(_pdfFDocument.AddPage());
+            var pageGraphics = XGraphics.FromPdfPage(_pdfFDocument.AddPage());
 
-            form.SetGraphics(docToPrint);
+            form.SetGraphics(pageGraphics);
             if (!form.PrintForm(_memberItem))
             {
                 DocToPrint_PrintInPDF();
