@@ -367,7 +367,7 @@ namespace HIPAAEnrollmentMaster
         /// </summary>
         private bool CheckExcel()
         {
-            bool excel;
+            bool excelMissing;
 
             if (optXlsx.Checked || optXls.Checked)
             {
@@ -375,12 +375,12 @@ namespace HIPAAEnrollmentMaster
                 {
                     // GetTypeFromProgID returns null, rather than throwing, when the ProgID is not
                     // registered.
-                    excel = Type.GetTypeFromProgID("Excel.Application") == null;
+                    excelMissing = Type.GetTypeFromProgID("Excel.Application") == null;
                 }
                 catch (Exception ex)
                 {
                     Log834.GetLog().ErrorMessage(ex);
-                    excel = true;
+                    excelMissing = true;
                 }
             }
             else
@@ -388,7 +388,7 @@ namespace HIPAAEnrollmentMaster
                 return false;
             }
 
-            return excel;
+            return excelMissing;
         }
 
         /// <summary>
