@@ -873,7 +873,7 @@ namespace HIPAAEnrollmentMaster.DataImport
         /// </summary>
         private List<string> GetOnlySelectedFieldsInTree(TreeView treeView)
         {
-            List<string> selectedHeaderFields = new List<string>();
+            List<string> selectedFields = new List<string>();
             for (int i = 0; i < treeView.Nodes.Count; i++)
             {
                 TreeNode _node = treeView.Nodes[i];
@@ -881,7 +881,7 @@ namespace HIPAAEnrollmentMaster.DataImport
                 {
                     if (_node.Checked)
                     {
-                        selectedHeaderFields.Add(_node.Name);
+                        selectedFields.Add(_node.Name);
                     }
                 }
                 else
@@ -891,13 +891,13 @@ namespace HIPAAEnrollmentMaster.DataImport
                         TreeNode childNode = _node.Nodes[j]; // Details node
                         if (childNode.Checked)
                         {
-                            selectedHeaderFields.Add(childNode.Name);
+                            selectedFields.Add(childNode.Name);
                         }
                     }
                 }
 
             }
-            return selectedHeaderFields;
+            return selectedFields;
         }
 
         #endregion 
