@@ -77,7 +77,6 @@ namespace HIPAAClaimMaster.DataImport
 
         private void BindDeafaultValue()
         {
-            var referenceCodeSet = Dictionaries834.REFCode;
             Dictionary<string, string> additionalCodes = new Dictionary<string, string>();
             string defaultValues = string.Empty;
             switch (defaultPropertiesName.ToUpper())
