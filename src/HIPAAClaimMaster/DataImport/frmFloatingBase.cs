@@ -336,10 +336,10 @@ namespace HIPAAClaimMaster.DataImport
             Dictionary<string, string> dataDictionary = Common.ConvertElelemtToDict(_reg.RegistryValue(DEFAULT_KEY_VALUE));
             if (dataDictionary != null)
             {
-                string getValue = Common.GetValue(dataDictionary, this.lblDefaultProperties.Text.ToUpper());
-                if (!string.IsNullOrEmpty(getValue))
+                string savedValue = Common.GetValue(dataDictionary, this.lblDefaultProperties.Text.ToUpper());
+                if (!string.IsNullOrEmpty(savedValue))
                 {
-                    cmDefaultValue.SelectedIndex = StringFunc.GetComboBoxIndex(getValue, cmDefaultValue);
+                    cmDefaultValue.SelectedIndex = StringFunc.GetComboBoxIndex(savedValue, cmDefaultValue);
                 }
             }
         }
