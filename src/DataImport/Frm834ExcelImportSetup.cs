@@ -524,37 +524,37 @@ namespace HIPAAEnrollmentMaster.DataImport
                 // "ProviderType" and "PCP_ChangeReason". For i = 2 it gives "Provider2Info",
                 // "Provider2Type" and "PCP2_ChangeReason", up to 5.
                 string extra = i == 1 ? "" : $"{i}";
-                TreeNode nodeProvider1Info = tvwDetail.Nodes.Add($"Provider{extra}Info", $"Provider {extra} Information");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Type");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}LastName");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}FirstName");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}MiddleName");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Prefix");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Suffix");
-                SQLSetupUtil.AddDefaultNode(nodeProvider1Info, $"Provider{extra}IDType", $"Provider{extra}IDType");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}ID");
-                SQLSetupUtil.AddDefaultNode(nodeProvider1Info, $"Provider{extra}Relationship", $"Provider{extra}Relationship");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Address1");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Address2");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}City");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}State");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Zip");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Country");
-                SQLSetupUtil.AddDefaultNode(nodeProvider1Info, $"Provider{extra}LocationQualifier", $"Provider{extra}LocationQualifier");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Location");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Subdivision");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Phone");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Fax");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Email");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}AltPhone");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Beeper");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Cellular");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}Extension");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}HomePhone");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"Provider{extra}WorkPhone");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"PCP{extra}_ChangeReason");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"PCP{extra}_ChangeDate");
-                SQLSetupUtil.AddNode(nodeProvider1Info, $"PCP{extra}_ChangeTime");
+                TreeNode nodeProviderInfo = tvwDetail.Nodes.Add($"Provider{extra}Info", $"Provider {extra} Information");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Type");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}LastName");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}FirstName");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}MiddleName");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Prefix");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Suffix");
+                SQLSetupUtil.AddDefaultNode(nodeProviderInfo, $"Provider{extra}IDType", $"Provider{extra}IDType");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}ID");
+                SQLSetupUtil.AddDefaultNode(nodeProviderInfo, $"Provider{extra}Relationship", $"Provider{extra}Relationship");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Address1");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Address2");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}City");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}State");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Zip");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Country");
+                SQLSetupUtil.AddDefaultNode(nodeProviderInfo, $"Provider{extra}LocationQualifier", $"Provider{extra}LocationQualifier");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Location");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Subdivision");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Phone");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Fax");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Email");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}AltPhone");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Beeper");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Cellular");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}Extension");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}HomePhone");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"Provider{extra}WorkPhone");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"PCP{extra}_ChangeReason");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"PCP{extra}_ChangeDate");
+                SQLSetupUtil.AddNode(nodeProviderInfo, $"PCP{extra}_ChangeTime");
             }
             //COB
             TreeNode nodeCOB = tvwDetail.Nodes.Add("COB", "COB Information");
@@ -873,7 +873,7 @@ namespace HIPAAEnrollmentMaster.DataImport
         /// </summary>
         private List<string> GetOnlySelectedFieldsInTree(TreeView treeView)
         {
-            List<string> selectedHeaderFields = new List<string>();
+            List<string> selectedFields = new List<string>();
             for (int i = 0; i < treeView.Nodes.Count; i++)
             {
                 TreeNode _node = treeView.Nodes[i];
@@ -881,7 +881,7 @@ namespace HIPAAEnrollmentMaster.DataImport
                 {
                     if (_node.Checked)
                     {
-                        selectedHeaderFields.Add(_node.Name);
+                        selectedFields.Add(_node.Name);
                     }
                 }
                 else
@@ -891,13 +891,13 @@ namespace HIPAAEnrollmentMaster.DataImport
                         TreeNode childNode = _node.Nodes[j]; // Details node
                         if (childNode.Checked)
                         {
-                            selectedHeaderFields.Add(childNode.Name);
+                            selectedFields.Add(childNode.Name);
                         }
                     }
                 }
 
             }
-            return selectedHeaderFields;
+            return selectedFields;
         }
 
         #endregion 

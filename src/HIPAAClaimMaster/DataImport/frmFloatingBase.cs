@@ -77,7 +77,6 @@ namespace HIPAAClaimMaster.DataImport
 
         private void BindDeafaultValue()
         {
-            var referenceCodeSet = Dictionaries834.REFCode;
             Dictionary<string, string> additionalCodes = new Dictionary<string, string>();
             string defaultValues = string.Empty;
             switch (defaultPropertiesName.ToUpper())
@@ -337,10 +336,10 @@ namespace HIPAAClaimMaster.DataImport
             Dictionary<string, string> dataDictionary = Common.ConvertElelemtToDict(_reg.RegistryValue(DEFAULT_KEY_VALUE));
             if (dataDictionary != null)
             {
-                string getValue = Common.GetValue(dataDictionary, this.lblDefaultProperties.Text.ToUpper());
-                if (!string.IsNullOrEmpty(getValue))
+                string savedValue = Common.GetValue(dataDictionary, this.lblDefaultProperties.Text.ToUpper());
+                if (!string.IsNullOrEmpty(savedValue))
                 {
-                    cmDefaultValue.SelectedIndex = StringFunc.GetComboBoxIndex(getValue, cmDefaultValue);
+                    cmDefaultValue.SelectedIndex = StringFunc.GetComboBoxIndex(savedValue, cmDefaultValue);
                 }
             }
         }
