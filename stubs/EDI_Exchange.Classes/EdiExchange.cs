@@ -56,10 +56,10 @@ namespace EDI_Exchange.Classes
         /// <summary>
         /// The processed folder of a trading partner for a transaction type:
         /// Processed\&lt;partner id&gt;\&lt;type&gt;; without a partner id, the common processed folder.
-        /// The stand-in keeps no folder settings in the transmission log, so <paramref name="sql"/>
+        /// The stand-in keeps no folder settings in the transmission log, so <paramref name="transmissionLog"/>
         /// and <paramref name="x"/> (the program passes "") are not needed.
         /// </summary>
-        public static string GetProcessedFileDirForTP(string tpId, string transType, TransmissionLog sql, string x)
+        public static string GetProcessedFileDirForTP(string tpId, string transType, TransmissionLog transmissionLog, string x)
         {
             if (Folder == "")
             {
