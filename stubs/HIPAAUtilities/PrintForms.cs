@@ -175,7 +175,7 @@ namespace HIPAAUtilities
             {
                 string family = string.IsNullOrEmpty(font.OriginalFontName) ? font.Name : font.OriginalFontName;
                 // FontStyle and XFontStyleEx share their flag values.
-                xFont = new XFont(family, font.SizeInPoints, (XFontStyleEx)(int)font.Style);
+                xFont = new XFont(family, font.SizeInPoints, (XFontStyleEx)font.Style);
                 _xFonts.Add(font, xFont);
             }
             return xFont;
