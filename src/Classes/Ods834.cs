@@ -70,8 +70,8 @@ namespace HIPAAEnrollmentMaster.Classes
             EnrollmentNodesFields = EnrollmentNodesFields ?? new DynamicArray();
             BenifitNodesFields = BenifitNodesFields ?? new DynamicArray();
             ReportingCategoryNodesField = ReportingCategoryNodesField ?? new DynamicArray();
-            // y is the next column index, since column 0 is "Id". groupStart marks the column where the
-            // current group started.
+            // y is the next column index, since column 0 is "Id". groupStart marks the column where
+            // the current group started.
             var y = 1;
             var groupStart = 1;
 
@@ -222,12 +222,12 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             if (_EnrollmentNodesGroupHeaderheaderValues != null)
             {
-                var @in = new RowValue[_EnrollmentNodesGroupHeaderheaderValues.Count];
+                var groupHeaderValues = new RowValue[_EnrollmentNodesGroupHeaderheaderValues.Count];
                 // A freshly allocated array is never null, so this check always passes.
-                if (@in != null)
+                if (groupHeaderValues != null)
                 {
-                    _EnrollmentNodesGroupHeaderheaderValues.CopyTo(@in);
-                    _odsWriter.SaveRow(@in, true, CellFormat.Header, isMultipleSheet, true, false, false);
+                    _EnrollmentNodesGroupHeaderheaderValues.CopyTo(groupHeaderValues);
+                    _odsWriter.SaveRow(groupHeaderValues, true, CellFormat.Header, isMultipleSheet, true, false, false);
                     _EnrollmentNodesGroupHeaderheaderValues.Clear();
                     _EnrollmentNodesGroupHeaderheaderValues = null;
                 }
@@ -265,11 +265,11 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             if (_BenefitNodesGroupHeaderheaderValues != null)
             {
-                var @in = new RowValue[_BenefitNodesGroupHeaderheaderValues.Count];
-                if (@in != null)
+                var groupHeaderValues = new RowValue[_BenefitNodesGroupHeaderheaderValues.Count];
+                if (groupHeaderValues != null)
                 {
-                    _BenefitNodesGroupHeaderheaderValues.CopyTo(@in);
-                    _odsWriter.SaveRow(@in, true, CellFormat.Header, isMultipleSheet, false, true, false);
+                    _BenefitNodesGroupHeaderheaderValues.CopyTo(groupHeaderValues);
+                    _odsWriter.SaveRow(groupHeaderValues, true, CellFormat.Header, isMultipleSheet, false, true, false);
                     _BenefitNodesGroupHeaderheaderValues.Clear();
                     _BenefitNodesGroupHeaderheaderValues = null;
                 }
@@ -306,11 +306,11 @@ namespace HIPAAEnrollmentMaster.Classes
         {
             if (_ReportingCategoryNodesGroupHeaderheaderValues != null)
             {
-                var @in = new RowValue[_ReportingCategoryNodesGroupHeaderheaderValues.Count];
-                if (@in != null)
+                var groupHeaderValues = new RowValue[_ReportingCategoryNodesGroupHeaderheaderValues.Count];
+                if (groupHeaderValues != null)
                 {
-                    _ReportingCategoryNodesGroupHeaderheaderValues.CopyTo(@in);
-                    _odsWriter.SaveRow(@in, true, CellFormat.Header, isMultipleSheet, false, false, true);
+                    _ReportingCategoryNodesGroupHeaderheaderValues.CopyTo(groupHeaderValues);
+                    _odsWriter.SaveRow(groupHeaderValues, true, CellFormat.Header, isMultipleSheet, false, false, true);
                     _ReportingCategoryNodesGroupHeaderheaderValues.Clear();
                     _ReportingCategoryNodesGroupHeaderheaderValues = null;
                 }
