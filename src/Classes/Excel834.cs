@@ -217,10 +217,7 @@ namespace HIPAAEnrollmentMaster.Classes
 
         protected static Dictionary<string, float> FillHeaderFieldsWidth(float koef = 4.0f)
         {
-
-            Dictionary<string, float> dict = new Dictionary<string, float>();
-
-            return dict;
+            return new Dictionary<string, float>();
         }
 
         private void WriteEnrollmentHeader(List<DynamicArray> lstitem)
